@@ -1,0 +1,8 @@
+namespace Assets.Scripts.Social.WeeklyMission {
+	/// <summary>
+	/// Declared without members.
+	/// </summary>
+	class TimeCalendar {
+
+	}
+}

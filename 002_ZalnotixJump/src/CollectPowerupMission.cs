@@ -1,0 +1,26 @@
+using System.Xml;
+
+public class CollectPowerupMission : Mission
+{
+
+    public CollectPowerupMission()
+        : base()
+    {
+    }
+
+    public PowerupTypes PowerupType { get; set; }
+
+    public override void LoadFromXml(XmlNode node)
+    {
+        base.LoadFromXml(node);
+        PowerupType = (PowerupTypes)System.Enum.Parse(typeof(PowerupTypes), node.GetAttribute("P", PowerupTypes.Rocket.ToString()));
+    }
+
+    public override void IncrementProgress(PowerupTypes param, int amount)
+    {
+        if (param == PowerupType)
+        {
+            base.IncrementProgress(amount);
+        }
+    }
+}

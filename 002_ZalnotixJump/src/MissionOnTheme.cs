@@ -1,0 +1,35 @@
+using System.Xml;
+using UnityEngine;
+
+public class MissionOnTheme : Mission
+{
+
+	public MissionOnTheme()
+		: base()
+	{
+	}
+
+	public ThemeIds ThemeId { get; set; }
+
+	public override void LoadFromXml(XmlNode node)
+	{
+		base.LoadFromXml(node);
+		ThemeId = (ThemeIds)System.Enum.Parse(typeof(ThemeIds), node.GetAttribute("P", ThemeIds.None.ToString()));
+	}
+
+	public override void IncrementProgress(ThemeIds param, int amount)
+	{
+		if (ThemeId == param)
+		{
+			base.IncrementProgress(amount);
+		}
+	}
+
+	public override void SetProgress(ThemeIds param, int amount)
+	{
+		if (ThemeId == param)
+		{
+			base.SetProgress(amount);
+		}
+	}
+}

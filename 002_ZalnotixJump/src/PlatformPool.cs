@@ -1,0 +1,107 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public static class PlatformPool
+{
+    static Dictionary<byte, List<PlatformBase>> Pool = new Dictionary<byte, List<PlatformBase>>();
+
+    static Dictionary<byte, int> Stats = new Dictionary<byte, int>();
+
+    static GameObject Root { get; set;}
+
+    public static PlatformBase Pop(PlatformBase prefab)
+    {
+        List<PlatformBase> list = null;
+
+        if (!Pool.TryGetValue((byte)prefab.ControllerType, out list))
+        {
+            Pool.Add((byte)prefab.ControllerType, list = new List<PlatformBase>(Mathf.ClosestPowerOfTwo(PlatformControllerFactory.WarmupTable[(byte)prefab.ControllerType])));
+        }
+
+        PlatformBase obj = null;
+
+        while (list.Count > 0 && !obj)
+        {
+            obj = list[0];
+            list.RemoveAt(0);
+        }
+
+        if (obj == null)
+        {
+            obj = Object.Instantiate(prefab) as PlatformBase;
+
+            byte id = (byte)prefab.ControllerType;
+
+            if (!Stats.ContainsKey(id))
+            {
+                Stats.Add(id, 1);
+            }
+            else
+            {
+                Stats[id]++;
+            }
+        }
+        else
+        {
+            obj.Recicled = false;
+            obj.Collider.enabled = true;
+            obj.Start();
+            obj.Controller.PoppedOutFromStore(obj);
+            obj.transform.localScale = Vector3.one;
+        }
+
+        return obj;
+    }
+
+    public static void Push(PlatformBase pf)
+    {
+        List<PlatformBase> list = null;
+
+        if (!Pool.TryGetValue((byte)pf.ControllerType, out list))
+        {
+            Pool.Add((byte)pf.ControllerType, list = new List<PlatformBase>(Mathf.ClosestPowerOfTwo(PlatformControllerFactory.WarmupTable[(byte)pf.ControllerType])));
+        }
+
+        pf.Reset();
+
+        if (!Root)
+        {
+            Root = new GameObject("PlatformPool");
+            Root.transform.position = new Vector3(10000, 0, 0);
+        }
+
+        pf.Collider.enabled = false;
+        pf.Trans.parent = Root.transform;
+        pf.Trans.localPosition = Vector3.zero;
+        pf.Controller.PushedToStore(pf);
+        
+        pf.transform.localScale = Vector3.zero;
+        
+        list.Add(pf);
+    }
+
+    public static void Clear()
+    {
+        if (Root)
+            Object.Destroy(Root);
+    }
+
+    public static void DumpStats()
+    {
+        int count = 0;
+
+        byte len = 14;
+
+        string dump = string.Empty;
+
+        for(int i = 0;i < len;i++)
+        {
+            if (Stats.TryGetValue((byte)i, out count))
+            {
+                dump += string.Format("{0}: {1}\n", ((PlatformControllers)(byte)i), count);
+            }
+        }
+        
+        Debug.LogError(dump);
+    }
+}

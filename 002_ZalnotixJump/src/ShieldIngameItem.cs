@@ -1,0 +1,32 @@
+using UnityEngine;
+
+public sealed class ShieldIngameItem : IngameItemBase
+{
+    public ShieldIngameItem(global::U3DIngameItem u3dItem) : base(u3dItem, 1107)
+    {
+
+    }
+
+    public override void PickedUp()
+    {
+        // The shield pickup also counts toward the FlyWithRocket mission, using the Shield
+        // power-up type.
+        if (Froggy.AddShield())
+        {
+            MissionSystem.IncrementProgress(MissionTypes.FlyWithRocket, PowerupTypes.Shield, 1);
+            MissionSystem.IncrementProgress(MissionTypes.GatherResourcesFromPool, ResourceTypes.Powerup, 1);
+            
+            SoundPlayer.Play("pick_shield");
+            
+            AddPickUpParticle();
+            // The fly target is the shield counter position relative to the orthographic HUD
+            // camera.
+            U3DObject.StartPickupAnimation(() => GuiManagerExtra.ortoCam.transform.position + IngameHud.Instance.ShieldsPos);
+        }
+        else
+        {
+            AddNoPickUpParticle();
+            U3DObject.Destroy(ForceDestroy);
+        }
+    }
+}

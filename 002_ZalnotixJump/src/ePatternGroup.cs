@@ -1,0 +1,55 @@
+/// <summary>
+/// Stored as byte, so members including Max must stay under 256.
+/// </summary>
+public enum ePatternGroup : byte
+{
+	SectionTutorial,
+	Section1,
+	Section2,
+	Section3,
+	Section4,
+	Section5,
+	Section6,
+	Section7,
+	SectionWormhole,
+	Challenge1_1,
+	Challenge1_2,
+	Challenge2_1,
+	Challenge2_2,
+	Challenge3_1,
+	Challenge3_2,
+	Map_01,
+	Map_02,
+	Map_03,
+	Map_04,
+	Map_05,
+	Map_06,
+	Map_07,
+	Map_08,
+	Map_09,
+	Map_10,
+	Map_11,
+	Map_12,
+	Map_13,
+	Map_14,
+	Map_15,
+	Map_16,
+	Map_17,
+	Map_18,
+	Map_19,
+	Map_20,
+	Map_21,
+	Map_22,
+	Map_23,
+	Map_24,
+	Map_25,
+	Map_26,
+	Map_27,
+	Map_28,
+	Map_29,
+	Map_30,
+	/// <summary>
+	/// Max counts the groups, so new ones go above it.
+	/// </summary>
+	Max
+}
