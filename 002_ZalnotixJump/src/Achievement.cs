@@ -74,7 +74,7 @@ public class Achievement : Mission
 	
 	public void ReportProgress()
 	{
-        if(Gamelogic.Instance && Gamelogic.Instance.GameState == Gamelogic.State.Menu )
+        if(Gamelogic.Instance && Gamelogic.Instance.GameState == eGameState.Start )
         {
             ReportProgress(GetID(),Mathf.Clamp01((float)Progress / (float)Goal) * 100);
 

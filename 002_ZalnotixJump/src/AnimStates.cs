@@ -11,4 +11,6 @@ public enum AnimStates
     ,Ended
     ,ResetStarted
     ,ResetEnded
+    ,ResetFinished = ResetEnded
+    ,Start = Started
 }

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using ZalnotixJump;
 
 /// <summary>
 /// Purchase offer popup. It shows a product's price, title and thumbnail, and takes over the back

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using ZalnotixJump;
 
 public class ClothingGui : MainMenuPanelCommon {
 	

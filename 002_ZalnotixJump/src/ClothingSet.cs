@@ -43,7 +43,7 @@ public class ClothingSet : Item
     {
         base.Buy();
 
-        MissionSystem.IncrementProgress(MissionTypes.BuyClothingSets, 1);
+        MissionSystem.IncrementProgress(MissionTypes.BuyCostume, 1);
 
         for (int i = 0; i < Mapping.Length; i++)
         {

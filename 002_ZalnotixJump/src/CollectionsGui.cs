@@ -5,9 +5,6 @@ using System.Security.Cryptography;
 
 using UnityEngine;
 
-using FilLocalization;
-using UnityTools;
-
 
 /// <summary>
 /// Sliding 3x3 picture puzzle built from the collected items of the current collection, drawn over

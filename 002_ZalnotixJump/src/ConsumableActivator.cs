@@ -2,11 +2,7 @@ using System;
 
 
 using UnityEngine;
-
-using UnityTools;
-using UnityTools.Logging;
-
-using FilLocalization;
+using ZalnotixJump;
 
 /// <summary>
 /// One helper item button: shows the owned count or the price, and reports taps to its owner along

@@ -4,12 +4,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using UnityTools;
-using UnityTools.Logging;
-
-using FilLocalization;
-
-using RestClient = P31RestKit.P31RestClient;
 
 /// <summary>
 /// Creates an activator for each consumable in store order, up to the number of anchors; any extra

@@ -3,12 +3,6 @@ using System;
 
 using UnityEngine;
 
-using UnityTools;
-using UnityTools.Actions;
-using UnityTools.Effects;
-
-using FilLocalization;
-
 /// <summary>
 /// Credits list that scrolls itself and wraps back to the top; touching it pauses the scroll.
 /// </summary>

@@ -5,7 +5,7 @@ using UnityEngine;
 
 public sealed class DBAdapter
 {
-    public const string ServerAddress = "http://203.0.113.10";
+    public static readonly string ServerAddress = Environment.GetEnvironmentVariable("ZALNOTIX_SERVER") ?? "http://203.0.113.10";
 
     public DBAdapter() { }
 

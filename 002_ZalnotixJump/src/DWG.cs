@@ -3,16 +3,6 @@ using System;
 
 using UnityEngine;
 
-using UnityTools;
-using UnityTools.Actions;
-
-using UnityTools.UnityComponents;
-
-using FilLocalization;
-
-using RestClient = P31RestKit.P31RestClient;
-
-using InApp;
 
 /// <summary>
 /// Daily word game panel; shows the word in progress, the reward claim once it is complete, or the

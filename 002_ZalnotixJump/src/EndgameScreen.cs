@@ -2,10 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Froggy.Friends;
-using Froggy.Scripts.Bridges;
-using Froggy.Theme;
-using Froggy.Udp;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
@@ -547,7 +543,7 @@ public class EndgameScreen : MonoBehaviour
 
 		// Back is only rebound once the distance count-up ends. Until then it is the DoNothing set
 		// in Awake, so back cannot skip the counting.
-		if (Gamelogic.Instance.track  == Track.Endless)
+		if (Gamelogic.Instance.track  == ChallangeModes.Endless)
 			GuiManagerExtra.OnBackPressed = HandleNext;
 		else
 			GuiManagerExtra.OnBackPressed = BackToMap;
@@ -730,12 +726,12 @@ public class EndgameScreen : MonoBehaviour
 		if (!TutorialManager.Instance.isTutUp)
 		{	
 			Chartboost.CBBinding.showInterstitial(
-				Gamelogic.Instance.track == Track.Endless ?
+				Gamelogic.Instance.track == ChallangeModes.Endless ?
 				PublisherInfo.chartboostEndlessResults :
 				PublisherInfo.chartboostSagaResults);
 			// The same placement is recorded as lastInterstitial so the ad listener can tell which
 			// results ad was shown.
-			CBEventListener.lastInterstitial = Gamelogic.Instance.track == Track.Endless ?
+			CBEventListener.lastInterstitial = Gamelogic.Instance.track == ChallangeModes.Endless ?
 				PublisherInfo.chartboostEndlessResults :
 				PublisherInfo.chartboostSagaResults;
 				
@@ -782,8 +778,8 @@ public class EndgameScreen : MonoBehaviour
 				score = data;
 
 				// missions
-				MissionSystem.IncrementProgress(MissionTypes.Distance, 1);
-				MissionSystem.IncrementProgress(MissionTypes.Toad, Froggy.CurrentTheme.Id, 1);
+				MissionSystem.IncrementProgress(MissionTypes.Play, 1);
+				MissionSystem.IncrementProgress(MissionTypes.PlayOnTheme, Froggy.CurrentTheme.Id, 1);
 			} break;
 			case eHighScorePart.coin:
 			{
@@ -981,7 +977,7 @@ public class EndgameScreen : MonoBehaviour
 		
 		btn_FillBar.SetControlState(UIButton.CONTROL_STATE.NORMAL);
 
-		if (Gamelogic.Instance.track  == Track.Endless)
+		if (Gamelogic.Instance.track  == ChallangeModes.Endless)
 			GuiManagerExtra.OnBackPressed = HandleNext;
 		else
 			GuiManagerExtra.OnBackPressed = BackToMap;
@@ -1093,7 +1089,7 @@ public class EndgameScreen : MonoBehaviour
 			}
 			else
 			{
-				GCAdapter.ChallengeFriends(score, GCAdapter.GetChallengeablePlayerIDs(score), "CHALLENGEMSG".Localize());
+				Froggy.Friends.GCAdapter.ChallengeFriends(score, Froggy.Friends.GCAdapter.GetChallengeablePlayerIDs(score), "CHALLENGEMSG".Localize());
 			}
 		}
 	}

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using ZalnotixJump;
 
 /// <summary>
 /// Runtime side of one FJBone: owns its sprite and transform and interpolates between two

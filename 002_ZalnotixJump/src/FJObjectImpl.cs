@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using ZalnotixJump;
 
 /// <summary>
 /// Runtime instance of an FJObject: drives state changes, timed random animations and per-frame

@@ -1,13 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-public enum AnimStates : byte {
-	Should, 
-	Started, 
-	Ended, 
-	ResetStarted,
-	ResetFinished
-}
+using ZalnotixJump;
 
 /// <summary>
 /// Runtime instance of a skeleton definition: owns one bone object per bone slot and drives

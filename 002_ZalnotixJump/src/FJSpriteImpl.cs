@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using ZalnotixJump;
 /// <summary>
 /// Renders one sprite as a quad mesh under a scale node; sprites with several frames register with
 /// the update manager to cycle their UVs.

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Xml;
 using System.Text;
 using UnityEngine;
-using P31RestKit;
+using ZalnotixJump;
 
 public static class Froggy {
     /// <summary>
@@ -1006,7 +1006,7 @@ public static class Froggy {
 
     public static void SetClothingBlur( MotionBlurTypes type ) {
         // Blur is only used at high atlas quality.
-        if( FJAtlas.Quality != FJAtlasQuality.HIGH )
+        if( FJAtlas.Quality != TextureQuality.High )
             return;
 
         if( FroggyItems.CurrentSet != null ) {
@@ -1024,7 +1024,7 @@ public static class Froggy {
     /// Calls the same code as SetClothingBlur; removing blur is done by RemoveBlur.
     /// </summary>
     public static void RemoveClothingBlur( MotionBlurTypes type ) {
-        if( FJAtlas.Quality != FJAtlasQuality.HIGH )
+        if( FJAtlas.Quality != TextureQuality.High )
             return;
 
         if( FroggyItems.CurrentSet != null ) {
@@ -1039,7 +1039,7 @@ public static class Froggy {
     }
 
     public static void SetBlurOnBones( IEnumerable<FJBoneImpl> bones, MotionBlurTypes type ) {
-        if( FJAtlas.Quality != FJAtlasQuality.HIGH )
+        if( FJAtlas.Quality != TextureQuality.High )
             return;
         
 
@@ -1091,7 +1091,7 @@ public static class Froggy {
     }
 
     public static void RemoveBlur( FJObjectImpl obj ) {
-        if( FJAtlas.Quality != FJAtlasQuality.HIGH )
+        if( FJAtlas.Quality != TextureQuality.High )
             return;
         
 
@@ -1150,12 +1150,12 @@ public static class Froggy {
         if( item.PriceGems > Gems )
             return false;
         // Shared items never cost a theme resource, whatever PriceThemeResource says.
-        if( item.PriceThemeResource > 0 && item.ThemeId != ThemeIds.Shared && item.PriceThemeResource > ThemeStore.Themes[ ( int )item.ThemeId ].Resources )
+        if( item.PriceThemeResource > 0 && item.ThemeId != ThemeIds.None && item.PriceThemeResource > ThemeStore.Themes[ ( int )item.ThemeId ].Resources )
             return false;
         // Non-consumables can be owned only once; consumables may be bought again.
         if( !( item is Consumable ) && FroggyItems.HasItem( item.Id ) )
             return false;
-        if( item.ThemeId != ThemeIds.Shared && !ThemeStore.Themes[ ( int )item.ThemeId ].IsUnlocked() )
+        if( item.ThemeId != ThemeIds.None && !ThemeStore.Themes[ ( int )item.ThemeId ].IsUnlocked() )
             return false;
         if( !item.HasDependency() )
             return false;

@@ -24,7 +24,7 @@ public class GuiManagerExtra : MonoBehaviour, IUpdateable
 				OnBackPressed();
 			
 			else if (MenuManager.Instance.MenuMask == Screens.MainMenu
-				&& Gamelogic.Instance.track == eTracks.ENDLESS)
+				&& Gamelogic.Instance.track == ChallangeModes.Endless)
 			{
 				ExitPopupShown = true;
 				// The exit popup is shown by default only on the endless main menu when no screen

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
-using P31RestKit;
 
 public class IngameHud : MonoBehaviour, IUpdateable
 {
@@ -485,8 +484,8 @@ public class IngameHud : MonoBehaviour, IUpdateable
 
 	public void SetScore(int score)
 	{
-		MissionSystem.SetProgress (MissionTypes.ScoreAtOnce, score);
-		MissionSystem.SetProgress (MissionTypes.ScoreAtOnceInTheme, Froggy.CurrentTheme.Id, score);
+		MissionSystem.SetProgress (MissionTypes.ReachHeight, score);
+		MissionSystem.SetProgress (MissionTypes.ReachHeightOnTheme, Froggy.CurrentTheme.Id, score);
 
 		string str = score.ToString();
 
@@ -879,7 +878,7 @@ public class IngameHud : MonoBehaviour, IUpdateable
 		{
 			// Range comes from GetIndicatorMinMax, so the item's feature value decides how far
 			// above the screen a letter is still shown.
-			if (pos.y >= pair.Value1 && pos.y <= pair.Value2)
+			if (pos.y >= pair.Item1 && pos.y <= pair.Item2)
 			{
 				letterPos = pos;
 			}
@@ -893,7 +892,7 @@ public class IngameHud : MonoBehaviour, IUpdateable
 		//Gem has lower priority -> set as high as possible, where the height is lower than the letter's
 		if (gemPos == Vector3.zero || gemPos.y > pos.y) 
 		{
-			if (pos.y >= pair.Value1 && pos.y <= pair.Value2)
+			if (pos.y >= pair.Item1 && pos.y <= pair.Item2)
 			{
 				gemPos = pos;
 			}

@@ -2,8 +2,6 @@ using UnityEngine;
 
 using System;
 
-using P31RestKit.API;
-using P31RestKit;
 
 /// <summary>
 /// Decides when items spawn. Timed items (gems, letters, mystery boxes, tickets) use the

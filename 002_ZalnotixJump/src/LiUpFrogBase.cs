@@ -1,4 +1,5 @@
 using UnityEngine;
+using ZalnotixJump;
 
 /// <summary>
 /// Shop list entry for one upgrade item: name, price, level pips, thumbnail, and a tap callback

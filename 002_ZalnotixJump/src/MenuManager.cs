@@ -81,7 +81,7 @@ public class MenuManager : MonoBehaviour
 			GameObject go;
 			if (dMenus.TryGetValue(key, out go)) {
 				// Screens is a flag mask, so several screens can be shown at once.
-				if ((menuMask & (Screens)key) != Screens.Nothing) {
+				if ((menuMask & (Screens)key) != Screens.Empty) {
 					go.transform.localPosition = BASEPOS;
 				}
 				else if (key == (int)Screens.IngameHUD || key == (int)Screens.MainMenu) {
@@ -96,7 +96,7 @@ public class MenuManager : MonoBehaviour
 			}
 			else {
 				GameObject go2;
-				if (((menuMask & (Screens)key) != Screens.Nothing) && dMenuPrefabs.TryGetValue(key, out go2)) {
+				if (((menuMask & (Screens)key) != Screens.Empty) && dMenuPrefabs.TryGetValue(key, out go2)) {
 					var go_ = Instantiate(go2) as GameObject;
 					go_.transform.parent = gameObject.transform;
 					go_.transform.localPosition = BASEPOS;

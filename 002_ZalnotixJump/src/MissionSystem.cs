@@ -28,7 +28,7 @@ public static class MissionSystem
         else
         {
             Debug.Log("MissionSystem Async Request - " + System.DateTime.Now.ToString());
-            WWWClient.SendAsync(string.Format("{0}/66E0A6C2D1FC1EFFE326D18C2BE8A6BD.xml", "http://203.0.113.10"), req => {
+            WWWClient.SendAsync(string.Format("{0}/66E0A6C2D1FC1EFFE326D18C2BE8A6BD.xml", DBAdapter.ServerAddress), req => {
                 bool loaded = true;
                 if (req.WWW.Success)
                 {

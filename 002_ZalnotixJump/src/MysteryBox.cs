@@ -12,13 +12,13 @@ public static class MysteryBox
     public static List<MysteryBoxReward> GenerateIngameRewardList()
     {
         List<MysteryBoxReward> list = new List<MysteryBoxReward>();
-        list.Add(new MysteryBoxReward(15, MysteryBoxRewardType.Coin, ThemeIds.Universal, 50, () => Froggy.Coins += 50, linkedObjectId: 4503));
-        list.Add(new MysteryBoxReward(27, MysteryBoxRewardType.Coin, ThemeIds.Universal, 100, () => Froggy.Coins += 100, linkedObjectId: 4503));
-        list.Add(new MysteryBoxReward(32, MysteryBoxRewardType.Coin, ThemeIds.Universal, 200, () => Froggy.Coins += 200, linkedObjectId: 4503));
-        list.Add(new MysteryBoxReward(35, MysteryBoxRewardType.Coin, ThemeIds.Universal, 500, () => Froggy.Coins += 500, linkedObjectId: 4503));
-        list.Add(new MysteryBoxReward(55, MysteryBoxRewardType.Gem, ThemeIds.Universal, 1, () => Froggy.Gems += 1, linkedObjectId: 4506));
-        list.Add(new MysteryBoxReward(65, MysteryBoxRewardType.Gem, ThemeIds.Universal, 2, () => Froggy.Gems += 2, linkedObjectId: 4506));
-        list.Add(new MysteryBoxReward(70, MysteryBoxRewardType.Gem, ThemeIds.Universal, 3, () => Froggy.Gems += 3, linkedObjectId: 4506));
+        list.Add(new MysteryBoxReward(15, MysteryBoxRewardType.Coin, ThemeIds.None, 50, () => Froggy.Coins += 50, linkedObjectId: 4503));
+        list.Add(new MysteryBoxReward(27, MysteryBoxRewardType.Coin, ThemeIds.None, 100, () => Froggy.Coins += 100, linkedObjectId: 4503));
+        list.Add(new MysteryBoxReward(32, MysteryBoxRewardType.Coin, ThemeIds.None, 200, () => Froggy.Coins += 200, linkedObjectId: 4503));
+        list.Add(new MysteryBoxReward(35, MysteryBoxRewardType.Coin, ThemeIds.None, 500, () => Froggy.Coins += 500, linkedObjectId: 4503));
+        list.Add(new MysteryBoxReward(55, MysteryBoxRewardType.Gem, ThemeIds.None, 1, () => Froggy.Gems += 1, linkedObjectId: 4506));
+        list.Add(new MysteryBoxReward(65, MysteryBoxRewardType.Gem, ThemeIds.None, 2, () => Froggy.Gems += 2, linkedObjectId: 4506));
+        list.Add(new MysteryBoxReward(70, MysteryBoxRewardType.Gem, ThemeIds.None, 3, () => Froggy.Gems += 3, linkedObjectId: 4506));
         // Set to 70 before tickets are added; it becomes 100 only when the ticket rewards below
         // are included.
         MAX_CHANCE = (float)list[list.Count-1].Chance;
@@ -26,9 +26,9 @@ public static class MysteryBox
         // Challenge-ticket rewards are offered only when the stored MapStep is exactly 1.
         if (SecurePlayerPrefs.GetInt("MapStep",0) == 1)
         {
-            list.Add(new MysteryBoxReward(85, MysteryBoxRewardType.Challange, ThemeIds.Universal, 1, () => Froggy.ChallangeTickets += 1, linkedObjectId: 4515));
-            list.Add(new MysteryBoxReward(95, MysteryBoxRewardType.Challange, ThemeIds.Universal, 2, () => Froggy.ChallangeTickets += 2, linkedObjectId: 4515));
-            list.Add(new MysteryBoxReward(100, MysteryBoxRewardType.Challange, ThemeIds.Universal, 3, () => Froggy.ChallangeTickets += 3, linkedObjectId: 4515));
+            list.Add(new MysteryBoxReward(85, MysteryBoxRewardType.ChallangeTicket, ThemeIds.None, 1, () => Froggy.ChallangeTickets += 1, linkedObjectId: 4515));
+            list.Add(new MysteryBoxReward(95, MysteryBoxRewardType.ChallangeTicket, ThemeIds.None, 2, () => Froggy.ChallangeTickets += 2, linkedObjectId: 4515));
+            list.Add(new MysteryBoxReward(100, MysteryBoxRewardType.ChallangeTicket, ThemeIds.None, 3, () => Froggy.ChallangeTickets += 3, linkedObjectId: 4515));
             MAX_CHANCE = 100;
         }
 
@@ -41,28 +41,28 @@ public static class MysteryBox
     public static List<MysteryBoxReward> GenerateSuperRewardList()
     {
         List<MysteryBoxReward> list = new List<MysteryBoxReward>();
-        list.Add(new MysteryBoxReward(10, MysteryBoxRewardType.Coin, ThemeIds.Universal, 50, () => Froggy.Coins += 50, linkedObjectId: 4503));
-        list.Add(new MysteryBoxReward(20, MysteryBoxRewardType.Coin, ThemeIds.Universal, 100, () => Froggy.Coins += 100, linkedObjectId: 4503));
-        list.Add(new MysteryBoxReward(30, MysteryBoxRewardType.Coin, ThemeIds.Universal, 150, () => Froggy.Coins += 150, linkedObjectId: 4503));
-        list.Add(new MysteryBoxReward(45, MysteryBoxRewardType.Coin, ThemeIds.Universal, 200, () => Froggy.Coins += 200, linkedObjectId: 4503));
-        list.Add(new MysteryBoxReward(60, MysteryBoxRewardType.Coin, ThemeIds.Universal, 250, () => Froggy.Coins += 250, linkedObjectId: 4503));
-        list.Add(new MysteryBoxReward(68, MysteryBoxRewardType.Coin, ThemeIds.Universal, 500, () => Froggy.Coins += 500, linkedObjectId: 4503));
-        list.Add(new MysteryBoxReward(72, MysteryBoxRewardType.Coin, ThemeIds.Universal, 750, () => Froggy.Coins += 750, linkedObjectId: 4503));
-        list.Add(new MysteryBoxReward(74, MysteryBoxRewardType.Coin, ThemeIds.Universal, 1000, () => Froggy.Coins += 1000, linkedObjectId: 4503));
-        list.Add(new MysteryBoxReward((float)74.75, MysteryBoxRewardType.Coin, ThemeIds.Universal, 10000, () => Froggy.Coins += 10000, linkedObjectId: 4503));
+        list.Add(new MysteryBoxReward(10, MysteryBoxRewardType.Coin, ThemeIds.None, 50, () => Froggy.Coins += 50, linkedObjectId: 4503));
+        list.Add(new MysteryBoxReward(20, MysteryBoxRewardType.Coin, ThemeIds.None, 100, () => Froggy.Coins += 100, linkedObjectId: 4503));
+        list.Add(new MysteryBoxReward(30, MysteryBoxRewardType.Coin, ThemeIds.None, 150, () => Froggy.Coins += 150, linkedObjectId: 4503));
+        list.Add(new MysteryBoxReward(45, MysteryBoxRewardType.Coin, ThemeIds.None, 200, () => Froggy.Coins += 200, linkedObjectId: 4503));
+        list.Add(new MysteryBoxReward(60, MysteryBoxRewardType.Coin, ThemeIds.None, 250, () => Froggy.Coins += 250, linkedObjectId: 4503));
+        list.Add(new MysteryBoxReward(68, MysteryBoxRewardType.Coin, ThemeIds.None, 500, () => Froggy.Coins += 500, linkedObjectId: 4503));
+        list.Add(new MysteryBoxReward(72, MysteryBoxRewardType.Coin, ThemeIds.None, 750, () => Froggy.Coins += 750, linkedObjectId: 4503));
+        list.Add(new MysteryBoxReward(74, MysteryBoxRewardType.Coin, ThemeIds.None, 1000, () => Froggy.Coins += 1000, linkedObjectId: 4503));
+        list.Add(new MysteryBoxReward((float)74.75, MysteryBoxRewardType.Coin, ThemeIds.None, 10000, () => Froggy.Coins += 10000, linkedObjectId: 4503));
 
-        list.Add(new MysteryBoxReward(85, MysteryBoxRewardType.Gem, ThemeIds.Universal, 1, () => Froggy.Gems += 1, linkedObjectId: 4506));
-        list.Add(new MysteryBoxReward(100, MysteryBoxRewardType.Gem, ThemeIds.Universal, 5, () => Froggy.Gems += 5, linkedObjectId: 4506));
-        list.Add(new MysteryBoxReward(115, MysteryBoxRewardType.Gem, ThemeIds.Universal, 10, () => Froggy.Gems += 10, linkedObjectId: 4506));
-        list.Add(new MysteryBoxReward(121, MysteryBoxRewardType.Gem, ThemeIds.Universal, 20, () => Froggy.Gems += 20, linkedObjectId: 4506));
-        list.Add(new MysteryBoxReward(125, MysteryBoxRewardType.Gem, ThemeIds.Universal, 30, () => Froggy.Gems += 30, linkedObjectId: 4506));
-        list.Add(new MysteryBoxReward(128, MysteryBoxRewardType.Gem, ThemeIds.Universal, 50, () => Froggy.Gems += 50, linkedObjectId: 4506));
-        list.Add(new MysteryBoxReward(129, MysteryBoxRewardType.Gem, ThemeIds.Universal, 100, () => Froggy.Gems += 100, linkedObjectId: 4506));
-        list.Add(new MysteryBoxReward((float)129.0294, MysteryBoxRewardType.GemJackpot, ThemeIds.Universal, 5000, () => Froggy.Gems += 5000, linkedObjectId: 4506));
+        list.Add(new MysteryBoxReward(85, MysteryBoxRewardType.Gem, ThemeIds.None, 1, () => Froggy.Gems += 1, linkedObjectId: 4506));
+        list.Add(new MysteryBoxReward(100, MysteryBoxRewardType.Gem, ThemeIds.None, 5, () => Froggy.Gems += 5, linkedObjectId: 4506));
+        list.Add(new MysteryBoxReward(115, MysteryBoxRewardType.Gem, ThemeIds.None, 10, () => Froggy.Gems += 10, linkedObjectId: 4506));
+        list.Add(new MysteryBoxReward(121, MysteryBoxRewardType.Gem, ThemeIds.None, 20, () => Froggy.Gems += 20, linkedObjectId: 4506));
+        list.Add(new MysteryBoxReward(125, MysteryBoxRewardType.Gem, ThemeIds.None, 30, () => Froggy.Gems += 30, linkedObjectId: 4506));
+        list.Add(new MysteryBoxReward(128, MysteryBoxRewardType.Gem, ThemeIds.None, 50, () => Froggy.Gems += 50, linkedObjectId: 4506));
+        list.Add(new MysteryBoxReward(129, MysteryBoxRewardType.Gem, ThemeIds.None, 100, () => Froggy.Gems += 100, linkedObjectId: 4506));
+        list.Add(new MysteryBoxReward((float)129.0294, MysteryBoxRewardType.Jackpot, ThemeIds.None, 5000, () => Froggy.Gems += 5000, linkedObjectId: 4506));
 
-        list.Add(new MysteryBoxReward(137, MysteryBoxRewardType.Challange, ThemeIds.Universal, 1, () => Froggy.ChallangeTickets += 1, linkedObjectId: 4515));
-        list.Add(new MysteryBoxReward(143, MysteryBoxRewardType.Challange, ThemeIds.Universal, 2, () => Froggy.ChallangeTickets += 2, linkedObjectId: 4515));
-        list.Add(new MysteryBoxReward(147, MysteryBoxRewardType.Challange, ThemeIds.Universal, 3, () => Froggy.ChallangeTickets += 3, linkedObjectId: 4515));
+        list.Add(new MysteryBoxReward(137, MysteryBoxRewardType.ChallangeTicket, ThemeIds.None, 1, () => Froggy.ChallangeTickets += 1, linkedObjectId: 4515));
+        list.Add(new MysteryBoxReward(143, MysteryBoxRewardType.ChallangeTicket, ThemeIds.None, 2, () => Froggy.ChallangeTickets += 2, linkedObjectId: 4515));
+        list.Add(new MysteryBoxReward(147, MysteryBoxRewardType.ChallangeTicket, ThemeIds.None, 3, () => Froggy.ChallangeTickets += 3, linkedObjectId: 4515));
         // Read before sorting, so MAX_CHANCE is 147 only because the last bound added is also the
         // largest.
         MAX_CHANCE = (float)list[list.Count-1].Chance;
@@ -127,19 +127,19 @@ public static class MysteryBox
         if (!CanAddConsumable(item, count))
         {
             if (lockedCoins != 0)
-                return new MysteryBoxReward(chance, MysteryBoxRewardType.Coin, ThemeIds.Universal, lockedCoins, () =>
+                return new MysteryBoxReward(chance, MysteryBoxRewardType.Coin, ThemeIds.None, lockedCoins, () =>
                 {
                     Froggy.Coins += lockedCoins;
                 }, linkedObjectId: 4503);
             if (lockedGems != 0)
-                return new MysteryBoxReward(chance, MysteryBoxRewardType.Gem, ThemeIds.Universal, lockedGems, () =>
+                return new MysteryBoxReward(chance, MysteryBoxRewardType.Gem, ThemeIds.None, lockedGems, () =>
                 {
                     Froggy.Gems += lockedGems;
                 }, linkedObjectId: 4506);
             else
                 throw new ArgumentException("No coin or gem reward for consumable!");
         }
-        return new MysteryBoxReward(chance, typeIfItem, ThemeIds.Universal, count, () =>
+        return new MysteryBoxReward(chance, typeIfItem, ThemeIds.None, count, () =>
         {
             // Unlocking is checked again when the reward is granted, so a lock that changed in
             // between adds nothing.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using UnityEngine;
+using ZalnotixJump;
 
 public static class ObjectStore {
 	public const string OptimizedXmlPath = "Assets/Resources/";

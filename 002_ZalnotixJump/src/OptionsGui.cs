@@ -229,7 +229,7 @@ public class OptionsGui : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Login button text follows the Facebook state. Any state other than connected or none counts
+	/// Login button text follows the Facebook state. Any state other than connected or disconnected counts
 	/// as in progress, and the button is disabled then.
 	/// </summary>
 	private void refreshFBBtnState(FacebookAdapter.eState state)
@@ -239,7 +239,7 @@ public class OptionsGui : MonoBehaviour
 			btn_Login.Text = "LOGOUT".Localize();
 			btn_Login.controlIsEnabled = true;
 		}
-		else if (state == FacebookAdapter.eState.none)
+		else if (state == FacebookAdapter.eState.disconnected)
 		{
 			btn_Login.Text = "LOGIN".Localize();
 			btn_Login.controlIsEnabled = true;
@@ -552,7 +552,7 @@ public class OptionsGui : MonoBehaviour
 			{
 				Froggy.Friends.LogoutFromFacebook();
 			}
-			else if (Froggy.Friends.FBAdapter.State == FacebookAdapter.eState.none)
+			else if (Froggy.Friends.FBAdapter.State == FacebookAdapter.eState.disconnected)
 			{
 				Froggy.Friends.LoginToFacebook();
 				FroggyAnalitics.CustomEvent(FroggyAnalitics.CustomEvents.FB_LOGIN);

@@ -39,10 +39,10 @@ public class Passive : Item, IFeatureProvider
         switch(Type)
         {
             case PassiveTypes.FroggyUpgrade:
-                MissionSystem.IncrementProgress(MissionTypes.AFroggyLike, 1);
+                MissionSystem.IncrementProgress(MissionTypes.MaximizeFroggyUpgrade, 1);
                 break;
             case PassiveTypes.PowerUpgrade:
-                MissionSystem.IncrementProgress(MissionTypes.AMechanicalMind, 1);
+                MissionSystem.IncrementProgress(MissionTypes.MaximizePowerUpgrade, 1);
                 break;
         }
         base.Buy();
@@ -81,7 +81,7 @@ public class Passive : Item, IFeatureProvider
     public override void LoadFromXml(XmlNode node)
     {
         base.LoadFromXml(node);
-        TutorialText = node.GetAttribute<string>("TT", "Empty");
+        TutorialText = node.GetAttribute("TT", "Empty");
         // Type defaults to the value 1 when PT is absent.
         Type = (PassiveTypes)node.GetAttribute("PT", 1);
         IsVisible = node.GetAttribute("V", true);

@@ -390,7 +390,7 @@ public class PauseScreen : MonoBehaviour
 				TopBar.Instance.transform.localPosition = Vector3.zero;
 				TopBar.Instance.gameObject.SetActive(true);
 				UpdateManager.Mute(false);
-				StreamedMusicPlayer.Instance.Stop();
+				StreamedMusicPlayer.Instance.Stop(0);
 
 				TopBar.Instance.OnDecTicketFinished = delegate()
 				{
@@ -413,7 +413,7 @@ public class PauseScreen : MonoBehaviour
 		{
 			case POINTER_INFO.INPUT_EVENT.TAP:
 				SoundPlayer.Play(SoundPlayer.eGUISound.tap);
-				StreamedMusicPlayer.Instance.Stop();
+				StreamedMusicPlayer.Instance.Stop(0);
 
 				// Only a balance above one ticket restarts directly. One ticket or fewer leads to
 				// the purchase offer.
@@ -466,7 +466,7 @@ public class PauseScreen : MonoBehaviour
 				TopBar.Instance.transform.localPosition = Vector3.zero;
 				TopBar.Instance.gameObject.SetActive(true);
 				UpdateManager.Mute(false);
-				StreamedMusicPlayer.Instance.Stop();
+				StreamedMusicPlayer.Instance.Stop(0);
 
 				TopBar.Instance.OnDecTicketFinished = delegate()
 				{

@@ -117,7 +117,7 @@ public class PlatformBase : MonoBehaviour, IUpdateable, ILateUpdateable, IWatche
 			else
 				MoveDir = Vector3.right * (float)startDir * MoveSpeed;
 
-            if (Froggy.CurrentTheme.CurrentMode == ThemeModes.Ingame)
+            if (Froggy.CurrentTheme.CurrentMode == ChallangeModes.Endless)
             {
                 MoveDir *= Mathf.Lerp(minSpeedFactor, maxSpeedFactor, Mathf.InverseLerp(minHeight, maxHeight, Mathf.Clamp(Gamelogic.Instance.FroggyMaxHeight, minHeight, maxHeight)));
                 MoveDir *= 1 - FroggyItems.GetValue(Items.Features.SlowMoPlatforms);
@@ -504,7 +504,7 @@ public class PlatformBase : MonoBehaviour, IUpdateable, ILateUpdateable, IWatche
 			else
 				MoveDir = Vector3.right * (float)startDir * MoveSpeed;
 
-            if (Froggy.CurrentTheme.CurrentMode == ThemeModes.Ingame)
+            if (Froggy.CurrentTheme.CurrentMode == ChallangeModes.Endless)
             {
                 MoveDir *= Mathf.Lerp(minSpeedFactor, maxSpeedFactor, Mathf.InverseLerp(minHeight, maxHeight, Mathf.Clamp(Gamelogic.Instance.FroggyMaxHeight, minHeight, maxHeight)));
                 MoveDir *= 1 - FroggyItems.GetValue(Items.Features.SlowMoPlatforms);

@@ -106,10 +106,10 @@ public class PlatformController
 	{		
 		platform.SetJumped();
 
-        MissionSystem.IncrementProgress(MissionTypes.Jump, platform.ControllerType, 1);
+        MissionSystem.IncrementProgress(MissionTypes.JumpOnPlatform, platform.ControllerType, 1);
 
         if (platform.IsMoveable)
-            MissionSystem.IncrementProgress(MissionTypes.JumpMoving, 1);
+            MissionSystem.IncrementProgress(MissionTypes.JumpOnMovingPlatform, 1);
 
         Gamelogic.Instance.CheckEvent(eGoals.JumpNTimes, 1);
 	}

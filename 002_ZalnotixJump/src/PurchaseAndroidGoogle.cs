@@ -211,14 +211,14 @@ public class PurchaseAndroidGoogle : InAppPurchase
     
     protected override void InitStoreProductIDs()
     {
-        productIDs[eProductIDs.DoubleGems] = androidItems[0];
-        productIDs[eProductIDs.GhemPack1] = androidItems[1];
-        productIDs[eProductIDs.GhemPack2] = androidItems[2];
-        productIDs[eProductIDs.GhemPack3] = androidItems[3];
-        productIDs[eProductIDs.GhemPack4] = androidItems[4];
-        productIDs[eProductIDs.GhemPack5] = androidItems[5];
-        productIDs[eProductIDs.GhemPack6] = androidItems[6];
-        productIDs[eProductIDs.DoubleCoins] = androidItems[7];
+        productIDs[eProductIDs.FJ2_GEM_2X] = androidItems[0];
+        productIDs[eProductIDs.FJ2_GEM_PACK_1] = androidItems[1];
+        productIDs[eProductIDs.FJ2_GEM_PACK_2] = androidItems[2];
+        productIDs[eProductIDs.FJ2_GEM_PACK_3] = androidItems[3];
+        productIDs[eProductIDs.FJ2_GEM_PACK_4] = androidItems[4];
+        productIDs[eProductIDs.FJ2_GEM_PACK_5] = androidItems[5];
+        productIDs[eProductIDs.FJ2_GEM_PACK_6] = androidItems[6];
+        productIDs[eProductIDs.FJ2_COIN_2X] = androidItems[7];
     }
     
     protected override void RequestProductData(string[] productIDs)

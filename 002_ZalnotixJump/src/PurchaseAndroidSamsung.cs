@@ -76,7 +76,7 @@ public class PurchaseAndroidSamsung : InAppPurchase
             {
                 InAppProduct product = GetProductByStoreID(obj[i].ProductID);
 
-                if (product != null && product.productType == eProductType.NonConsumable)
+                if (product != null && product.productType == eProductType.Permanent)
                 {
                     PurchaseSuccessful(product, ePurchaseType.Purchase);
                 }
@@ -109,14 +109,14 @@ public class PurchaseAndroidSamsung : InAppPurchase
     
     protected override void InitStoreProductIDs()
     {   
-        productIDs[eProductIDs.DoubleGems] = items[0];
-        productIDs[eProductIDs.GhemPack1] = items[1];
-        productIDs[eProductIDs.GhemPack2] = items[2];
-        productIDs[eProductIDs.GhemPack3] = items[3];
-        productIDs[eProductIDs.GhemPack4] = items[4];
-        productIDs[eProductIDs.GhemPack5] = items[5];
-        productIDs[eProductIDs.GhemPack6] = items[6];
-        productIDs[eProductIDs.DoubleCoins] = items[7];
+        productIDs[eProductIDs.FJ2_GEM_2X] = items[0];
+        productIDs[eProductIDs.FJ2_GEM_PACK_1] = items[1];
+        productIDs[eProductIDs.FJ2_GEM_PACK_2] = items[2];
+        productIDs[eProductIDs.FJ2_GEM_PACK_3] = items[3];
+        productIDs[eProductIDs.FJ2_GEM_PACK_4] = items[4];
+        productIDs[eProductIDs.FJ2_GEM_PACK_5] = items[5];
+        productIDs[eProductIDs.FJ2_GEM_PACK_6] = items[6];
+        productIDs[eProductIDs.FJ2_COIN_2X] = items[7];
     }
     
     protected override void RequestProductData(string[] productIDs)

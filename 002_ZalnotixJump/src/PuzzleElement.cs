@@ -1,4 +1,5 @@
 using UnityEngine;
+using ZalnotixJump;
 
 /// <summary>
 /// One tile of a sliding puzzle. It can be dragged one tile toward an empty neighbour; OnDrag

@@ -13,8 +13,8 @@ public sealed class RocketIngameItem : IngameItemBase
         // on the spot with a no-pickup effect.
         if (Froggy.AddRocket())
         {
-            MissionSystem.IncrementProgress(MissionTypes.FlyWithRocket, PowerupTypes.Rocket, 1);
-            MissionSystem.IncrementProgress(MissionTypes.GatherResourcesFromPool, ResourceTypes.Powerup, 1);
+            MissionSystem.IncrementProgress(MissionTypes.CollectPowerup, PowerupTypes.Rocket, 1);
+            MissionSystem.IncrementProgress(MissionTypes.Collect, ResourceTypes.Powerup, 1);
             
             SoundPlayer.Play("pick_rocket");
 

@@ -13,8 +13,8 @@ public sealed class ShieldIngameItem : IngameItemBase
         // power-up type.
         if (Froggy.AddShield())
         {
-            MissionSystem.IncrementProgress(MissionTypes.FlyWithRocket, PowerupTypes.Shield, 1);
-            MissionSystem.IncrementProgress(MissionTypes.GatherResourcesFromPool, ResourceTypes.Powerup, 1);
+            MissionSystem.IncrementProgress(MissionTypes.CollectPowerup, PowerupTypes.Shield, 1);
+            MissionSystem.IncrementProgress(MissionTypes.Collect, ResourceTypes.Powerup, 1);
             
             SoundPlayer.Play("pick_shield");
             

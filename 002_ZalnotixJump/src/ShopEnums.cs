@@ -53,5 +53,6 @@ public enum eRewardType : byte
 	Coin2x = 6,
 	Gem2x = 7,
 	time = 136,
-	top = 137
+	top = 137,
+	Nothing
 }

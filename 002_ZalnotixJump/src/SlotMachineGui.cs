@@ -450,7 +450,7 @@ public class SlotMachineGui : MonoBehaviour
 				// Gems are taken when the spin starts, before the prize is paid.
 				Froggy.Gems = (ProtectedInt)((int)Froggy.Gems - SlotMachineGui.ROLLPRICE);
 			}
-			MissionSystem.IncrementProgress(MissionTypes.SpinOnce, 1);
+			MissionSystem.IncrementProgress(MissionTypes.SuperMysteryBox, 1);
 			SecurePlayerPrefs.SetInt("SMRolls", SecurePlayerPrefs.GetInt("SMRolls", 0) + 1);
 			base.StopCoroutine("SpinUp");
 			base.StopCoroutine("ContiniousSpin");

@@ -367,6 +367,8 @@ public sealed class SoundPlayer : MonoBehaviour, IBundleContract, IUpdateable
         winCoins,
         winGems,
         winTickets,
+        coin = 0x84, // not sounds: GUI font glyph codes, used as (char)
+        gemUI = 0x85,
     }
 
     public static void Play(eGUISound type)

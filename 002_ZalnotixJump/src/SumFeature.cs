@@ -43,7 +43,7 @@ public class SumFeature
         this.items[this.items.Length-1] = item;
         // The array grows by one per add, so adding is O(n); the same item can be added twice.
         this.Sum += feature.Value;
-        MissionSystem.SetProgress(MissionTypes.MyBestUpgrade, Type, (int)(float)this.Sum);
+        MissionSystem.SetProgress(MissionTypes.FeatureValue, Type, (int)(float)this.Sum);
     }
 
     public void RemItem(IFeatureProvider item)
@@ -72,7 +72,7 @@ public class SumFeature
             {
                 this.Sum += item.FindFeature(this.Type).Value;
             }
-            MissionSystem.SetProgress(MissionTypes.MyBestUpgrade, Type, (int)(float)this.Sum);
+            MissionSystem.SetProgress(MissionTypes.FeatureValue, Type, (int)(float)this.Sum);
         }
     }
 

@@ -1,9 +1,5 @@
 using System;
 using UnityEngine;
-using Prinerex.DesignPatterns;
-using Prinerex.Reinforce2D;
-using Prinerex.U3D.Helpers;
-using Prinerex.Reinforce3D;
 
 public class TestBehaviourScript : MonoBehaviour, IBundleContract
 {

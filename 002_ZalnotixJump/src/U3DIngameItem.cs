@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using Items;
-using P31RestKit;
 
     /// <summary>
     /// Pooled pickup item: Destroy() normally returns it to ItemPool instead of destroying it, and
@@ -123,7 +122,7 @@ using P31RestKit;
             }
 
             if (Root)
-                Destroy(Root);
+                UnityEngine.Object.Destroy(Root);
         }
 
         public Transform                                                    Trans {get;private set;}
@@ -334,7 +333,7 @@ using P31RestKit;
             else if (this)
             {
                 Destroying = true;
-                Destroy(gameObject);
+                UnityEngine.Object.Destroy(gameObject);
             }
         }
 

@@ -59,7 +59,7 @@ public class WeeklyMission : Mission
 	{
         Debug.Log("WeeklyMission.ReportProgress mid: " + Id + " progress: " + (string)Progress + " isChanged: " + IsChanged + " gamestate: " + (Gamelogic.Instance ? Gamelogic.Instance.GameState.ToString() : "none"));
 
-		if (Gamelogic.Instance && Gamelogic.Instance.GameState == Gamelogic.State.Menu && IsChanged)
+		if (Gamelogic.Instance && Gamelogic.Instance.GameState == eGameState.Start && IsChanged)
 		{
 			WeeklyMissionClient.Instance.ReportProgress((int)Progress);
 			IsChanged = false;

@@ -232,7 +232,7 @@ public class WeeklyMissionClient : MonoBehaviour
             Debug.Log("onfbstatechanged -> getmissionstatus");
             GetMissionStatus();
         }
-        else if (obj == FacebookAdapter.eState.unlogged)
+        else if (obj == FacebookAdapter.eState.disconnected)
         {   
             fbid = 0;
         }
@@ -463,7 +463,7 @@ public class WeeklyMissionClient : MonoBehaviour
         if (wms == null || wms.last <= 0)
         {
             if (OnLastWeeklyMissionResultsArrived != null)
-                OnLastWeeklyMissionResultsArrived(0, null, 0, eRewardType.None);
+                OnLastWeeklyMissionResultsArrived(0, null, 0, eRewardType.Nothing);
 
             return;
         }
@@ -510,7 +510,7 @@ public class WeeklyMissionClient : MonoBehaviour
                 else
                 {
                     if (OnLastWeeklyMissionResultsArrived != null)
-                        OnLastWeeklyMissionResultsArrived(0, null, 0, eRewardType.None);
+                        OnLastWeeklyMissionResultsArrived(0, null, 0, eRewardType.Nothing);
                 }
             });
     }
@@ -735,7 +735,7 @@ public static class WeeklyMissionCommunication
 {
     public static void GetStatus(long fbId, string gcid, Action<WeeklyMissionStatus, bool> callback)
     {        
-		WWWRequest request = new WWWRequest(String.Format("{0}/WeeklyMissionGetStatus", "http://203.0.113.10"), callback);
+		WWWRequest request = new WWWRequest(String.Format("{0}/WeeklyMissionGetStatus", DBAdapter.ServerAddress), callback);
         request.AddField("fid", fbId.ToString());
         request.AddField("gid", gcid);
         if (callback != null)
@@ -748,7 +748,7 @@ public static class WeeklyMissionCommunication
     /// </summary>
     public static void GetFriendsStatus(long fbId, string gcid, int ywoy, int idx, int count, Action<WeeklyMissionFriendsStatus,bool> callback)
     {
-        WWWRequest request = new WWWRequest(String.Format("{0}/WeeklyMissionFriendsStatus", "http://203.0.113.10"), callback, idx);
+        WWWRequest request = new WWWRequest(String.Format("{0}/WeeklyMissionFriendsStatus", DBAdapter.ServerAddress), callback, idx);
         request.AddField("fid", fbId.ToString());
         request.AddField("gid", gcid);
         request.AddField("ywoy", ywoy.ToString());
@@ -766,7 +766,7 @@ public static class WeeklyMissionCommunication
 
     public static void SetStatusAndGetFriendsStatus(long fbId, string gcid, int ywoy, int idx, int count, Action<WeeklyMissionFriendsStatus, bool> callback)
     {
-        WWWRequest request = new WWWRequest(String.Format("{0}/WeeklyMissionSetStatusAndGetFriendsStatus", "http://203.0.113.10"), callback, idx);
+        WWWRequest request = new WWWRequest(String.Format("{0}/WeeklyMissionSetStatusAndGetFriendsStatus", DBAdapter.ServerAddress), callback, idx);
         request.AddField("fid", fbId.ToString());
         request.AddField("gid", gcid);
         request.AddField("ywoy", ywoy.ToString());
@@ -785,7 +785,7 @@ public static class WeeklyMissionCommunication
     
     public static void SendProgress(long fbId, string gcid, int ywoy, float progress, Action<bool> callback)
     {
-        WWWRequest request = new WWWRequest(String.Format("{0}/WeeklyMissionSendProgress", "http://203.0.113.10"), callback);
+        WWWRequest request = new WWWRequest(String.Format("{0}/WeeklyMissionSendProgress", DBAdapter.ServerAddress), callback);
         request.AddField("fid", fbId.ToString());
         request.AddField("gid", gcid);
         request.AddField("ywoy", ywoy.ToString());

@@ -78,7 +78,7 @@ public class WeeklyTournament : MonoBehaviour
 			}
 			GetTournamentStatus();
 		}
-		else if( state == FacebookAdapter.eState.notConnected )
+		else if( state == FacebookAdapter.eState.disconnected )
 		{
 			fbid = 0;
 		}
@@ -205,7 +205,7 @@ public class WeeklyTournament : MonoBehaviour
 					else
 					{
 						if( OnLastWeeklyTournamentEvaluated != null )
-							OnLastWeeklyTournamentEvaluated(null,null,eRewardType.Null);
+							OnLastWeeklyTournamentEvaluated(null,null,eRewardType.Nothing);
 					}
 				});
 	}
@@ -222,7 +222,7 @@ public class WeeklyTournament : MonoBehaviour
 		if( !isOnline || wts == null || wts.last<=0)
 		{
 			if( OnLastWeeklyTournamentResultsArrived != null )
-				OnLastWeeklyTournamentResultsArrived(null,null,eRewardType.Null);
+				OnLastWeeklyTournamentResultsArrived(null,null,eRewardType.Nothing);
 		}
 		else
 		{
@@ -250,7 +250,7 @@ public class WeeklyTournament : MonoBehaviour
 						else
 						{
 							if( OnLastWeeklyTournamentResultsArrived != null )
-								OnLastWeeklyTournamentResultsArrived(null,null,eRewardType.Null);
+								OnLastWeeklyTournamentResultsArrived(null,null,eRewardType.Nothing);
 							
 						}
 					});

@@ -47,7 +47,7 @@ public static class WeeklyTournamentCommunications
 	public static void GetStatus( long fbId, string gcid, Action<WeeklyTournamentStatus,bool> callback )
 	{
 		WWWRequest req = new WWWRequest( 
-			string.Format( "{0}/WeeklyTournamentStatus", "http://203.0.113.10" ), callback );
+			string.Format( "{0}/WeeklyTournamentStatus", DBAdapter.ServerAddress ), callback );
 		req.AddField( "fid", fbId.ToString() );
 		req.AddField( "gid", gcid );
 		if( callback != null )
@@ -58,7 +58,7 @@ public static class WeeklyTournamentCommunications
 	public static void SetStatus( long fbId, string gcid, Action<bool> callback )
 	{
 		WWWRequest req = new WWWRequest( 
-		                                string.Format( "{0}/WeeklyTournamentSetStatus", "http://203.0.113.10" ), callback );
+		                                string.Format( "{0}/WeeklyTournamentSetStatus", DBAdapter.ServerAddress ), callback );
 		req.AddField( "fid", fbId.ToString() );
 		req.AddField( "gid", gcid );
 		if( callback != null )
@@ -72,7 +72,7 @@ public static class WeeklyTournamentCommunications
 	public static void GetFriendsStatus( long fbId, string gcid, int ywoy, int idx, int count, Action<WeeklyTournamentFriendsStatus,bool> callback )
 	{
 		WWWRequest req = new WWWRequest( 
-		                                string.Format( "{0}/WeeklyTournamentFriendsStatus", "http://203.0.113.10" ), callback, idx );
+		                                string.Format( "{0}/WeeklyTournamentFriendsStatus", DBAdapter.ServerAddress ), callback, idx );
 		req.AddField( "fid", fbId.ToString() );
 		req.AddField( "gid", gcid );
 		req.AddField( "ywoy", ywoy.ToString() );
@@ -91,7 +91,7 @@ public static class WeeklyTournamentCommunications
 	public static void SetStatusAndGetFriendsStatus( long fbId, string gcid, int ywoy, int idx, int count, Action<WeeklyTournamentFriendsStatus,bool> callback )
 	{
 		WWWRequest req = new WWWRequest( 
-		                                string.Format( "{0}/WeeklyTournamentSetStatusAndGetFriendsStatus", "http://203.0.113.10" ), callback, idx );
+		                                string.Format( "{0}/WeeklyTournamentSetStatusAndGetFriendsStatus", DBAdapter.ServerAddress ), callback, idx );
 		req.AddField( "fid", fbId.ToString() );
 		req.AddField( "gid", gcid );
 		req.AddField( "ywoy", ywoy.ToString() );
@@ -110,7 +110,7 @@ public static class WeeklyTournamentCommunications
 	public static void SendPoints( long fbId, string gcid, int ywoy, int points, Action<bool> callback )
 	{
 		WWWRequest req = new WWWRequest( 
-		                                string.Format( "{0}/WeeklyTournamentSendPoints", "http://203.0.113.10" ), callback );
+		                                string.Format( "{0}/WeeklyTournamentSendPoints", DBAdapter.ServerAddress ), callback );
 		req.AddField( "fid", fbId.ToString() );
 		req.AddField( "gid", gcid );
 		req.AddField( "ywoy", ywoy.ToString() );

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Items;
-using Froggies;
 using UnityEngine;
 
 using Object = UnityEngine.Object;
@@ -262,7 +261,7 @@ public static class WordGame
         if (IsCompleted) MenuManager.RunAction<IngameHud>(Screens.IngameHUD, hud => hud.DWGCompleted());
 
 
-        return IsCompleted ? PickState.NowCompleted : PickState.Picked;
+        return IsCompleted ? PickState.PickedAndCompleted : PickState.Picked;
     }
 
     static Int32 CurrentWordCharsIndexOf(char value, Int32 startIdx)
@@ -288,7 +287,7 @@ public static class WordGame
     {
         if (GiveReward())
         {
-            MissionSystem.IncrementProgress(MissionTypes.PlayDailyWord, 1);
+            MissionSystem.IncrementProgress(MissionTypes.Wordgame, 1);
             GA_Froggy.TrackEvent(GA_Froggy.Category.WordGame, GA_Froggy.Action.WordComplete, "gem", GetGemRewardCount());
             return true;
         }

@@ -1,0 +1,13 @@
+// Stand-in for the game's DailyWordGameSavedatas: the daily word game's SecurePlayerPrefs keys, each used by its name.
+
+public enum DailyWordGameSavedatas
+{
+    LastWordGameDate,
+    WordGameCurrentWord,
+    CharsToComplete,
+    CurrentWordGameChars,
+    LastWordGameWords,
+    WordGameIsRewarded,
+    WordGameWordHelperCount,
+    WordGameLastGenerated
+}

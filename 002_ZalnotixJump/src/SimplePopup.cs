@@ -1,0 +1,100 @@
+// Stand-in for the game's consumable offer popup: shows one helper item with its price and buys it with coins or gems.
+using System;
+using UnityEngine;
+using ZalnotixJump;
+
+public class SimplePopup : MonoBehaviour
+{
+    public Action OnBought;
+
+    public UIButton btn_Buy;
+    public UIButton btn_Close;
+
+    public SpriteText lbl_Name;
+    public SpriteText lbl_Desc;
+
+    public PackedSprite pS_Pic;
+
+    private Consumable cons;
+
+    private Action lastBackAction;
+
+    private void Awake()
+    {
+        btn_Buy.SetInputDelegate(OnBtn_BuyInput);
+        btn_Close.SetInputDelegate(OnBtn_CloseInput);
+    }
+
+    /// <summary>
+    /// Opens the popup for the consumable; the price is in coins when it has one, otherwise in gems.
+    /// </summary>
+    public void Set(Consumable c)
+    {
+        cons = c;
+        gameObject.SetActive(true);
+
+        lbl_Name.Text = cons.LocalizedName.ToUpper();
+        lbl_Desc.Text = cons.LocalizedDesc;
+        if (cons.PriceCoins > 0)
+            btn_Buy.Text = '\u0084' + cons.PriceCoins.ToString();
+        else
+            btn_Buy.Text = '\u0085' + cons.PriceGems.ToString();
+        SetPic(cons.LinkedObjectId);
+
+        lastBackAction = GuiManagerExtra.OnBackPressed;
+        GuiManagerExtra.OnBackPressed = Close;
+    }
+
+    private void SetPic(int linkedObjectId)
+    {
+        if (linkedObjectId <= 0)
+            return;
+
+        FJObject obj = ObjectStore.Objects[linkedObjectId];
+        if (obj.Thumbnail == null || ObjectStore.Atlases[obj.Thumbnail.AtlasId].Material == null)
+            return;
+
+        Action<FJAtlas> onLoaded = null;
+        onLoaded = atlas =>
+        {
+            atlas.OnLoaded -= onLoaded;
+            pS_Pic.SetMaterial(atlas.Material);
+            pS_Pic.SetUVs(obj.Thumbnail.UV);
+        };
+        FJAtlas a = ObjectStore.Atlases[obj.Thumbnail.AtlasId];
+        if (a.IsLoaded)
+            onLoaded(a);
+        else
+            a.OnLoaded += onLoaded;
+    }
+
+    private void Close()
+    {
+        GuiManagerExtra.OnBackPressed = lastBackAction;
+        gameObject.SetActive(false);
+    }
+
+    private void OnBtn_BuyInput(ref POINTER_INFO ptr)
+    {
+        if (ptr.evt != POINTER_INFO.INPUT_EVENT.TAP)
+            return;
+
+        SoundPlayer.Play(SoundPlayer.eGUISound.tap);
+        Froggy.TryToBuyItem(cons, () =>
+        {
+            SoundPlayer.Play(SoundPlayer.eGUISound.buy);
+            Close();
+            if (OnBought != null)
+                OnBought();
+        }, btn_Buy);
+    }
+
+    private void OnBtn_CloseInput(ref POINTER_INFO ptr)
+    {
+        if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP)
+        {
+            SoundPlayer.Play(SoundPlayer.eGUISound.tap);
+            Close();
+        }
+    }
+}

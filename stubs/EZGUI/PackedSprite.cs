@@ -1,0 +1,4 @@
+// Stand-in for EZ GUI's PackedSprite: a plain sprite.
+public class PackedSprite : AutoSpriteBase
+{
+}

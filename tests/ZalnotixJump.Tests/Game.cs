@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// The engine stand-in is one process-wide engine: every test starts it clean, on its own data folder,
+// with the game's Resources and the server stand-in on loopback.
+public abstract class Game : IDisposable
+{
+    public static readonly string Root = FindRoot();
+    public static readonly GameServer.Server Server = StartServer();
+
+    protected Game()
+    {
+        EngineHost.Reset();
+        EngineHost.ResourcesFolder = Path.Combine(Root, "002_ZalnotixJump", "Resources");
+        EngineHost.StreamingAssetsPath = Path.Combine(Root, "002_ZalnotixJump", "Bundles");
+        EngineHost.PersistentDataPath = Directory.CreateTempSubdirectory("zj").FullName;
+    }
+
+    public void Dispose()
+    {
+        EngineHost.Reset();
+    }
+
+    // Steps frames until the condition holds; false when it never does within the time given.
+    protected static bool RunUntil(Func<bool> done, float seconds = 15f)
+    {
+        for (float t = 0; t < seconds; t += 1f / 30f)
+        {
+            if (done()) return true;
+            EngineHost.Step(1f / 30f);
+            if (WaitsForNetwork) System.Threading.Thread.Sleep(5);
+        }
+        return done();
+    }
+
+    protected static bool WaitsForNetwork;
+
+    static string FindRoot()
+    {
+        var dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!File.Exists(Path.Combine(dir.FullName, "ZalnotixJump.sln"))) dir = dir.Parent;
+        return dir.FullName;
+    }
+
+    static GameServer.Server StartServer()
+    {
+        var server = new GameServer.Server();
+        server.Start();
+        Environment.SetEnvironmentVariable("ZALNOTIX_SERVER", server.Address);
+        return server;
+    }
+}
