@@ -77,7 +77,6 @@ public class Gamelogic : MonoBehaviour
     float gemRushAtStart;
     int saveMePrice;
     bool dying;
-    bool saveMeOffered;
     float dieTime;
 
     int CollectedCoins { get { return Froggy.Coins - coinsAtStart; } }
@@ -99,9 +98,6 @@ public class Gamelogic : MonoBehaviour
             Froggy.CurrentTheme.CurrentMode = ChallangeModes.Endless;
         track = Froggy.CurrentTheme.CurrentMode;
 
-        StartPlatform = PlatformPool.Pop(GetPlatformPrefab(PlatformControllers.Start));
-        StartPlatform.Trans.parent = null;
-        StartPlatform.Trans.position = new Vector3(0, StartPlatformY, 0);
         HeightOffset = -StartPlatformY;
 
         Froggy.Setup();
@@ -246,6 +242,8 @@ public class Gamelogic : MonoBehaviour
         ClearPlatforms();
         Froggy.Reset();
         track = Froggy.CurrentTheme.CurrentMode;
+        if (track == ChallangeModes.Endless || track == ChallangeModes.Challange1)
+            CurrentMap = 0;
         ResetRound();
         backgroundManager.Reset();
 
@@ -259,7 +257,8 @@ public class Gamelogic : MonoBehaviour
     {
         GameState = eGameState.Start;
         IsInWormhole = toWormhole = wasInWormhole = false;
-        dying = saveMeOffered = false;
+        dying = false;
+        dieTime = 0;
         FroggyMaxHeight = 0;
         roundTime = 0;
         score = 0;
@@ -268,6 +267,14 @@ public class Gamelogic : MonoBehaviour
         saveMePrice = SaveMeBasePrice;
         wormholeSegmentsLeft = 0;
         Array.Clear(goalCounts, 0, goalCounts.Length);
+
+        // The start platform goes back to the pool once it leaves the view.
+        if (!StartPlatform || StartPlatform.Recicled)
+        {
+            StartPlatform = PlatformPool.Pop(GetPlatformPrefab(PlatformControllers.Start));
+            StartPlatform.Trans.parent = null;
+            StartPlatform.Trans.position = new Vector3(0, StartPlatformY, 0);
+        }
 
         Froggy.IsKinematic = true;
         Froggy.UseGravity = false;
@@ -299,7 +306,7 @@ public class Gamelogic : MonoBehaviour
                 ingamePurchaseDone = false;
                 dieTime = 0;
             }
-            if (dieTime >= (saveMeOffered ? SaveMeTime : 0.5f))
+            if (dieTime >= SaveMeTime)
                 EndRound();
             return;
         }
@@ -329,7 +336,10 @@ public class Gamelogic : MonoBehaviour
         CullPlatforms(cam.position.y - half - CullMargin);
         UpdateModeRules();
 
-        if (GameState == eGameState.Ingame && !dying && pos.y < cam.position.y - half - 100)
+        // A character killed in view (spikes) counts as fallen after two seconds.
+        if (Froggy.Died)
+            dieTime += dt;
+        if (GameState == eGameState.Ingame && (pos.y < cam.position.y - half - 100 || dieTime > 2f))
             FroggyFell();
     }
 
@@ -393,8 +403,8 @@ public class Gamelogic : MonoBehaviour
     }
 
     /// <summary>
-    /// A wormhole platform sets toWormhole: the platforms above are dropped and wormhole segments
-    /// follow. The wormhole ends when IsInWormhole is cleared or the character passes its top.
+    /// A wormhole platform sets toWormhole: wormhole segments are laid next. The wormhole ends
+    /// when IsInWormhole is cleared (by the exit platform) or the character passes their top.
     /// </summary>
     void UpdateWormhole()
     {
@@ -402,15 +412,9 @@ public class Gamelogic : MonoBehaviour
         {
             toWormhole = false;
             IsInWormhole = true;
-            float y = Froggy.Position.y;
-            for (int i = spawned.Count - 1; i >= 0; i--)
-            {
-                if (spawned[i] && spawned[i].Trans.position.y > y + 10)
-                    DestroySpawned(i);
-            }
-            nextSegmentY = y + SegmentGap;
+            courseDone = false;
             wormholeSegmentsLeft = WormholeSegments;
-            wormholeTopY = float.MaxValue;
+            wormholeTopY = nextSegmentY;
             backgroundManager.CreateWormhole();
             MenuManager.RunAction<IngameHud>(Screens.IngameHUD, hud => hud.SetIsInWormHole(true));
             MissionSystem.IncrementProgress(MissionTypes.WormholeUsed, 1);
@@ -452,7 +456,7 @@ public class Gamelogic : MonoBehaviour
         if (map <= 0)
             return ePatternGroup.Challenge2_1;
         if (map <= 30)
-            return ePatternGroup.Map_01 + (map - 1);
+            return (ePatternGroup)((int)ePatternGroup.Map_01 + map - 1);
         return (ePatternGroup)Mathf.Min((int)ePatternGroup.Challenge1_1 + map - 31, (int)ePatternGroup.Challenge3_2);
     }
 
@@ -514,7 +518,7 @@ public class Gamelogic : MonoBehaviour
             if (GetSegments(group).Count > 0)
                 return group;
         }
-        return ePatternGroup.Section1 + section;
+        return (ePatternGroup)((int)ePatternGroup.Section1 + section);
     }
 
     Pattern NextSegment(out ePatternGroup group)
@@ -705,7 +709,6 @@ public class Gamelogic : MonoBehaviour
         Froggy.Die();
         backgroundManager.AddDieBG(IsInWormhole);
 
-        saveMeOffered = true;
         MenuManager.RunAction<IngameHud>(Screens.IngameHUD, hud => hud.ShowSaveMe(saveMePrice));
     }
 
@@ -720,7 +723,8 @@ public class Gamelogic : MonoBehaviour
         Froggy.Gems -= gemPrice;
         gemsSpent += gemPrice;
         saveMePrice *= 2;
-        dying = saveMeOffered = false;
+        dying = false;
+        dieTime = 0;
         MenuManager.RunAction<IngameHud>(Screens.IngameHUD, hud => hud.HideSaveMe(true));
 
         Froggy.Reset(false);
@@ -754,13 +758,13 @@ public class Gamelogic : MonoBehaviour
         Froggy.IsKinematic = true;
         Froggy.Velocity = Vector3.zero;
 
-        if (won && CurrentMapGoals != null)
+        GoalData g = CurrentMapGoals;
+        if (won && g != null)
         {
-            if (roundTime <= CurrentMapGoals.thirdGoalParam || CurrentMapGoals.thirdGoal != eGoals.TimeLimit)
+            int limit = g.firstGoal == eGoals.TimeLimit ? g.firstGoalParam : g.secondGoal == eGoals.TimeLimit ? g.secondGoalParam : g.thirdGoalParam;
+            if (limit <= 0 || roundTime <= limit)
                 CountGoal(eGoals.TimeLimit, 1);
             CountGoal(eGoals.CollectAllCoins, CollectedCoins);
-            if (CurrentMapGoals.firstGoal == eGoals.LionKing)
-                CountGoal(eGoals.LionKing, 1);
         }
 
         yield return new WaitForSeconds(won ? 1f : 0f);
@@ -781,7 +785,7 @@ public class Gamelogic : MonoBehaviour
         if (track == ChallangeModes.Endless)
         {
             string key = Froggy.CurrentTheme.Id.ToString();
-            isHighScore = score > SecurePlayerPrefs.GetFloat(key, 0);
+            isHighScore = score > (float)SecurePlayerPrefs.GetFloat(key, 0);
             if (isHighScore)
                 SecurePlayerPrefs.SetFloat(key, score);
 

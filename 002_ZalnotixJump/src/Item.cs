@@ -33,14 +33,10 @@ using Items;
             }
         }
 
-        /// <summary>
-        /// The prices are added to coins and gems, not subtracted, so they must be stored with
-        /// their sign. The theme resource, by contrast, is subtracted.
-        /// </summary>
         public virtual void Buy()
         {
-            Froggy.Coins = Froggy.Coins + PriceCoins;
-            Froggy.Gems = Froggy.Gems + PriceGems;
+            Froggy.Coins = Froggy.Coins - PriceCoins;
+            Froggy.Gems = Froggy.Gems - PriceGems;
 
             if (ThemeId != ThemeIds.None)
                 Froggy.SubThemeResource(ThemeId, (int)PriceThemeResource);

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Resources and AssetBundle: text files from folders, prefabs from the host's builders, blank placeholders for media.
+// Stand-in for the Unity engine's Resources and AssetBundle: text files from folders, prefabs from the host's builders or .prefab files, blank placeholders for media.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,6 +26,12 @@ namespace UnityEngine
             {
                 return TextFile(EngineHost.ResourcesFolder == null ? null : Path.Combine(EngineHost.ResourcesFolder, path), path);
             }
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                var go = Prefab(path);
+                if (go == null) { Engine.assetMode++; go = built[path] = new GameObject(Path.GetFileName(path)); Engine.assetMode--; }
+                return go.GetComponent(type) ?? go.AddComponent(type);
+            }
             return Blank(type, path);
         }
 
@@ -37,7 +43,9 @@ namespace UnityEngine
             GameObject go;
             if (built.TryGetValue(path, out go) && go) return go;
             Action<GameObject> build;
-            if (!prefabs.TryGetValue(path, out build)) return null;
+            var file = EngineHost.ResourcesFolder == null ? null : Path.Combine(EngineHost.ResourcesFolder, path + ".prefab");
+            if (!prefabs.TryGetValue(path, out build) && File.Exists(file)) prefabs[path] = build = root => PrefabFile.Load(file, root);
+            if (build == null) return null;
             Engine.assetMode++;
             try
             {

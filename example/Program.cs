@@ -1,0 +1,196 @@
+// Console host: does the engine's part for the game (folders, scenes, frames, input) and takes typed commands on standard input.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Xml;
+using UnityEngine;
+
+public static class Program
+{
+    const float Frame = 1f / 30f;
+    const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+    static bool fast;
+
+    public static int Main(string[] args)
+    {
+        string data = null;
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+            else if (args[i] == "--fast") fast = true;
+        }
+        var root = FindRoot(AppContext.BaseDirectory) ?? FindRoot(Directory.GetCurrentDirectory());
+        if (root == null)
+        {
+            Console.Error.WriteLine("Cannot find 002_ZalnotixJump/Resources above the executable or the working directory.");
+            return 1;
+        }
+        var game = Path.Combine(root, "002_ZalnotixJump");
+        EngineHost.ResourcesFolder = Path.Combine(game, "Resources");
+        EngineHost.StreamingAssetsPath = Path.Combine(game, "Bundles");
+        EngineHost.PersistentDataPath = data ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".zalnotixjump");
+        Directory.CreateDirectory(EngineHost.PersistentDataPath);
+
+        var server = new GameServer.Server { WeeklyMissionIds = WeeklyMissionIds(Path.Combine(EngineHost.ResourcesFolder, "Missions.xml")) };
+        server.Start();
+        Environment.SetEnvironmentVariable("ZALNOTIX_SERVER", server.Address);
+
+        // The scene files name the game's classes: its assembly must be loaded before they are read.
+        typeof(SplashScript).Assembly.GetTypes();
+        var scenes = Path.Combine(root, "example", "Scenes");
+        foreach (var name in new[] { "Splash", "ingame" })
+        {
+            var file = Path.Combine(scenes, name + ".scene");
+            EngineHost.RegisterScene(name, () => PrefabFile.Load(file));
+        }
+        Application.LoadLevel("Splash");
+        for (float t = 0f; t < 20f && Application.loadedLevelName != "ingame"; t += Frame) Step();
+        Wait(1f);
+        Console.WriteLine("ready: level " + Application.loadedLevelName + ", server " + server.Address);
+
+        string line;
+        while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) continue;
+            if (line == "quit") break;
+            try { Run(line); }
+            catch (Exception e) { Console.WriteLine("error: " + e.Message); }
+        }
+        server.Stop();
+        return 0;
+    }
+
+    static string FindRoot(string dir)
+    {
+        for (; dir != null; dir = Path.GetDirectoryName(dir))
+            if (Directory.Exists(Path.Combine(dir, "002_ZalnotixJump", "Resources"))) return dir;
+        return null;
+    }
+
+    static int[] WeeklyMissionIds(string missions)
+    {
+        var ids = new List<int>();
+        if (!File.Exists(missions)) return ids.ToArray();
+        var doc = new XmlDocument();
+        doc.Load(missions);
+        foreach (XmlElement m in doc.GetElementsByTagName("*"))
+        {
+            var iw = m.GetAttribute("IW");
+            if (iw == "1" || iw == "true") ids.Add(int.Parse(m.GetAttribute("I")));
+        }
+        return ids.ToArray();
+    }
+
+    static void Step()
+    {
+        EngineHost.Step(Frame);
+        if (!fast) Thread.Sleep((int)(Frame * 1000));
+    }
+
+    static void Wait(float seconds)
+    {
+        for (float t = 0f; t < seconds - Frame * 0.001f; t += Frame) Step();
+    }
+
+    static void Run(string line)
+    {
+        var parts = line.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+        var arg = parts.Length > 1 ? parts[1].Trim() : "";
+        switch (parts[0])
+        {
+            case "tap":
+                UIManager.instance.Tap(Control(arg));
+                Step();
+                break;
+            case "key":
+                var key = (KeyCode)Enum.Parse(typeof(KeyCode), arg, true);
+                EngineHost.SetKey(key, true);
+                Step();
+                EngineHost.SetKey(key, false);
+                Step();
+                break;
+            case "left":
+            case "right":
+            case "none":
+                float x = parts[0] == "left" ? -1f : parts[0] == "right" ? 1f : 0f;
+                EngineHost.Acceleration = new Vector3(x * 0.5f, 0f, 0f);
+                EngineHost.HorizontalAxis = x;
+                Step();
+                break;
+            case "wait":
+                Wait(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
+                break;
+            case "look":
+                Look();
+                break;
+            default:
+                Console.WriteLine("commands: tap Screen.field, key KeyName, left, right, none, wait seconds, look, quit");
+                break;
+        }
+    }
+
+    // "MainMenu.btn_Start": the field of the live behaviour of that class, as a control.
+    static IUIObject Control(string path)
+    {
+        int dot = path.LastIndexOf('.');
+        if (dot < 0) throw new ArgumentException("tap Screen.field");
+        var type = FindType(path.Substring(0, dot));
+        var live = UnityEngine.Object.FindObjectsOfType(type);
+        if (live.Length == 0) throw new ArgumentException("no live " + type.Name);
+        FieldInfo f = null;
+        for (var t = type; t != null && f == null; t = t.BaseType) f = t.GetField(path.Substring(dot + 1), Fields | BindingFlags.DeclaredOnly);
+        if (f == null) throw new ArgumentException(type.Name + " has no field " + path.Substring(dot + 1));
+        var value = f.GetValue(live[live.Length - 1]);
+        var control = value as IUIObject ?? (value is Component ? ((Component)value).GetComponent(typeof(IUIObject)) as IUIObject : null);
+        if (control == null) throw new ArgumentException(path + " is not a control");
+        return control;
+    }
+
+    static Type FindType(string name)
+    {
+        foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+        {
+            var t = a.GetType(name);
+            if (t != null && typeof(Component).IsAssignableFrom(t)) return t;
+        }
+        throw new ArgumentException("unknown class " + name);
+    }
+
+    // What the player would see: level and round state, the screens shown with their visible texts, the purse.
+    static void Look()
+    {
+        var gl = Gamelogic.Instance;
+        Console.Write("level " + Application.loadedLevelName);
+        if (gl)
+        {
+            var score = typeof(Gamelogic).GetField("score", Fields);
+            Console.Write(", state " + gl.GameState + ", height " + (int)gl.FroggyMaxHeight + (score != null ? ", score " + score.GetValue(gl) : ""));
+        }
+        Console.WriteLine();
+        Console.WriteLine("coins " + (int)Froggy.Coins + ", gems " + (int)Froggy.Gems + ", tickets " + (int)Froggy.ChallangeTickets);
+
+        var shown = new List<Transform>();
+        var mm = MenuManager.Instance;
+        if (mm)
+        {
+            foreach (Transform t in mm.transform) if (t.localPosition.x > -5000f) shown.Add(t);
+            if (GuiManagerExtra.ortoCam) foreach (Transform t in GuiManagerExtra.ortoCam.transform) shown.Add(t);
+        }
+        else
+            foreach (var go in EngineHost.AllObjects) if (go.transform.parent == null) shown.Add(go.transform);
+        foreach (var t in shown)
+        {
+            if (!t.gameObject.activeInHierarchy) continue;
+            var names = new List<string>();
+            foreach (var b in t.GetComponents<MonoBehaviour>()) names.Add(b.GetType().Name);
+            Console.WriteLine("screen " + (names.Count > 0 ? string.Join("+", names) : t.name));
+            foreach (var label in t.GetComponentsInChildren<SpriteText>())
+                if (!string.IsNullOrEmpty(label.Text)) Console.WriteLine("  " + label.name + ": " + label.Text);
+            foreach (var control in t.GetComponentsInChildren<AutoSpriteControlBase>())
+                if (!string.IsNullOrEmpty(control.Text)) Console.WriteLine("  [" + control.name + "]: " + control.Text);
+        }
+    }
+}
