@@ -1,6 +1,4 @@
 // Stand-in for the game's gem pickup: gems added to the player's gems, doubled by the DoubleGems feature, flying to the HUD's gem counter.
-using UnityEngine;
-
 public sealed class GemIngameItem : IngameItemBase
 {
     const int GemObjectId = 832;

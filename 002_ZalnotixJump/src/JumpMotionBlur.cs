@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class JumpMotionBlur : MonoBehaviour
 {
-    public float MinSpeed = 1500f;
+    const float MinSpeed = 1500f;
 
     bool blurred;
 

@@ -21,7 +21,7 @@ public class LoweringPlatform : NormalPlatform
     {
         for (float t = 0; t < LowerTime && !platform.Recicled; t += Time.deltaTime)
         {
-            platform.Trans.position += Vector3.down * (LowerStep * Time.deltaTime / LowerTime);
+            platform.Trans.position += Vector3.down * (LowerStep * Mathf.Min(Time.deltaTime, LowerTime - t) / LowerTime);
             yield return null;
         }
     }

@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class RocketPowerup : MonoBehaviour
 {
-    public const float Speed = 1667f;
+    const float Speed = 1667f;
     const float PickupRadius = 100f;
     const int RocketType = 0;
 

@@ -1,6 +1,4 @@
 // Stand-in for the game's WordGameCharIngameItem: a letter of the daily word game, given to WordGame when picked and flying to the HUD's word.
-using UnityEngine;
-
 public sealed class WordGameCharIngameItem : IngameItemBase
 {
     const int LetterObjectId = 1086;

@@ -12,11 +12,7 @@ public class WormholeExitPlatform : NormalPlatform
 
     protected override void Landed(PlatformBase platform)
     {
-        if (Gamelogic.IsInWormhole)
-        {
-            Gamelogic.IsInWormhole = false;
-            Froggy.PlayDefaultMusic();
-        }
+        Gamelogic.IsInWormhole = false;
 
         base.Landed(platform);
     }

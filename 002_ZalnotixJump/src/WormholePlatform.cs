@@ -1,6 +1,4 @@
 // Stand-in for the game's WormholePlatform: landing on it throws the character into the wormhole (Gamelogic.toWormhole); passing it by counts as avoiding it.
-using UnityEngine;
-
 public class WormholePlatform : NormalPlatform
 {
     public WormholePlatform() : base(PlatformControllers.Wormhole)
@@ -18,11 +16,8 @@ public class WormholePlatform : NormalPlatform
     /// </summary>
     protected override void Landed(PlatformBase platform)
     {
-        if (!Gamelogic.IsInWormhole && !Gamelogic.toWormhole)
-        {
+        if (!Gamelogic.IsInWormhole)
             Gamelogic.toWormhole = true;
-            Froggy.PlayWormholeMusic();
-        }
 
         base.Landed(platform);
     }

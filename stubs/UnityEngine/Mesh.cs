@@ -3,20 +3,27 @@ namespace UnityEngine
 {
     public sealed class Mesh : Object
     {
-        public Vector3[] vertices { get; set; }
-        public int[] triangles { get; set; }
-        public Vector2[] uv { get; set; }
-        public Color[] colors { get; set; }
+        public Vector3[] vertices { get; set; } = new Vector3[0];
+        public int[] triangles { get; set; } = new int[0];
+        public Vector2[] uv { get; set; } = new Vector2[0];
+        public Color[] colors { get; set; } = new Color[0];
     }
 
     public sealed class MeshFilter : Component
     {
-        public Mesh mesh { get; set; }
+        Mesh shared;
+
+        // As in Unity, reading mesh with none assigned creates and assigns an empty one.
+        public Mesh mesh
+        {
+            get { return shared ?? (shared = new Mesh()); }
+            set { shared = value; }
+        }
 
         public Mesh sharedMesh
         {
-            get { return mesh; }
-            set { mesh = value; }
+            get { return shared; }
+            set { shared = value; }
         }
     }
 }

@@ -205,7 +205,7 @@ namespace UnityEngine
             return c;
         }
 
-        // As Unity leaves a deserialized script: serialized strings, arrays and lists are never null, and here an unset
+        // As Unity leaves a deserialized script: serialized strings, arrays, lists and [Serializable] classes are never null, and here an unset
         // GameObject/Transform field or engine/EZ GUI component field gets a child object of its own.
         static void Defaults(Component c, List<Component> made, HashSet<Tuple<Component, string>> given)
         {
@@ -218,6 +218,7 @@ namespace UnityEngine
                     if (ft == typeof(string)) f.SetValue(c, "");
                     else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+                    else if (ft.IsClass && ft.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(ft)) f.SetValue(c, Activator.CreateInstance(ft));
                     else if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft) && ft.Assembly == typeof(Object).Assembly && !ft.IsAbstract)
                         f.SetValue(c, Child(c, f.Name, ft, made));
                 }
