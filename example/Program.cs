@@ -11,7 +11,7 @@ public static class Program
 {
     const float Frame = 1f / 30f;
     const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-    static bool fast;
+    public static bool fast;
 
     public static int Main(string[] args)
     {
@@ -27,27 +27,11 @@ public static class Program
             Console.Error.WriteLine("Cannot find 002_ZalnotixJump/Resources above the executable or the working directory.");
             return 1;
         }
-        var game = Path.Combine(root, "002_ZalnotixJump");
-        EngineHost.ResourcesFolder = Path.Combine(game, "Resources");
-        EngineHost.StreamingAssetsPath = Path.Combine(game, "Bundles");
-        EngineHost.PersistentDataPath = data ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".zalnotixjump");
-        Directory.CreateDirectory(EngineHost.PersistentDataPath);
-
-        var server = new GameServer.Server { WeeklyMissionIds = WeeklyMissionIds(Path.Combine(EngineHost.ResourcesFolder, "Missions.xml")) };
+        var dataPath = data ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".zalnotixjump");
+        var server = new GameServer.Server { WeeklyMissionIds = WeeklyMissionIds(Path.Combine(root, "002_ZalnotixJump", "Resources", "Missions.xml")) };
         server.Start();
         Environment.SetEnvironmentVariable("ZALNOTIX_SERVER", server.Address);
-
-        // The scene files name the game's classes: its assembly must be loaded before they are read.
-        typeof(SplashScript).Assembly.GetTypes();
-        var scenes = Path.Combine(root, "example", "Scenes");
-        foreach (var name in new[] { "Splash", "ingame" })
-        {
-            var file = Path.Combine(scenes, name + ".scene");
-            EngineHost.RegisterScene(name, () => PrefabFile.Load(file));
-        }
-        Application.LoadLevel("Splash");
-        for (float t = 0f; t < 20f && Application.loadedLevelName != "ingame"; t += Frame) Step();
-        Wait(1f);
+        Boot(root, dataPath);
         Console.WriteLine("ready: level " + Application.loadedLevelName + ", server " + server.Address);
 
         string line;
@@ -61,6 +45,28 @@ public static class Program
         }
         server.Stop();
         return 0;
+    }
+
+    // Points the engine at the game's folders, registers the two scenes and plays the splash until the ingame scene is up.
+    public static void Boot(string root, string data)
+    {
+        var game = Path.Combine(root, "002_ZalnotixJump");
+        EngineHost.ResourcesFolder = Path.Combine(game, "Resources");
+        EngineHost.StreamingAssetsPath = Path.Combine(game, "Bundles");
+        EngineHost.PersistentDataPath = data;
+        Directory.CreateDirectory(EngineHost.PersistentDataPath);
+
+        // The scene files name the game's classes: its assembly must be loaded before they are read.
+        typeof(SplashScript).Assembly.GetTypes();
+        var scenes = Path.Combine(root, "example", "Scenes");
+        foreach (var name in new[] { "Splash", "ingame" })
+        {
+            var file = Path.Combine(scenes, name + ".scene");
+            EngineHost.RegisterScene(name, () => PrefabFile.Load(file));
+        }
+        Application.LoadLevel("Splash");
+        for (float t = 0f; t < 20f && Application.loadedLevelName != "ingame"; t += Frame) Step();
+        Wait(1f);
     }
 
     static string FindRoot(string dir)
@@ -95,7 +101,7 @@ public static class Program
         for (float t = 0f; t < seconds - Frame * 0.001f; t += Frame) Step();
     }
 
-    static void Run(string line)
+    public static void Run(string line)
     {
         var parts = line.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
         var arg = parts.Length > 1 ? parts[1].Trim() : "";

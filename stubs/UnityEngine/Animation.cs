@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Animation, AnimationState and AnimationClip: clips by name and a playing flag per state; nothing is animated.
+// Stand-in for the Unity engine's Animation, AnimationState, AnimationClip and AnimationEvent: playing states advance in time and fire their clip's events; nothing is drawn.
 using System;
 using System.Collections.Generic;
 
@@ -8,6 +8,20 @@ namespace UnityEngine
     {
         public float length { get; set; }
         public WrapMode wrapMode { get; set; }
+        public List<AnimationEvent> events = new List<AnimationEvent>();
+
+        public void AddEvent(AnimationEvent evt)
+        {
+            events.Add(evt);
+        }
+    }
+
+    // An event of a clip: at its time the playing Animation sends functionName to its object.
+    [Serializable]
+    public sealed class AnimationEvent
+    {
+        public float time;
+        public string functionName;
     }
 
     public sealed class AnimationState : TrackedReference
@@ -80,7 +94,7 @@ namespace UnityEngine
         public AnimationClip GetClip(string name)
         {
             int i = clipNames.IndexOf(name);
-            return i < 0 ? null : clips[i];
+            return i >= 0 ? clips[i] : clips.Find(c => c != null && c.name == name);
         }
 
         public int GetClipCount()
@@ -155,6 +169,32 @@ namespace UnityEngine
         public void Rewind(string name)
         {
             this[name].time = 0f;
+        }
+
+        // One frame of the playing states: events crossed on the way fire, and a clip that does not loop stops at its end.
+        internal void Advance(float dt)
+        {
+            foreach (AnimationState state in new List<AnimationState>(states.Values))
+            {
+                if (!state.enabled)
+                    continue;
+                float from = state.time, to = from + dt * state.speed, length = state.length;
+                WrapMode wrap = state.wrapMode == WrapMode.Default ? wrapMode : state.wrapMode;
+                bool loop = wrap == WrapMode.Loop || wrap == WrapMode.PingPong;
+                if (state.clip != null)
+                    foreach (AnimationEvent e in state.clip.events)
+                        if (state.speed >= 0 ? e.time > from && e.time <= to || from == 0f && e.time == 0f : e.time < from && e.time >= to)
+                            SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
+                if (loop && length > 0f)
+                    state.time = to % length;
+                else if (to >= length || to <= 0f && state.speed < 0)
+                {
+                    state.time = Mathf.Clamp(to, 0f, length);
+                    state.enabled = wrap == WrapMode.ClampForever;
+                }
+                else
+                    state.time = to;
+            }
         }
     }
 }

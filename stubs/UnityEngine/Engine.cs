@@ -245,6 +245,7 @@ namespace UnityEngine
             foreach (var b in bs) if (b.live && !b.destroyed && b.started) Message(b, "Update");
             RunCoroutines();
             RunInvokes();
+            foreach (var c in comps.ToArray()) { var a = c as Animation; if (a != null && !a.destroyed && a.enabled && !a.go.isAsset && a.go.activeInHierarchy) a.Advance(Time.deltaTime); }
             foreach (var b in bs) if (b.live && !b.destroyed && b.started) Message(b, "LateUpdate");
             foreach (var b in bs) if (b.live && !b.destroyed && b.started) Message(b, "FixedUpdate");
             Physics.Simulate(Time.deltaTime);

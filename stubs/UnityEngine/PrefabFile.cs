@@ -162,6 +162,7 @@ namespace UnityEngine
                 return Pick(go, type);
             }
             if (value == "new" && typeof(Object).IsAssignableFrom(type)) return Resources.Blank(type, name);
+            if (value.StartsWith("@") && typeof(Object).IsAssignableFrom(type)) return Resources.Load(value.Substring(1), type);
             if (type == typeof(string)) return value.Length >= 2 && value[0] == '"' && value[value.Length - 1] == '"' ? value.Substring(1, value.Length - 2) : value;
             if (type == typeof(bool)) return ParseBool(value);
             if (type.IsEnum) return Enum.Parse(type, value, true);

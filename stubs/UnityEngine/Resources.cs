@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's Resources and AssetBundle: text files from folders, prefabs from the host's builders or .prefab files, blank placeholders for media.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Runtime.CompilerServices;
 
@@ -32,7 +33,25 @@ namespace UnityEngine
                 if (go == null) { Engine.assetMode++; go = built[path] = new GameObject(Path.GetFileName(path)); Engine.assetMode--; }
                 return go.GetComponent(type) ?? go.AddComponent(type);
             }
+            if (type == typeof(AnimationClip)) return Clip(path);
             return Blank(type, path);
+        }
+
+        // A clip file <path>.anim holds lines "length 2.5", "wrapMode Once" and "event 1.2 FunctionName".
+        static AnimationClip Clip(string path)
+        {
+            var clip = (AnimationClip)Blank(typeof(AnimationClip), path);
+            var file = EngineHost.ResourcesFolder == null ? null : Path.Combine(EngineHost.ResourcesFolder, path + ".anim");
+            if (file == null || !File.Exists(file)) return clip;
+            foreach (var line in File.ReadAllLines(file))
+            {
+                var w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                if (w.Length < 2) continue;
+                if (w[0] == "length") clip.length = float.Parse(w[1], CultureInfo.InvariantCulture);
+                else if (w[0] == "wrapMode") clip.wrapMode = (WrapMode)Enum.Parse(typeof(WrapMode), w[1]);
+                else if (w[0] == "event" && w.Length > 2) clip.AddEvent(new AnimationEvent { time = float.Parse(w[1], CultureInfo.InvariantCulture), functionName = w[2] });
+            }
+            return clip;
         }
 
         public static void UnloadAsset(Object assetToUnload) { }

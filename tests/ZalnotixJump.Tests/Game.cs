@@ -39,6 +39,23 @@ public abstract class Game : IDisposable
 
     protected static bool WaitsForNetwork;
 
+    // The game as the README's start command runs it: booted through the console host (once per test), then the
+    // host's typed commands; returns what they print.
+    protected static string Host(params string[] commands)
+    {
+        var output = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(output);
+        try
+        {
+            Program.fast = true;
+            if (Application.loadedLevelName != "ingame") Program.Boot(Root, EngineHost.PersistentDataPath);
+            foreach (var command in commands) Program.Run(command);
+        }
+        finally { Console.SetOut(console); }
+        return output.ToString();
+    }
+
     static string FindRoot()
     {
         var dir = new DirectoryInfo(AppContext.BaseDirectory);
