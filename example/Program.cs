@@ -184,6 +184,9 @@ public static class Program
         {
             foreach (Transform t in mm.transform) if (t.localPosition.x > -5000f) shown.Add(t);
             if (GuiManagerExtra.ortoCam) foreach (Transform t in GuiManagerExtra.ortoCam.transform) shown.Add(t);
+            // Overlays the game puts in the world in front of the cameras (e.g. HowToPlay).
+            foreach (var go in EngineHost.AllObjects)
+                if (go.transform.parent == null && go.GetComponent<MonoBehaviour>() && go.GetComponentsInChildren<SpriteText>().Length > 0 && !go.GetComponent<GuiManagerExtra>()) shown.Add(go.transform);
         }
         else
             foreach (var go in EngineHost.AllObjects) if (go.transform.parent == null) shown.Add(go.transform);

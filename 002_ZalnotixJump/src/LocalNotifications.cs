@@ -39,12 +39,21 @@ public class LocalNotifications : MonoBehaviour {
 
 	public void SetWeeklyTournamentEndTime(DateTime? dt)
 	{
-
+		Schedule(commonNotifCount, dt, "NOTIF_WEEKLYTOURNAMENT_END");
 	}
 
 	public void SetWeeklyMissionEndTime(DateTime? dt)
 	{
+		Schedule(commonNotifCount + 1, dt, "NOTIF_WEEKLYMISSION_END");
+	}
 
+	// The weekly ones come after the common notifications' ids; a new end time replaces the old one.
+	private void Schedule(int id, DateTime? dt, string key)
+	{
+		if (dt.HasValue)
+			DeviceNotifications.Schedule(id, dt.Value, key.Localize());
+		else
+			DeviceNotifications.Cancel(id);
 	}
 	
 	

@@ -1,10 +1,10 @@
 // Stand-in for EZ GUI's AutoSpriteControlBase: a control with text, data, enabled flag, input and value-changed delegates.
+// As in EZ GUI, Set/Add/RemoveInputDelegate share one delegate; one added while a tap is handled gets the next tap.
 public class AutoSpriteControlBase : AutoSpriteBase, IUIObject
 {
     private string text = string.Empty;
     private bool isEnabled = true;
     private EZInputDelegate inputDelegate;
-    private EZInputDelegate addedInputDelegates;
     private EZValueChangedDelegate changeDelegates;
 
     public string Text
@@ -22,8 +22,8 @@ public class AutoSpriteControlBase : AutoSpriteBase, IUIObject
     }
 
     public void SetInputDelegate(EZInputDelegate del) { inputDelegate = del; }
-    public void AddInputDelegate(EZInputDelegate del) { addedInputDelegates += del; }
-    public void RemoveInputDelegate(EZInputDelegate del) { addedInputDelegates -= del; }
+    public void AddInputDelegate(EZInputDelegate del) { inputDelegate += del; }
+    public void RemoveInputDelegate(EZInputDelegate del) { inputDelegate -= del; }
     public void SetValueChangedDelegate(EZValueChangedDelegate del) { changeDelegates = del; }
     public void AddValueChangedDelegate(EZValueChangedDelegate del) { changeDelegates += del; }
 
@@ -34,8 +34,6 @@ public class AutoSpriteControlBase : AutoSpriteBase, IUIObject
         ptr.targetObj = this;
         if (inputDelegate != null)
             inputDelegate(ref ptr);
-        if (addedInputDelegates != null)
-            addedInputDelegates(ref ptr);
     }
 
     protected void ValueChanged()
