@@ -43,6 +43,7 @@ public static class Program
             try { Run(line); }
             catch (Exception e) { Console.WriteLine("error: " + e.Message); }
         }
+        EngineHost.Quit();
         server.Stop();
         return 0;
     }
@@ -65,7 +66,14 @@ public static class Program
             EngineHost.RegisterScene(name, () => PrefabFile.Load(file));
         }
         Application.LoadLevel("Splash");
-        for (float t = 0f; t < 20f && Application.loadedLevelName != "ingame"; t += Frame) Step();
+        string funny = "";
+        for (float t = 0f; t < 20f && Application.loadedLevelName != "ingame"; t += Frame)
+        {
+            Step();
+            // The splash's funny texts, as the player reads them while the game loads.
+            foreach (SplashScript splash in UnityEngine.Object.FindObjectsOfType(typeof(SplashScript)))
+                if (splash.FunnyText && splash.FunnyText.Text != funny) Console.WriteLine("splash: " + (funny = splash.FunnyText.Text));
+        }
         Wait(1f);
     }
 

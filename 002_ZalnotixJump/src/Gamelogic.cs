@@ -16,7 +16,12 @@ public class Gamelogic : MonoBehaviour
     public static Gamelogic Instance { get; private set; }
     public static BackgroundManager backgroundManager;
 
-    public static int StartCount;
+    // Starts of the game on this device, kept across runs: 1 on the very first start.
+    public static int StartCount
+    {
+        get { return PlayerPrefs.GetInt("StartCount", 0); }
+        set { PlayerPrefs.SetInt("StartCount", value); }
+    }
     public static bool debugItems;
     public static bool IsInWormhole;
     public static bool toWormhole;
@@ -107,6 +112,12 @@ public class Gamelogic : MonoBehaviour
     void Start()
     {
         MenuManager.Instance.MenuMask = Screens.MainMenu;
+    }
+
+    // Leaving the app keeps what changed since the last save (shop, tutorial and weekly rewards).
+    void OnApplicationQuit()
+    {
+        Froggy.Save();
     }
 
     PlatformBase GetPlatformPrefab(PlatformControllers type)

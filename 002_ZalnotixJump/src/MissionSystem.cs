@@ -133,7 +133,7 @@ public static class MissionSystem
 
 			foreach (XmlNode missionNode in node.ChildNodes)
 			{
-				var id = missionNode.GetAttribute("I", 0);
+				var id = missionNode.GetAttribute("I", 1);
 				
 				Mission mission;
 				if (MissionsById.TryGetValue(id, out mission))

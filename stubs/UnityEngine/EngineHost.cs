@@ -42,6 +42,14 @@ namespace UnityEngine
 
         public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }
 
+        // The application ends: as Unity does, every live script gets OnApplicationQuit, then PlayerPrefs are written to disk.
+        public static void Quit()
+        {
+            foreach (var b in Engine.Behaviours())
+                if (b.gameObject.activeInHierarchy) Engine.Message(b, "OnApplicationQuit");
+            PlayerPrefs.Save();
+        }
+
         public static void Reset()
         {
             Engine.Reset();

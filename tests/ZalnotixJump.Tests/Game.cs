@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +19,11 @@ public abstract class Game : IDisposable
         EngineHost.ResourcesFolder = Path.Combine(Root, "002_ZalnotixJump", "Resources");
         EngineHost.StreamingAssetsPath = Path.Combine(Root, "002_ZalnotixJump", "Bundles");
         EngineHost.PersistentDataPath = Directory.CreateTempSubdirectory("zj").FullName;
+        // Each test is the game's first start on its fresh data folder: the splash counts a start, the tutorial reads its steps anew,
+        // the popups load their prefabs anew.
+        typeof(SplashScript).GetField("firstStart", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+        typeof(TutorialManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(PopupManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null); // holds the reset engine's prefabs
     }
 
     public void Dispose()

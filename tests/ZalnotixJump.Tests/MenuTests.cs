@@ -1,0 +1,131 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using UnityEngine;
+using Xunit;
+
+public class MenuTests : Game
+{
+    [Fact]
+    public void StartShowsSplashTextsThenTheMainMenuWithHowToPlayOnce()
+    {
+        string seen = Host("look");
+        Assert.Matches(@"splash: \S", seen);
+        Assert.Contains("screen MainMenu", seen);
+        Assert.Contains("lbl_HTP: How to play", seen);
+        Assert.DoesNotContain("screen HowToPlay", Host("tap HowToPlay.btn_InputEater", "look"));
+    }
+
+    [Fact]
+    public void MainMenuOpensItsPanelsAndGoesBackToTheExitPopup()
+    {
+        string seen = Host("key Escape", "tap MainMenu.btn_Left", "tap MainMenu.btn_Left", "wait 2", "look");
+        Assert.Contains("lbl_LeftTitle: Shop", seen);
+        Assert.Contains("lbl_LeftRed: " + (ItemStore.GetBuyablePowerupsCount() + ItemStore.GetBuyableFroggyUpgCount() + ItemStore.GetBuyableClothingSetsCount()), seen);
+        seen = Host("key Escape", "wait 1", "tap MainMenu.btn_Right", "tap MainMenu.btn_Right", "wait 2", "look");
+        Assert.Contains("lbl_RightTitle: Weekly mission", seen);
+        Assert.Contains("screen ExitPopup", Host("key Escape", "wait 1", "key Escape", "look"));
+        Host("tap ExitPopup.btn_Ok", "tap MainMenu.btn_ErrorReport");
+        Assert.True(EngineHost.QuitRequested);
+        Assert.StartsWith("mailto:", EngineHost.LastOpenedUrl);
+        PopupManager.Instance.ClosePopup(); // the game has quit: its popup flag goes with it
+    }
+
+    [Fact]
+    public void ShopTutorialStepWaitsForItsTapThenRewardsAndIsKept()
+    {
+        string seen = Host("key Escape", "tap MainMenu.btn_Left", "look");
+        Assert.Contains("lbl_Title: Shop", seen);
+        Assert.DoesNotContain("lbl_LeftTitle", seen);
+        Assert.Equal(0, (int)SecurePlayerPrefs.GetInt("ShopStep", 0));
+        int gems = (int)Froggy.Gems;
+        Assert.Contains("lbl_LeftTitle: Shop", Host("tap MainMenu.btn_Left", "wait 2", "look"));
+        Assert.Equal(gems + 10, (int)Froggy.Gems);
+        Assert.Equal(1, (int)SecurePlayerPrefs.GetInt("ShopStep", 0));
+    }
+
+    [Fact]
+    public void WeeklyEndsAreScheduledAsDeviceNotifications()
+    {
+        Environment.SetEnvironmentVariable("ZALNOTIX_PLAYER", "7001;Ann Frog");
+        try
+        {
+            WaitsForNetwork = true;
+            Host("key Escape");
+            DeviceNotifications.Scheduled.Clear();
+            Froggy.Friends.LoginToGameCenter();
+            Assert.True(RunUntil(() => WeeklyTournament.Instance.isOnline));
+            WeeklyMissionClient.Instance.GetMissionStatus();
+            WeeklyTournament.Instance.GetTournamentStatus();
+            Assert.True(RunUntil(() => DeviceNotifications.Scheduled.Count == 2));
+            var mission = DeviceNotifications.Scheduled.Single(n => n.Text == "NOTIF_WEEKLYMISSION_END".Localize());
+            Assert.Equal(WeeklyMissionClient.Instance.MissionEndTime, mission.Time);
+            Assert.Contains(DeviceNotifications.Scheduled, n => n.Time == WeeklyTournament.Instance.TournamentEndTime && n.Id != mission.Id);
+        }
+        finally
+        {
+            WaitsForNetwork = false;
+            Environment.SetEnvironmentVariable("ZALNOTIX_PLAYER", null);
+        }
+    }
+
+    // Two runs of the console host, as a player starts the game twice on the same data folder.
+    [Fact]
+    public void ProgressIsKeptWhenTheGameIsStartedAgain()
+    {
+        string data = Directory.CreateTempSubdirectory("zj").FullName;
+        Run(data, "key Escape", "tap MainMenu.btn_Left", "tap MainMenu.btn_Left", "wait 1", "quit");
+        string seen = Run(data, "look", "tap MainMenu.btn_Left", "wait 2", "look");
+        Assert.Contains("gems 10", seen);
+        Assert.DoesNotContain("screen HowToPlay", seen);
+        Assert.Contains("lbl_LeftTitle: Shop", seen);
+        Assert.DoesNotContain("lbl_Title: Shop", seen);
+    }
+
+    // Issue 13: every document loads whole through its own loader (an error would cut the load short), and each key a screen
+    // localizes is in every language.
+    [Fact]
+    public void DataDocumentsLoadWholeAndEveryLanguageHasTheKeysTheScreensUse()
+    {
+        Host();
+        Func<string, XElement> doc = name => XDocument.Load(Path.Combine(EngineHost.ResourcesFolder, name + ".xml")).Root;
+        Assert.All(doc("Themes").Elements("T"), t => Assert.NotNull(ThemeStore.Themes[(int)t.Attribute("I")]));
+        Assert.Equal(doc("Froggy").Elements().Count(), ObjectStore.Objects.Count + ObjectStore.Atlases.Count + ObjectStore.Skeletons.Count + ObjectStore.Sprites.Count);
+        Assert.Equal(doc("Items").Elements().Sum(e => e.Elements().Count()), ItemStore.Passives.Count + ItemStore.Consumables.Count + ItemStore.Cloths.Count + ItemStore.ClothingSets.Count);
+        MissionSystem.Load(null, true);
+        Assert.Equal(doc("Missions").Elements().Sum(e => e.Elements().Count()), MissionSystem.MissionsById.Count);
+
+        var literal = new Regex(@"""(\w+)""\s*\.\s*Localize(?:Formatted)?\b|Localize(?:Formatted)?\(\s*""(\w+)""");
+        var keys = Directory.GetFiles(Path.Combine(Root, "002_ZalnotixJump", "src"), "*.cs", SearchOption.AllDirectories)
+            .SelectMany(f => literal.Matches(File.ReadAllText(f))).Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value).Distinct().ToList();
+        Assert.True(keys.Count > 100);
+        try
+        {
+            foreach (Localizer.Locals language in Enum.GetValues(typeof(Localizer.Locals)))
+            {
+                Localizer.Current = language;
+                Assert.Empty(keys.Where(k => k.Localize().StartsWith("Localization not found")).Select(k => language + ": " + k));
+            }
+        }
+        finally { Localizer.Current = Localizer.Locals.English; }
+    }
+
+    static string Run(string data, params string[] commands)
+    {
+        var start = new ProcessStartInfo("dotnet", new[] { Path.Combine(AppContext.BaseDirectory, "Example.dll"), "--data", data, "--fast" })
+            { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+        using (var p = Process.Start(start))
+        {
+            p.ErrorDataReceived += (s, e) => { };
+            p.BeginErrorReadLine();
+            foreach (var c in commands) p.StandardInput.WriteLine(c);
+            p.StandardInput.Close();
+            string output = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            return output;
+        }
+    }
+}
