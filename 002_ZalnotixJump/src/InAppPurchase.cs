@@ -483,13 +483,15 @@ public class InAppPurchase : MonoBehaviour
         switch (product.Type)
         {
             case eRewardType.Coin:
-                // With too few gems nothing is granted, yet the save, the success callback and the
-                // analytics below still run and true is returned.
+                // With too few gems nothing is granted and false is returned, so the caller can
+                // offer a gem pack.
                 if (Froggy.Gems >= (int)product.GemPrice)
                 {
                     Froggy.Coins += (int)product.Value;
                     Froggy.Gems -= (int)product.GemPrice;
                 }
+                else
+                    return false;
 
                 break;
 
@@ -499,6 +501,8 @@ public class InAppPurchase : MonoBehaviour
                     Froggy.ChallangeTickets += (int)product.Value;
                     Froggy.Gems -= (int)product.GemPrice;
                 }
+                else
+                    return false;
 
                 break;
         }
