@@ -184,6 +184,10 @@ public static class Program
         {
             foreach (Transform t in mm.transform) if (t.localPosition.x > -5000f) shown.Add(t);
             if (GuiManagerExtra.ortoCam) foreach (Transform t in GuiManagerExtra.ortoCam.transform) shown.Add(t);
+            // Overlays the game puts beside the menus under the GUI root (the gem store).
+            if (GuiManagerExtra.ortoCam && GuiManagerExtra.ortoCam.transform.parent)
+                foreach (Transform t in GuiManagerExtra.ortoCam.transform.parent)
+                    if (t != mm.transform && t != GuiManagerExtra.ortoCam.transform) shown.Add(t);
         }
         else
             foreach (var go in EngineHost.AllObjects) if (go.transform.parent == null) shown.Add(go.transform);
