@@ -111,6 +111,11 @@ public static class Program
                 UIManager.instance.Tap(Control(arg));
                 Step();
                 break;
+            case "drag":
+                var d = arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                UIManager.instance.Drag(Control(d[0]), new Vector3(float.Parse(d[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(d[2], System.Globalization.CultureInfo.InvariantCulture), 0f));
+                Step();
+                break;
             case "key":
                 var key = (KeyCode)Enum.Parse(typeof(KeyCode), arg, true);
                 EngineHost.SetKey(key, true);
@@ -133,7 +138,7 @@ public static class Program
                 Look();
                 break;
             default:
-                Console.WriteLine("commands: tap Screen.field, key KeyName, left, right, none, wait seconds, look, quit");
+                Console.WriteLine("commands: tap Screen.field, drag Screen.field dx dy, key KeyName, left, right, none, wait seconds, look, quit");
                 break;
         }
     }

@@ -27,10 +27,18 @@ public class UIManager : MonoBehaviour
     // Host: sends one pointer event to the listeners, then to the control.
     public void Deliver(IUIObject control, POINTER_INFO.INPUT_EVENT evt)
     {
+        Deliver(control, evt, Vector3.zero);
+    }
+
+    // Host: the pointer moved by delta (screen pixels) since it was pressed on the control.
+    public void Deliver(IUIObject control, POINTER_INFO.INPUT_EVENT evt, Vector3 delta)
+    {
         POINTER_INFO ptr = new POINTER_INFO();
         ptr.evt = evt;
         ptr.targetObj = control;
-        ptr.devicePos = ptr.origPos = control.gameObject.transform.position;
+        ptr.origPos = control.gameObject.transform.position;
+        ptr.devicePos = ptr.origPos + delta;
+        ptr.inputDelta = delta;
         if (ptrListeners != null)
             ptrListeners(ptr);
         control.OnInput(ref ptr);
@@ -42,5 +50,13 @@ public class UIManager : MonoBehaviour
         Deliver(control, POINTER_INFO.INPUT_EVENT.PRESS);
         Deliver(control, POINTER_INFO.INPUT_EVENT.RELEASE);
         Deliver(control, POINTER_INFO.INPUT_EVENT.TAP);
+    }
+
+    // Host: a drag on the control (PRESS, DRAG by delta, RELEASE there), e.g. pulling a lever.
+    public void Drag(IUIObject control, Vector3 delta)
+    {
+        Deliver(control, POINTER_INFO.INPUT_EVENT.PRESS);
+        Deliver(control, POINTER_INFO.INPUT_EVENT.DRAG, delta);
+        Deliver(control, POINTER_INFO.INPUT_EVENT.RELEASE, delta);
     }
 }
