@@ -101,6 +101,7 @@ public class Gamelogic : MonoBehaviour
         HeightOffset = -StartPlatformY;
 
         Froggy.Setup();
+        WordGame.PickNewWord();
         ResetRound();
     }
 
@@ -745,6 +746,14 @@ public class Gamelogic : MonoBehaviour
 
         if (track == ChallangeModes.Career || track == ChallangeModes.Challange2)
             StartCoroutine(EndMap(false));
+        else if (Froggy.SlotMachineCoins > 0)
+        {
+            // Mystery boxes picked up this round are spun on the slot machine before the results.
+            int rolls = Froggy.SlotMachineCoins;
+            Froggy.SlotMachineCoins = 0;
+            GameState = eGameState.End;
+            MenuManager.RunAction<IngameHud>(Screens.IngameHUD, hud => hud.ShowSlotMachine(rolls, ShowResults));
+        }
         else
             ShowResults();
     }

@@ -389,6 +389,13 @@ public class MainMenu : MonoBehaviour
             };
             GuiManagerExtra.OnBackPressed = tmpGui.GetComponent<HowToPlay>().Back;
         }
+
+        // The welcome gift waits until it is taken (WelcomePopup sets DidGotGems).
+        if (SecurePlayerPrefs.GetInt("DidGotGems", 0) == 0)
+        {
+            GameObject welcome = Instantiate(Resources.Load("WelcomePopup")) as GameObject;
+            welcome.transform.parent = GuiManagerExtra.ortoCam.transform;
+        }
     }
 
     /// <summary>
