@@ -189,6 +189,9 @@ public static class Program
         {
             foreach (Transform t in mm.transform) if (t.localPosition.x > -5000f) shown.Add(t);
             if (GuiManagerExtra.ortoCam) foreach (Transform t in GuiManagerExtra.ortoCam.transform) shown.Add(t);
+            // Screens put beside the GUI camera (e.g. the round's slot machine) are shown too.
+            var gui = GuiManagerExtra.ortoCam ? GuiManagerExtra.ortoCam.transform.parent : null;
+            if (gui) foreach (Transform t in gui) if (t != mm.transform && t != GuiManagerExtra.ortoCam.transform) shown.Add(t);
         }
         else
             foreach (var go in EngineHost.AllObjects) if (go.transform.parent == null) shown.Add(go.transform);
