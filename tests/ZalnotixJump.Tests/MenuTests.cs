@@ -24,7 +24,9 @@ public class MenuTests : Game
     {
         string seen = Host("key Escape", "tap MainMenu.btn_Left", "tap MainMenu.btn_Left", "wait 2", "look");
         Assert.Contains("lbl_LeftTitle: Shop", seen);
-        Assert.Contains("lbl_LeftRed: " + (ItemStore.GetBuyablePowerupsCount() + ItemStore.GetBuyableFroggyUpgCount() + ItemStore.GetBuyableClothingSetsCount()), seen);
+        int buyable = ItemStore.GetBuyablePowerupsCount() + ItemStore.GetBuyableFroggyUpgCount() + ItemStore.GetBuyableClothingSetsCount();
+        if (buyable > 0) Assert.Contains("lbl_LeftRed: " + buyable, seen);
+        else Assert.DoesNotContain("lbl_LeftRed", seen);
         seen = Host("key Escape", "wait 1", "tap MainMenu.btn_Right", "tap MainMenu.btn_Right", "wait 2", "look");
         Assert.Contains("lbl_RightTitle: Weekly mission", seen);
         Assert.Contains("screen ExitPopup", Host("key Escape", "wait 1", "key Escape", "look"));
