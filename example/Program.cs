@@ -148,13 +148,17 @@ public static class Program
     {
         int dot = path.LastIndexOf('.');
         if (dot < 0) throw new ArgumentException("tap Screen.field");
-        var type = FindType(path.Substring(0, dot));
+        // "Planet[2].btn_Bgr": the third live behaviour of that class, in the order they were made.
+        var screen = path.Substring(0, dot);
+        int which = -1, open = screen.IndexOf('[');
+        if (open > 0) { which = int.Parse(screen.Substring(open + 1, screen.Length - open - 2)); screen = screen.Substring(0, open); }
+        var type = FindType(screen);
         var live = UnityEngine.Object.FindObjectsOfType(type);
-        if (live.Length == 0) throw new ArgumentException("no live " + type.Name);
+        if (live.Length <= Math.Max(which, 0)) throw new ArgumentException("no live " + type.Name + (which >= 0 ? "[" + which + "]" : ""));
         FieldInfo f = null;
         for (var t = type; t != null && f == null; t = t.BaseType) f = t.GetField(path.Substring(dot + 1), Fields | BindingFlags.DeclaredOnly);
         if (f == null) throw new ArgumentException(type.Name + " has no field " + path.Substring(dot + 1));
-        var value = f.GetValue(live[live.Length - 1]);
+        var value = f.GetValue(live[which >= 0 ? which : live.Length - 1]);
         var control = value as IUIObject ?? (value is Component ? ((Component)value).GetComponent(typeof(IUIObject)) as IUIObject : null);
         if (control == null) throw new ArgumentException(path + " is not a control");
         return control;

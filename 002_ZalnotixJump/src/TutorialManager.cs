@@ -117,7 +117,7 @@ public class TutorialManager : IUpdateable
         if (MenuManager.Instance == null) {
             return;
         }
-        if(Froggy.CurrentTheme.CurrentMode != ChallangeModes.Career) {
+        if(Froggy.CurrentTheme.CurrentMode != ChallangeModes.Endless) {
             return;
         }
 
@@ -128,9 +128,9 @@ public class TutorialManager : IUpdateable
         // progress, every threshold below fails and only the word game step can start.
         var finishedLevels = MissionSystem.MissionsById.ContainsKey(62) ? MissionSystem.MissionsById[62].Progress.Value : 0;
 
-        if (Froggy.CurrentTheme.CurrentMode == ChallangeModes.Career) {
+        if (Froggy.CurrentTheme.CurrentMode == ChallangeModes.Endless) {
             AddHelperHand();
-        } else if (IsHandRunning || Froggy.CurrentTheme.CurrentMode != ChallangeModes.Career) {
+        } else if (IsHandRunning || Froggy.CurrentTheme.CurrentMode != ChallangeModes.Endless) {
             StopHand();
         }
 
