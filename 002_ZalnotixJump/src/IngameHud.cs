@@ -279,6 +279,7 @@ public class IngameHud : MonoBehaviour, IUpdateable
 				break;
 			case ChallangeModes.Challange2:
 				timeTrial.SetActive(false);
+				skillChallenge.SetActive(true);
 				if (Gamelogic.Instance.GetRocketCountOnMap() == 0)
 				{
 					aRockets.gameObject.SetActive(false);

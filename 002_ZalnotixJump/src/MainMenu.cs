@@ -49,6 +49,7 @@ public class MainMenu : MonoBehaviour
     #endregion
 
     public UIButton btn_ErrorReport;
+    public UIButton btn_ThemeSelect;
 
     #endregion
 
@@ -288,6 +289,7 @@ public class MainMenu : MonoBehaviour
         btn_FillBar.SetInputDelegate(OnBtn_FillBarInput);
 
         btn_ErrorReport.SetInputDelegate(OnBtn_ErrorReportInput);
+        btn_ThemeSelect.SetInputDelegate(OnBtn_ThemeSelectInput);
         #endregion
 
         leftState = eState.off;
@@ -344,8 +346,8 @@ public class MainMenu : MonoBehaviour
         dwg.Setup();
         RefreshBadges();
         
-        // Endless mode counts as not-story; any other mode hides the run controls.
-        SetCareerMode(Froggy.CurrentTheme.CurrentMode != ChallangeModes.Endless);
+        // Only career mode is story; endless, time trial and skill challenge keep the run controls.
+        SetCareerMode(Froggy.CurrentTheme.CurrentMode == ChallangeModes.Career);
 
         // Platform-relative placement needs a start platform. When coming back from the end screen
         // it is skipped, and AnimingFromResults finishes that path.
@@ -459,7 +461,7 @@ public class MainMenu : MonoBehaviour
         dwg.Setup();
         RefreshBadges();
 
-        SetCareerMode(Froggy.CurrentTheme.CurrentMode != ChallangeModes.Endless);
+        SetCareerMode(Froggy.CurrentTheme.CurrentMode == ChallangeModes.Career);
 
         if (Gamelogic.Instance.StartPlatform && !EndgameScreen.IsFromEndscreen)
         {
@@ -494,6 +496,7 @@ public class MainMenu : MonoBehaviour
         btn_Right.gameObject.SetActive(!isStory);
         btn_Starmap.gameObject.SetActive(!isStory);
         btn_MoreGames.gameObject.SetActive(!isStory);
+        btn_ThemeSelect.gameObject.SetActive(!isStory);
         aGemRush.SetActive(!isStory);
 
         dwg.gameObject.SetActive(!isStory);
@@ -649,6 +652,7 @@ public class MainMenu : MonoBehaviour
         btn_Right.gameObject.SetActive(isVisible);
         btn_Options.gameObject.SetActive(isVisible);
         btn_MoreGames.gameObject.SetActive(isVisible);
+        btn_ThemeSelect.gameObject.SetActive(isVisible);
 
         btn_Start.gameObject.SetActive(isVisible);
         btn_SlotMachine.gameObject.SetActive(isVisible);
@@ -1484,6 +1488,33 @@ public class MainMenu : MonoBehaviour
         GuiManagerExtra.OnBackPressed = HandleBack_Options;
 
         GA_Froggy.TrackView(GA_Froggy.View.OptionsMenu);
+    }
+
+    private void OnBtn_ThemeSelectInput(ref POINTER_INFO ptr)
+    {
+        if (GuiManagerExtra.ExitPopupShown)
+            return;
+        if(CBBinding.isImpressionVisible())
+            return;
+
+        POINTER_INFO.INPUT_EVENT evt = ptr.evt;
+        if (evt != POINTER_INFO.INPUT_EVENT.TAP)
+            return;
+
+        SoundPlayer.Play(SoundPlayer.eGUISound.popup);
+        EnableControls(false);
+
+        GameObject go = Instantiate(pThemeSelectGui) as GameObject;
+        go.transform.parent = aM.transform;
+        go.transform.localPosition = new Vector3(0, 0, -5);
+        go.GetComponent<ThemeSelectGui>().OnBack = () =>
+        {
+            GuiManagerExtra.OnBackPressed = null;
+            Showing();
+            EnableControls(true);
+        };
+
+        Hiding();
     }
 
     private void OnBtn_OptionsInput(ref POINTER_INFO ptr)
