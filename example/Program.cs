@@ -76,7 +76,7 @@ public static class Program
         return null;
     }
 
-    static int[] WeeklyMissionIds(string missions)
+    public static int[] WeeklyMissionIds(string missions)
     {
         var ids = new List<int>();
         if (!File.Exists(missions)) return ids.ToArray();

@@ -140,6 +140,7 @@ public sealed class FacebookAdapter
 	void FacebookManager_loginFailedEvent (Prime31.P31Error error)
 	{
 		FacebookManager.sessionOpenedEvent -= FacebookSessionOpened;
+		FacebookManager.loginFailedEvent -= FacebookManager_loginFailedEvent;
 		State = eState.disconnected;
 		if (Debug.isDebugBuild) { Debug.Log("Facebook login failed: " + error.message); }
 	}

@@ -57,6 +57,10 @@ public class GameCenterFriend : IFriend
 	{
 		int ret = 0;
 		
+		// The game's own record holds the friend's best scores, as it holds the map progress.
+		if (DBUser != null)
+			ret = DBUser[theme][mode];
+		
 		return ret;
 	}
 

@@ -173,6 +173,8 @@ public class Gamelogic : MonoBehaviour
         hud.SetShields(Froggy.ShieldCount);
         hud.SetCoinsAtStart(Froggy.Coins);
         hud.SetScore(0);
+        recordFriend = null;
+        UpdateFriendRecord(hud);
         GuiManagerExtra.OnBackPressed = OnPause;
 
         ItemSpawnManager.StartSession();
@@ -289,6 +291,44 @@ public class Gamelogic : MonoBehaviour
 
     #endregion
 
+    #region Friend records
+
+    IFriend recordFriend;
+    int recordScore;
+
+    /// <summary>
+    /// In endless rounds the friend whose best score on this theme is the next one above the
+    /// player's shows a marker at that height; once it is passed, the next friend takes its place.
+    /// </summary>
+    void UpdateFriendRecord(IngameHud hud)
+    {
+        if (recordFriend == null || score > recordScore)
+        {
+            recordFriend = null;
+            if (track == ChallangeModes.Endless && Froggy.Friends.Friends != null)
+                foreach (IFriend friend in Froggy.Friends.Friends)
+                {
+                    int best = friend.GetScore(Froggy.CurrentTheme.Id, track);
+                    if (best > score && (recordFriend == null || best < recordScore))
+                    {
+                        recordFriend = friend;
+                        recordScore = best;
+                    }
+                }
+            hud.friendRecord.gameObject.SetActive(recordFriend != null);
+            if (recordFriend != null)
+                hud.SetFriendRecordData(recordFriend, recordFriend.DisplayName, recordScore);
+        }
+        if (recordFriend != null)
+        {
+            Vector3 pos = GuiManagerExtra.ortoCam.ScreenToWorldPoint(IngameCamera.WorldToScreenPoint(new Vector3(0, recordScore - HeightOffset, 0)));
+            Vector3 at = hud.friendRecord.transform.position;
+            hud.SetFriendRecordPos(new Vector3(at.x, pos.y, at.z));
+        }
+    }
+
+    #endregion
+
     #region Each frame
 
     void Update()
@@ -331,6 +371,7 @@ public class Gamelogic : MonoBehaviour
                 MenuManager.RunAction<IngameHud>(Screens.IngameHUD, hud => hud.SetScore(score));
             }
         }
+        MenuManager.RunAction<IngameHud>(Screens.IngameHUD, UpdateFriendRecord);
 
         LayPlatforms();
         CullPlatforms(cam.position.y - half - CullMargin);
@@ -792,6 +833,7 @@ public class Gamelogic : MonoBehaviour
             MissionSystem.SetProgress(MissionTypes.ReachScore, score);
             MissionSystem.SetProgress(MissionTypes.ReachScoreOnTheme, Froggy.CurrentTheme.Id, score);
             WeeklyTournament.Instance.SetScore(score);
+            Froggy.Friends.SetScore(Froggy.CurrentTheme.Id, track, score);
             ItemSpawnManager.GemRushBarChargeValue += score;
         }
         Froggy.Save();

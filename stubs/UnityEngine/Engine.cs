@@ -35,8 +35,8 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            // Loaded assets outlive a reset, as they outlive a scene: the game's singletons keep theirs.
             var all = new List<GameObject>(objects);
-            all.AddRange(assets);
             foreach (var go in all) if (!go.destroyed && go.transform.parent == null) DestroyNow(go);
             objects.Clear(); assets.Clear(); comps.Clear(); coroutines.Clear(); invokes.Clear();
             delayed.Clear(); doomed.Clear(); pending.Clear(); scenes.Clear();

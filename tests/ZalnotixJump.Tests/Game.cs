@@ -65,7 +65,7 @@ public abstract class Game : IDisposable
 
     static GameServer.Server StartServer()
     {
-        var server = new GameServer.Server();
+        var server = new GameServer.Server { WeeklyMissionIds = Program.WeeklyMissionIds(Path.Combine(Root, "002_ZalnotixJump", "Resources", "Missions.xml")) };
         server.Start();
         Environment.SetEnvironmentVariable("ZALNOTIX_SERVER", server.Address);
         return server;

@@ -1,0 +1,204 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Weekly tournament and mission, friends and options, played through the host against the server stand-in.
+// The server keeps its users for the whole run, so each test uses its own ids.
+public class SocialTests : Game
+{
+    public SocialTests() { WaitsForNetwork = true; }
+
+    // ZALNOTIX_PLAYER only around the calls that sign in.
+    static void AsPlayer(string player, Action calls)
+    {
+        string old = Environment.GetEnvironmentVariable(SignInSetting.Variable);
+        Environment.SetEnvironmentVariable(SignInSetting.Variable, player);
+        try { calls(); }
+        finally { Environment.SetEnvironmentVariable(SignInSetting.Variable, old); }
+    }
+
+    // A friend known to the server, as that friend's own game registers it.
+    static void Register(long fbid, string name)
+    {
+        bool done = false;
+        new DBAdapter().CheckUser(fbid, "", name, "Frog", (user, ok) => done = ok);
+        Assert.True(Until(() => done));
+    }
+
+    static void SendPoints(long fbid, int points)
+    {
+        bool done = false;
+        WeeklyTournamentCommunications.SendPoints(fbid, "", GameServer.Server.Week, points, ok => done = ok);
+        Assert.True(Until(() => done));
+    }
+
+    // Frames with time for the loopback server to answer: the game's own login gives up after 8 seconds of frames.
+    static bool Until(Func<bool> done)
+    {
+        for (int i = 0; i < 450 && !done(); i++)
+        {
+            EngineHost.Step(1f / 30f);
+            System.Threading.Thread.Sleep(20);
+        }
+        return done();
+    }
+
+    static bool Connected()
+    {
+        return Froggy.Friends.FBAdapter.State == FacebookAdapter.eState.connected;
+    }
+
+    // Session state lives as long as the process: every test leaves Facebook logged out.
+    static void LogOut()
+    {
+        if (Froggy.Friends.FBAdapter.State != FacebookAdapter.eState.disconnected)
+            Froggy.Friends.LogoutFromFacebook();
+    }
+
+    static bool Sees(string text)
+    {
+        return Until(() => Host("look").Contains(text));
+    }
+
+    [Fact]
+    public void TournamentPanelShowsFriendsPointsAndNoNetworkOffline()
+    {
+        Host();
+        LogOut();
+        Register(7102, "Bob");
+        SendPoints(7102, 700);
+        try
+        {
+            AsPlayer("7101;Ada Frog;7102", () => Host("tap MainMenu.btn_Torunament", "wait 1", "tap WeeklyTournamentGui.btn_FB"));
+            Assert.True(Sees("lbl_Name1st: Bob"));
+            Assert.Contains("lbl_Score1st: 700", Host("look"));
+
+            EngineHost.Reachability = NetworkReachability.NotReachable;
+            Host("tap MainMenu.btn_CloseRight", "wait 1", "tap MainMenu.btn_Torunament", "wait 1");
+            Assert.True(Sees("lbl_BigMsg: " + "NONETWORK".Localize()));
+        }
+        finally { EngineHost.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork; LogOut(); }
+    }
+
+    // Issue 7: the tournament's points go to the server and come back ranked with the friend's own.
+    [Fact]
+    public void TournamentSendsPointsAndReadsFriendsStanding()
+    {
+        Host();
+        LogOut();
+        Register(7202, "Cid");
+        SendPoints(7202, 500);
+        try
+        {
+            TutorialManager.Instance.CompleteWeekly();
+            AsPlayer("7201;Ada Frog;7202", () => Froggy.Friends.LoginToFacebook());
+            Assert.True(Until(() => Connected() && WeeklyTournament.Instance.Evaluated != null));
+
+            WeeklyTournament.Instance.SetScore(900);
+            WeeklyTournamentFriendsStatus standing = null;
+            Action<WeeklyTournamentFriendsStatus> got = s => { if (s != null && s.count == 2) standing = s; };
+            WeeklyTournament.Instance.OnCurrentWeeklyTournamentResultsArrived += got;
+            int frame = 0;
+            Assert.True(Until(() => { if (frame++ % 30 == 0) WeeklyTournament.Instance.GetCurrentTournamentResults(); return standing != null; }));
+            WeeklyTournament.Instance.OnCurrentWeeklyTournamentResultsArrived -= got;
+
+            Assert.Equal(0, standing.pos);
+            Assert.Equal(new long[] { 7201, 7202 }, standing.list.Select(e => e.fbid));
+            Assert.Equal(new[] { 900, 500 }, standing.list.Select(e => e.points));
+        }
+        finally { LogOut(); }
+    }
+
+    // Issue 7: with the server down the weekly mission is the one the game picks offline.
+    [Fact]
+    public void WeeklyMissionFallsBackOfflineWithTheServerDown()
+    {
+        Server.Stop();
+        try
+        {
+            Host();
+            LogOut();
+            TutorialManager.Instance.CompleteWeekly();
+            Host("tap MainMenu.btn_Missions", "wait 1");
+
+            var offline = MissionSystem.WeeklyMissions[GameServer.Server.Week % MissionSystem.WeeklyMissions.Count];
+            Assert.True(Sees("lbl_MissionDesc: " + offline.GetDescription()));
+            Assert.False(WeeklyMissionClient.Instance.isOnline);
+            Assert.Equal(offline.Id, WeeklyMissionClient.Instance.GetActiveMissionID());
+        }
+        finally { Server.Start(Server.Port); }
+    }
+
+    // Issue 6: the Facebook adapter signs in as the setting's player, and fails without one.
+    [Fact]
+    public void FacebookAdapterLogsInWithTheSettingsPlayerOnly()
+    {
+        var friends = new FriendsService();
+        try
+        {
+            AsPlayer(null, () => friends.LoginToFacebook());
+            Assert.True(Until(() => friends.FBAdapter.State == FacebookAdapter.eState.disconnected));
+            Assert.Null(friends.FBAdapter.Me);
+
+            AsPlayer("7401;Ada Frog;", () => friends.LoginToFacebook());
+            Assert.True(Until(() => friends.FBAdapter.State == FacebookAdapter.eState.connected));
+            Assert.Equal(7401, friends.FBAdapter.Me.FbId);
+            Assert.Equal("Ada", friends.FBAdapter.Me.FirstName);
+        }
+        finally { friends.LogoutFromFacebook(); }
+    }
+
+    // A friend's best score on this theme is the marker climbed towards; logging in from the options.
+    [Fact]
+    public void FriendsRecordShowsWhileClimbing()
+    {
+        Host();
+        LogOut();
+        Register(7502, "Dora");
+        bool done = false;
+        new DBAdapter().SetScore(7502, "", Froggy.CurrentTheme.Id, ChallangeModes.Endless, 5000, ok => done = ok);
+        Assert.True(Until(() => done));
+        try
+        {
+            AsPlayer("7501;Ada Frog;7502", () => Host("tap MainMenu.btn_Options", "wait 1", "tap OptionsGui.btn_Login"));
+            Assert.True(Until(() => Connected() && Froggy.Friends.Friends != null && Froggy.Friends.Friends.Count == 1));
+            Assert.Contains("[pLiOption(Clone)]: " + "LOGOUT".Localize(), Host("look"));
+
+            string seen = Host("tap OptionsGui.btn_Close", "wait 1", "tap MainMenu.btn_Start", "wait 1", "look");
+            Assert.Contains("state Ingame", seen);
+            Assert.Contains("lbl_Name: DORA", seen);
+            Assert.Contains("lbl_Score: 5000", seen);
+        }
+        finally { LogOut(); }
+    }
+
+    [Fact]
+    public void OptionsSwitchSoundOpenLinksAndSubScreens()
+    {
+        Host("tap MainMenu.btn_Options", "wait 1", "tap OptionsGui.btn_SSwitch", "tap OptionsGui.btn_MSwitch");
+        Assert.Equal(0f, SoundPlayer.Volume);
+        Assert.Equal(0f, MusicPlayer.Volume);
+
+        Host("tap OptionsGui.btn_Rate", "wait 2");
+        Assert.StartsWith("market://", EngineHost.LastOpenedUrl);
+        Host("tap OptionsGui.btn_Feedback", "wait 2");
+        Assert.StartsWith("http://", EngineHost.LastOpenedUrl);
+
+        Assert.Contains("lbl_Info: " + "ABOUT_DESC".Localize(), Host("tap OptionsGui.btn_About", "wait 1", "look"));
+        Assert.Contains("lbl_Title: " + "CREDITS_programmers".Localize(), Host("tap AboutGui.btn_Close", "tap OptionsGui.btn_Credits", "wait 1", "look"));
+        Assert.Contains("lbl_HTP_Jump", Host("tap CreditsGUI.btn_Close", "tap OptionsGui.btn_HTP", "wait 1", "look"));
+        Assert.Contains("lbl_Title: " + "VOICEMAKER".Localize(), Host("key Escape", "tap OptionsGui.btn_VM", "wait 1", "look"));
+
+        Host("tap VoiceMakerGui.btn_Close", "tap OptionsGui.btn_Languages", "wait 1");
+        try
+        {
+            var german = UnityEngine.Object.FindObjectsOfType(typeof(LiOption)).Cast<LiOption>()
+                .Select(o => o.GetComponent<UIButton>()).First(b => b.Text == "DEUTSCH");
+            UIManager.instance.Tap(german);
+            Assert.Equal(Localizer.Locals.German, Localizer.Current);
+            Assert.Contains("[pLiOption(Clone)]: " + "LANGUAGE".Localize(), Host("tap LanguagesGUI.btn_Close", "wait 1", "look"));
+        }
+        finally { Localizer.Current = Localizer.Locals.English; }
+    }
+}
