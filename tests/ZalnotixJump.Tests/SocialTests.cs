@@ -39,7 +39,7 @@ public class SocialTests : Game
         for (int i = 0; i < 450 && !done(); i++)
         {
             EngineHost.Step(1f / 30f);
-            System.Threading.Thread.Sleep(20);
+            System.Threading.Thread.Sleep(30);
         }
         return done();
     }
