@@ -111,6 +111,11 @@ public static class Program
                 UIManager.instance.Tap(Control(arg));
                 Step();
                 break;
+            case "drag":
+                var d = arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                UIManager.instance.Drag(Control(d[0]), new Vector3(float.Parse(d[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(d[2], System.Globalization.CultureInfo.InvariantCulture), 0f));
+                Step();
+                break;
             case "key":
                 var key = (KeyCode)Enum.Parse(typeof(KeyCode), arg, true);
                 EngineHost.SetKey(key, true);
@@ -133,7 +138,7 @@ public static class Program
                 Look();
                 break;
             default:
-                Console.WriteLine("commands: tap Screen.field, key KeyName, left, right, none, wait seconds, look, quit");
+                Console.WriteLine("commands: tap Screen.field, drag Screen.field dx dy, key KeyName, left, right, none, wait seconds, look, quit");
                 break;
         }
     }
@@ -184,6 +189,9 @@ public static class Program
         {
             foreach (Transform t in mm.transform) if (t.localPosition.x > -5000f) shown.Add(t);
             if (GuiManagerExtra.ortoCam) foreach (Transform t in GuiManagerExtra.ortoCam.transform) shown.Add(t);
+            // Screens put beside the GUI camera (e.g. the round's slot machine) are shown too.
+            var gui = GuiManagerExtra.ortoCam ? GuiManagerExtra.ortoCam.transform.parent : null;
+            if (gui) foreach (Transform t in gui) if (t != mm.transform && t != GuiManagerExtra.ortoCam.transform) shown.Add(t);
         }
         else
             foreach (var go in EngineHost.AllObjects) if (go.transform.parent == null) shown.Add(go.transform);
