@@ -1,4 +1,4 @@
-// Stand-in for UnityHTTP's HTTP.Request and HTTP.Response: one HTTP call made through .NET's HttpClient on a worker task.
+// Stand-in for UnityHTTP's HTTP.Request and HTTP.Response: one HTTP call made through .NET's HttpClient on a worker task, to loopback servers only.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -58,6 +58,9 @@ namespace HTTP
             {
                 try
                 {
+                    // This machine has no network but its own: only loopback servers (the game's server stand-in) are asked.
+                    if (!uri.IsLoopback)
+                        throw new HttpRequestException("no network here: " + uri.Host);
                     var message = new HttpRequestMessage(new HttpMethod(method), uri);
                     if (bytes != null)
                         message.Content = new ByteArrayContent(bytes);
