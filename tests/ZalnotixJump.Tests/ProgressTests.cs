@@ -96,6 +96,7 @@ public class ProgressTests : Game
     {
         Host();
         TutorialManager.Instance.CompleteSM();
+        Froggy.ChallangeTickets = 0;
         ItemSpawnManager.LastChallengeTicketGivingTime = DateTime.UtcNow - TimeSpan.FromMinutes(31);
         int tickets = Froggy.ChallangeTickets;
         Host("wait 0.5");
