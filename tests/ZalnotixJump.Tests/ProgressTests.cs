@@ -98,6 +98,7 @@ public class ProgressTests : Game
     {
         Host();
         TutorialManager.Instance.CompleteSM();
+        Froggy.ChallangeTickets = 0;
         ItemSpawnManager.LastChallengeTicketGivingTime = DateTime.UtcNow - TimeSpan.FromMinutes(31);
         Froggy.ChallangeTickets = 0; // under the giving limit, whatever earlier tests left in the purse
         int tickets = Froggy.ChallangeTickets;
