@@ -58,10 +58,7 @@ public class MenuTests : Game
             WaitsForNetwork = true;
             Host("key Escape");
             DeviceNotifications.Scheduled.Clear();
-            Froggy.Friends.LoginToGameCenter();
-            Assert.True(RunUntil(() => WeeklyTournament.Instance.isOnline));
-            WeeklyMissionClient.Instance.GetMissionStatus();
-            WeeklyTournament.Instance.GetTournamentStatus();
+            Froggy.Friends.LoginToFacebook();
             Assert.True(RunUntil(() => DeviceNotifications.Scheduled.Count == 2));
             var mission = DeviceNotifications.Scheduled.Single(n => n.Text == "NOTIF_WEEKLYMISSION_END".Localize());
             Assert.Equal(WeeklyMissionClient.Instance.MissionEndTime, mission.Time);
@@ -71,6 +68,7 @@ public class MenuTests : Game
         {
             WaitsForNetwork = false;
             Environment.SetEnvironmentVariable("ZALNOTIX_PLAYER", null);
+            Froggy.Friends.LogoutFromFacebook();
         }
     }
 

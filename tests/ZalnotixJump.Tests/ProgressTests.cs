@@ -100,7 +100,6 @@ public class ProgressTests : Game
         TutorialManager.Instance.CompleteSM();
         Froggy.ChallangeTickets = 0;
         ItemSpawnManager.LastChallengeTicketGivingTime = DateTime.UtcNow - TimeSpan.FromMinutes(31);
-        Froggy.ChallangeTickets = 0; // under the giving limit, whatever earlier tests left in the purse
         int tickets = Froggy.ChallangeTickets;
         Host("wait 0.5");
         Assert.Equal(tickets + 1, (int)Froggy.ChallangeTickets);
