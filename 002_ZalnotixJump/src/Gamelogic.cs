@@ -249,6 +249,7 @@ public class Gamelogic : MonoBehaviour
 
         if ((MenuManager.Instance.MenuMask & Screens.MainMenu) == Screens.Empty)
             MenuManager.Instance.MenuMask = Screens.MainMenu;
+        MenuManager.RunAction<MainMenu>(Screens.MainMenu, m => m.DoStartStuff());
 
         MissionSystem.ReportProgresses();
     }

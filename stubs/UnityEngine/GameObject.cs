@@ -41,6 +41,9 @@ namespace UnityEngine
         {
             var c = (Component)Activator.CreateInstance(type, true);
             Engine.Attach(this, c);
+            // As in Unity, a collider added next to a mesh takes the mesh's bounds.
+            var mf = c is Collider ? GetComponent<MeshFilter>() : null;
+            if (mf != null && mf.sharedMesh != null && mf.sharedMesh.vertices.Length > 0) ((Collider)c).Fit(mf.sharedMesh.vertices);
             Engine.RefreshTree(this);
             return c;
         }

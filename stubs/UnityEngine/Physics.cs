@@ -125,12 +125,22 @@ namespace UnityEngine
         }
 
         internal static Vector3 Abs(Vector3 v) { return new Vector3(Math.Abs(v.x), Math.Abs(v.y), Math.Abs(v.z)); }
+
+        internal virtual void Fit(Vector3 center, Vector3 size) { }
+        internal void Fit(Vector3[] vertices)
+        {
+            Vector3 min = vertices[0], max = vertices[0];
+            foreach (var v in vertices) { min = Vector3.Min(min, v); max = Vector3.Max(max, v); }
+            Fit((min + max) * 0.5f, max - min);
+        }
     }
 
     public class BoxCollider : Collider
     {
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = new Vector3(1f, 1f, 1f);
+
+        internal override void Fit(Vector3 c, Vector3 s) { center = c; size = s; }
 
         internal override void WorldBox(out Vector3 c, out Vector3 half)
         {
@@ -143,6 +153,8 @@ namespace UnityEngine
     {
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
+
+        internal override void Fit(Vector3 c, Vector3 s) { center = c; radius = Math.Max(s.x, Math.Max(s.y, s.z)) * 0.5f; }
 
         internal override void WorldBox(out Vector3 c, out Vector3 half)
         {
