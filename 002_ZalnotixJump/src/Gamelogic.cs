@@ -796,6 +796,7 @@ public class Gamelogic : MonoBehaviour
             ItemSpawnManager.GemRushBarChargeValue += score;
         }
         Froggy.Save();
+        backgroundManager.AddEndBG("end");
 
         MenuManager.Instance.MenuMask = Screens.EndgameScreen;
         EndgameScreen screen = MenuManager.GetMenu<EndgameScreen>(Screens.EndgameScreen);
