@@ -1,0 +1,230 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// A round, its powerups and pickups, and pause: the player's paths through the host, the rules through the game's own classes.
+public class RoundTests : Game
+{
+    static PlatformBase Platform(PlatformControllers type, Vector3 pos)
+    {
+        var p = PlatformPool.Pop(Gamelogic.Instance.Platforms.First(b => b.ControllerType == type));
+        p.Trans.parent = null;
+        p.Trans.position = pos;
+        return p;
+    }
+
+    // The character just above the platform, falling onto it.
+    static void FallOnto(PlatformBase p)
+    {
+        Froggy.Position = p.Trans.position + Vector3.down * 10;
+        Froggy.Velocity = Vector3.down * 300;
+    }
+
+    static U3DIngameItem ItemOnFroggy(IngameItemTypes type)
+    {
+        var item = U3DIngameItem.Create(type);
+        item.Trans.position = Froggy.ItemCollider.transform.position + Froggy.ItemCollider.center;
+        return item;
+    }
+
+    // Career rounds leave their mode and map in the game's statics: back to endless for the next test.
+    static void BackToEndless()
+    {
+        Gamelogic.CurrentMap = 0;
+        Froggy.CurrentTheme.CurrentMode = ChallangeModes.Endless;
+    }
+
+    static string Score(string seen, string label)
+    {
+        return seen.Split('\n').Last(l => l.Contains(label + ":")).Split(':')[1].Trim();
+    }
+
+    [Fact]
+    public void StartClimbDieEndScreenAndBackToMenuKeepsTheBestScore()
+    {
+        Host();
+        Random.seed = 7;
+        string seen = Host("tap MainMenu.btn_Start", "wait 1.5", "look");
+        Assert.Contains("state Ingame", seen);
+        Assert.True(Gamelogic.Instance.FroggyMaxHeight > 1000);
+
+        seen = Host("left", "wait 12", "look");
+        Assert.Contains("state End", seen);
+        Assert.Contains("screen EndgameScreen", seen);
+        int score = (int)Gamelogic.Instance.FroggyMaxHeight;
+        Assert.Equal(score.ToString(), Score(seen, "lbl_DistScore"));
+
+        seen = Host("tap EndgameScreen.btn_Next", "wait 2", "look");
+        Assert.Contains("state Start", seen);
+        Assert.Contains("screen MainMenu", seen);
+        Assert.DoesNotContain("screen EndgameScreen", seen);
+        Assert.Equal(score.ToString(), Score(seen, "lbl_HSScore"));
+        Assert.Equal(score, (int)SecurePlayerPrefs.GetFloat(Froggy.CurrentTheme.Id.ToString(), 0));
+
+        seen = Host("tap MainMenu.btn_Start", "wait 0.5", "look");
+        Assert.Contains("state Ingame", seen);
+    }
+
+    [Fact]
+    public void FallenCharacterIsOfferedSaveMeAndGemsBringItBack()
+    {
+        Host("tap MainMenu.btn_Start", "wait 1");
+        Froggy.Gems = 3;
+        Froggy.Position = Froggy.Position + Vector3.down * 3000;
+        string seen = Host("wait 0.5", "tap IngameHud.btn_SaveMe", "wait 0.2", "look");
+        Assert.Contains("state Ingame", seen);
+        Assert.Equal(2, (int)Froggy.Gems);
+        Assert.False(Froggy.Died);
+        Assert.True(Froggy.Rocket);
+        Assert.True(Froggy.Velocity.y > 0);
+    }
+
+    [Fact]
+    public void LandingClimbsFallingEndsAndTheEndScreenCountsDistanceAndCoins()
+    {
+        Host("tap MainMenu.btn_Start");
+        Assert.True(RunUntil(() => Froggy.Velocity.y < 0));
+        float before = Gamelogic.Instance.FroggyMaxHeight;
+        Platform(PlatformControllers.Normal, Froggy.Position + Vector3.down * 60);
+        Assert.True(RunUntil(() => Froggy.Velocity.y > 0, 1));
+        Assert.True(RunUntil(() => Froggy.Velocity.y <= 0, 1));
+        Assert.True(Gamelogic.Instance.FroggyMaxHeight > before + 200);
+
+        ItemOnFroggy(IngameItemTypes.Coin);
+        EngineHost.RunFor(0.2f, 1f / 30f);
+        int coins = int.Parse(Gamelogic.Instance.collectedCoinCount);
+        Assert.True(coins >= 1);
+
+        Froggy.Position = Froggy.Position + Vector3.down * 3000;
+        Assert.True(RunUntil(() => Gamelogic.Instance.GameState == eGameState.End, 5));
+        string seen = Host("wait 4", "look");
+        Assert.Equal(((int)Gamelogic.Instance.FroggyMaxHeight).ToString(), Score(seen, "lbl_DistScore"));
+        Assert.Equal(coins.ToString(), Score(seen, "lbl_CoinScore"));
+    }
+
+    [Fact]
+    public void CareerGoalMetByItsEventIsCompleted()
+    {
+        Host();
+        Froggy.ChallangeTickets = 2;
+        Gamelogic.Instance.SetMap(1);
+        Gamelogic.Instance.StartFroggy(false);
+        GoalData goals = Gamelogic.Instance.CurrentMapGoals;
+        Assert.False(goals.isFirstGoalCompletedNow);
+
+        Gamelogic.Instance.CheckEvent(goals.firstGoal, Mathf.Max(1, goals.firstGoalParam));
+        Assert.True(goals.isFirstGoalCompletedNow);
+        Assert.True(Gamelogic.Instance.GetMapGoals(1).isFirstGoalCompletedEarlier);
+        BackToEndless();
+    }
+
+    [Fact]
+    public void PlatformsBounceBreakKillOrUseTheShield()
+    {
+        Host();
+        int jumps = MissionSystem.MissionsById[23].Progress;
+        var normal = Platform(PlatformControllers.Normal, new Vector3(0, 2000, 0));
+        FallOnto(normal);
+        EngineHost.Step(1f / 30f);
+        Assert.Equal(Mathf.Sqrt(Froggy.GetJumpHeight(JumpModes.Normal, 0) * 2 * -Physics.gravity.y), Froggy.Velocity.y, 1);
+        Assert.Equal(jumps + 1, (int)MissionSystem.MissionsById[23].Progress);
+
+        var breaking = Platform(PlatformControllers.Breaking, new Vector3(0, 3000, 0));
+        FallOnto(breaking);
+        EngineHost.Step(1f / 30f);
+        Assert.True(Froggy.Velocity.y > 0);
+        Assert.Equal(BreakStates.Jumping, breaking.BreakState);
+        Assert.False(breaking.Collider.enabled);
+        Assert.True(RunUntil(() => breaking.Recicled, 2));
+
+        var spike = Platform(PlatformControllers.Spike, new Vector3(0, 4000, 0));
+        Assert.True(Froggy.AddShield());
+        FallOnto(spike);
+        EngineHost.Step(1f / 30f);
+        Assert.Equal(0, (int)Froggy.ShieldCount);
+        Assert.False(Froggy.Died);
+        Assert.True(Froggy.Velocity.y > 0);
+
+        FallOnto(spike);
+        EngineHost.Step(1f / 30f);
+        Assert.True(Froggy.Died);
+    }
+
+    [Fact]
+    public void RocketLiftsForItsTimeThenEnds()
+    {
+        Host("tap MainMenu.btn_Start", "wait 0.5");
+        Froggy.RestoreRockets(1);
+        Assert.True(Froggy.UseRocket(false));
+        float from = Froggy.Position.y;
+        EngineHost.RunFor(2f, 1f / 30f);
+        Assert.True(Froggy.Rocket);
+        Assert.True(Froggy.Position.y > from + 3000);
+        Assert.True(RunUntil(() => !Froggy.Rocket, 2));
+        Assert.Null((object)Froggy.Rocket);
+    }
+
+    [Fact]
+    public void PickupsGiveWhatTheyHold()
+    {
+        Host();
+        Froggy.Reset();
+        int coins = Froggy.Coins, gems = Froggy.Gems, tickets = Froggy.ChallangeTickets, rolls = Froggy.SlotMachineCoins;
+        foreach (var type in new[] { IngameItemTypes.Coin, IngameItemTypes.Ruby, IngameItemTypes.Gem, IngameItemTypes.Rocket, IngameItemTypes.Shield,
+                                     IngameItemTypes.CoinMagnet, IngameItemTypes.Parachute, IngameItemTypes.Net, IngameItemTypes.MsyteryBox,
+                                     IngameItemTypes.ChallengeTicket, IngameItemTypes.CollectionItem })
+            ItemOnFroggy(type);
+        EngineHost.RunFor(0.2f, 1f / 30f);
+
+        Assert.Equal(coins + 6, (int)Froggy.Coins);
+        Assert.Equal(gems + 1, (int)Froggy.Gems);
+        Assert.Equal(tickets + 1, (int)Froggy.ChallangeTickets);
+        Assert.Equal(rolls + 1, (int)Froggy.SlotMachineCoins);
+        Assert.Equal(1, (int)Froggy.RocketCount);
+        Assert.Equal(1, (int)Froggy.ShieldCount);
+        Assert.True(Froggy.Magnet && Froggy.Parachute && Froggy.Net);
+        Assert.Single(Froggy.CurrentTheme.CollectedCollectionItemIds);
+
+        ItemOnFroggy(IngameItemTypes.Balloon);
+        EngineHost.RunFor(0.2f, 1f / 30f);
+        Assert.True(Froggy.Balloon);
+    }
+
+    [Fact]
+    public void PauseContinuesAfterTheCountdownOrGoesBackToTheMenu()
+    {
+        string seen = Host("tap MainMenu.btn_Start", "wait 1", "tap IngameHud.btn_Pause", "wait 1", "look");
+        Assert.Contains("screen PauseScreen", seen);
+        Assert.Equal(0f, Time.timeScale);
+
+        seen = Host("tap PauseScreen.btn_Continue", "wait 1", "look");
+        Assert.Contains("lbl_321: 2", seen);
+        seen = Host("wait 2.5", "look");
+        Assert.Equal(1f, Time.timeScale);
+        Assert.DoesNotContain("screen PauseScreen", seen);
+        Assert.Contains("state Ingame", seen);
+
+        seen = Host("tap IngameHud.btn_Pause", "wait 0.5", "tap PauseScreen.btn_Menu", "wait 1", "look");
+        Assert.Contains("state Start", seen);
+        Assert.Contains("screen MainMenu", seen);
+        Assert.DoesNotContain("screen PauseScreen", seen);
+    }
+
+    [Fact]
+    public void PausedCareerRoundRestartsForATicketOrGoesToTheMap()
+    {
+        Host();
+        Froggy.ChallangeTickets = 5;
+        Gamelogic.Instance.SetMap(1);
+        Gamelogic.Instance.StartFroggy(false);
+        string seen = Host("wait 0.5", "tap IngameHud.btn_Pause", "tap PauseScreen.btn_Restart", "wait 1.7", "look");
+        Assert.Contains("state Ingame", seen);
+        Assert.Equal(3, (int)Froggy.ChallangeTickets);
+        Assert.Equal(ChallangeModes.Career, Froggy.CurrentTheme.CurrentMode);
+
+        seen = Host("tap IngameHud.btn_Pause", "tap PauseScreen.btn_Map", "wait 2", "look");
+        Assert.Contains("state Start", seen);
+        Assert.Contains("screen StarMapGui", seen);
+        BackToEndless();
+    }
+}
