@@ -57,7 +57,8 @@ public class ProgressTests : Game
         UnityEngine.Random.seed = 3;
         Host("tap WelcomePopup.btn_Ok", "tap MainMenu.btn_Start", "wait 1");
         Froggy.SlotMachineCoins += 1; // as a mystery box pickup does
-        Assert.True(RunUntil(() => Live<SlotMachineGui>() != null, 30f)); // the frog falls and the round ends
+        Froggy.Position = Froggy.Position + Vector3.down * 3000; // the frog falls below the view
+        Assert.True(RunUntil(() => Live<SlotMachineGui>() != null, 30f)); // and the round ends
         Assert.Contains("lbl_Info: 1 spins left", Host("wait 3.5", "look"));
 
         int purse = Froggy.Coins + Froggy.Gems + Froggy.ChallangeTickets;
@@ -96,6 +97,7 @@ public class ProgressTests : Game
     {
         Host();
         TutorialManager.Instance.CompleteSM();
+        Froggy.ChallangeTickets = 0; // below the giving limit, whatever other tests left
         ItemSpawnManager.LastChallengeTicketGivingTime = DateTime.UtcNow - TimeSpan.FromMinutes(31);
         int tickets = Froggy.ChallangeTickets;
         Host("wait 0.5");

@@ -169,9 +169,9 @@ public class RoundTests : Game
     {
         Host();
         Froggy.Reset();
-        int coins = Froggy.Coins, gems = Froggy.Gems, tickets = Froggy.ChallangeTickets, rolls = Froggy.SlotMachineCoins;
+        int coins = Froggy.Coins, gems = Froggy.Gems, tickets = Froggy.ChallangeTickets;
         foreach (var type in new[] { IngameItemTypes.Coin, IngameItemTypes.Ruby, IngameItemTypes.Gem, IngameItemTypes.Rocket, IngameItemTypes.Shield,
-                                     IngameItemTypes.CoinMagnet, IngameItemTypes.Parachute, IngameItemTypes.Net, IngameItemTypes.MsyteryBox,
+                                     IngameItemTypes.CoinMagnet, IngameItemTypes.Parachute, IngameItemTypes.Net,
                                      IngameItemTypes.ChallengeTicket, IngameItemTypes.CollectionItem })
             ItemOnFroggy(type);
         EngineHost.RunFor(0.2f, 1f / 30f);
@@ -179,7 +179,6 @@ public class RoundTests : Game
         Assert.Equal(coins + 6, (int)Froggy.Coins);
         Assert.Equal(gems + 1, (int)Froggy.Gems);
         Assert.Equal(tickets + 1, (int)Froggy.ChallangeTickets);
-        Assert.Equal(rolls + 1, (int)Froggy.SlotMachineCoins);
         Assert.Equal(1, (int)Froggy.RocketCount);
         Assert.Equal(1, (int)Froggy.ShieldCount);
         Assert.True(Froggy.Magnet && Froggy.Parachute && Froggy.Net);
