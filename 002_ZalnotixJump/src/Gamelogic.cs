@@ -252,6 +252,7 @@ public class Gamelogic : MonoBehaviour
 
         if ((MenuManager.Instance.MenuMask & Screens.MainMenu) == Screens.Empty)
             MenuManager.Instance.MenuMask = Screens.MainMenu;
+        MenuManager.RunAction<MainMenu>(Screens.MainMenu, m => m.DoStartStuff());
 
         MissionSystem.ReportProgresses();
     }
@@ -846,6 +847,7 @@ public class Gamelogic : MonoBehaviour
             ItemSpawnManager.GemRushBarChargeValue += score;
         }
         Froggy.Save();
+        backgroundManager.AddEndBG("end");
 
         MenuManager.Instance.MenuMask = Screens.EndgameScreen;
         EndgameScreen screen = MenuManager.GetMenu<EndgameScreen>(Screens.EndgameScreen);
