@@ -1,4 +1,4 @@
-// Stand-in for the game's about screen: a title, the about text and a close button.
+// About screen: a title, the about text and a close button.
 using System;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Stand-in for the game's AchievementPlatform: a milestone platform whose landing celebrates with the theme's effect for it (CelebEffectPlayer, stopped by the end screen).
+// AchievementPlatform: a milestone platform whose landing celebrates with the theme's effect for it (CelebEffectPlayer, stopped by the end screen).
 using UnityEngine;
 
 public class AchievementPlatform : NormalPlatform

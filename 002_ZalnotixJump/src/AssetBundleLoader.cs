@@ -1,4 +1,4 @@
-// Stand-in for the game's AssetBundleLoader: opens a named bundle folder under the streaming assets on the next frame, caches it and calls every waiting IBundleContract back.
+// AssetBundleLoader: opens a named bundle folder under the streaming assets on the next frame, caches it and calls every waiting IBundleContract back.
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Stand-in for the game's BackgroundAnimDef: one animated background element of a theme, given by the objects it uses.
+// BackgroundAnimDef: one animated background element of a theme, given by the objects it uses.
 using System.Xml;
 
 public class BackgroundAnimDef

@@ -1,4 +1,4 @@
-// Stand-in for the game's BackgroundObjectLoader: builds queued FJ objects a few per frame, reports each one, then reports completion.
+// BackgroundObjectLoader: builds queued FJ objects a few per frame, reports each one, then reports completion.
 using System;
 using System.Collections.Generic;
 

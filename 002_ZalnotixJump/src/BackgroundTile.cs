@@ -1,4 +1,4 @@
-// Stand-in for the game's BackgroundTile: one pooled background row tile of BackgroundManager (its layer, height band, object or sprite, and the top of its row).
+// BackgroundTile: one pooled background row tile of BackgroundManager (its layer, height band, object or sprite, and the top of its row).
 using UnityEngine;
 
 public class BackgroundTile

@@ -1,4 +1,4 @@
-// Stand-in for the game's BalloonPowerup: floats the character slowly upward for its time, then gives gravity back.
+// BalloonPowerup: floats the character slowly upward for its time, then gives gravity back.
 using UnityEngine;
 
 public class BalloonPowerup : MonoBehaviour

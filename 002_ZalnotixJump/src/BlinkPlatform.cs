@@ -1,4 +1,4 @@
-// Stand-in for the game's BlinkPlatform: a platform that is there for its blink time, then gone for as long, over and over; it only bears the character while shown.
+// BlinkPlatform: a platform that is there for its blink time, then gone for as long, over and over; it only bears the character while shown.
 using UnityEngine;
 
 public class BlinkPlatform : NormalPlatform

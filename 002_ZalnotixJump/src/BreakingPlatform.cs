@@ -1,4 +1,4 @@
-// Stand-in for the game's BreakingPlatform: gives one normal jump, then breaks (BreakStates Jumping, then breaking) and goes back to the pool.
+// BreakingPlatform: gives one normal jump, then breaks (BreakStates Jumping, then breaking) and goes back to the pool.
 using System.Collections;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Stand-in for the game's BundleResourceLoader: loads a named asset of a given type from an AssetBundle on the next frame and calls the IBundleContract back.
+// BundleResourceLoader: loads a named asset of a given type from an AssetBundle on the next frame and calls the IBundleContract back.
 using System;
 using System.Collections;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Stand-in for the game's ChallangeMode: one challenge mode of a theme, open once its unlocking mission is completed.
+// ChallangeMode: one challenge mode of a theme, open once its unlocking mission is completed.
 using System.Xml;
 
 public class ChallangeMode

@@ -1,4 +1,4 @@
-// Stand-in for the game's challenge ticket pickup: one ticket added to the player's challenge tickets.
+// Challenge ticket pickup: one ticket added to the player's challenge tickets.
 public sealed class ChallengeTicketIngameItem : IngameItemBase
 {
     const int TicketObjectId = 5199;

@@ -1,4 +1,4 @@
-// Stand-in for the game's coin pickup: a coin (or a ruby worth more) added to the player's coins, doubled by the DoubleCoins feature, flying to the HUD's coin counter.
+// Coin pickup: a coin (or a ruby worth more) added to the player's coins, doubled by the DoubleCoins feature, flying to the HUD's coin counter.
 public sealed class CoinIngameItem : IngameItemBase
 {
     const int CoinObjectId = 829;

@@ -1,4 +1,4 @@
-// Stand-in for the game's CoinMagnetPowerup: for its time, pulls the coins in range toward the character.
+// CoinMagnetPowerup: for its time, pulls the coins in range toward the character.
 using UnityEngine;
 
 public class CoinMagnetPowerup : MonoBehaviour

@@ -1,4 +1,4 @@
-// Stand-in for the game's collection piece pickup: a not yet collected piece of the current theme's collection puzzle, added to it when picked.
+// Collection piece pickup: a not yet collected piece of the current theme's collection puzzle, added to it when picked.
 using System.Collections.Generic;
 
 public sealed class CollectionIngameItem : IngameItemBase

@@ -1,4 +1,4 @@
-// Stand-in for the game's CommunicationBaseHandlers: turns a finished WWWRequest into its caller's typed callback with a success flag.
+// CommunicationBaseHandlers: turns a finished WWWRequest into its caller's typed callback with a success flag.
 using System;
 using CustomLitJson;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Stand-in for the game's Consumable: a shop item bought in any number and used up, locked until its mission is completed.
+// Consumable: a shop item bought in any number and used up, locked until its mission is completed.
 using System.Xml;
 
 public class Consumable : Item

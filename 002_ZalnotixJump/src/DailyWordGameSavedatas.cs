@@ -1,4 +1,4 @@
-// Stand-in for the game's DailyWordGameSavedatas: the daily word game's SecurePlayerPrefs keys, each used by its name.
+// DailyWordGameSavedatas: the daily word game's SecurePlayerPrefs keys, each used by its name.
 
 public enum DailyWordGameSavedatas
 {

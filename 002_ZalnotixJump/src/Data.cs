@@ -1,4 +1,4 @@
-// Stand-in for the game's Data: the base of the per-platform data a platform controller keeps on its PlatformBase.
+// Data: the base of the per-platform data a platform controller keeps on its PlatformBase.
 
 public class Data
 {

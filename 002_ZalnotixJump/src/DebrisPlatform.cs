@@ -1,4 +1,4 @@
-// Stand-in for the game's DebrisPlatform: falling debris that kills the character on contact unless a rocket smashes it or a shield is used up; a close pass counts as a near miss.
+// DebrisPlatform: falling debris that kills the character on contact unless a rocket smashes it or a shield is used up; a close pass counts as a near miss.
 using UnityEngine;
 
 public class DebrisPlatform : PlatformController

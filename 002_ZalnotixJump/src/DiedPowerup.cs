@@ -1,4 +1,4 @@
-// Stand-in for the game's DiedPowerup: the death fall; the character hops a little and drops through the platforms until the round ends.
+// DiedPowerup: the death fall; the character hops a little and drops through the platforms until the round ends.
 using UnityEngine;
 
 public class DiedPowerup : MonoBehaviour

@@ -1,4 +1,4 @@
-// Stand-in for the game's EnhanceCharacterJoint: keeps a ragdoll bone on its joint anchor while physics drives it, so the joint cannot stretch apart.
+// EnhanceCharacterJoint: keeps a ragdoll bone on its joint anchor while physics drives it, so the joint cannot stretch apart.
 using UnityEngine;
 
 public class EnhanceCharacterJoint : MonoBehaviour

@@ -1,4 +1,4 @@
-// Stand-in for the game's Feature: one Items.Features type with its value, as a passive item grants it.
+// Feature: one Items.Features type with its value, as a passive item grants it.
 using System;
 using System.Globalization;
 using System.Xml;

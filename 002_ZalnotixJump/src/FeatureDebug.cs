@@ -1,4 +1,4 @@
-// Stand-in for the game's FeatureDebug: a debug switch toggled from the test scene.
+// FeatureDebug: a debug switch toggled from the test scene.
 using UnityEngine;
 
 public static class FeatureDebug

@@ -1,4 +1,4 @@
-// Stand-in for the game's FroggyItems: what the player owns, wears and has switched on, kept in its own save file.
+// FroggyItems: what the player owns, wears and has switched on, kept in its own save file.
 using System;
 using System.Collections.Generic;
 using System.Xml;

@@ -1,4 +1,4 @@
-// Stand-in for the game's Gamelogic: the round controller on the in-game camera (start platform, climbing, platforms from the level segments, death, results, career maps).
+// Gamelogic: the round controller on the in-game camera (start platform, climbing, platforms from the level segments, death, results, career maps).
 using System;
 using System.Collections;
 using System.Collections.Generic;

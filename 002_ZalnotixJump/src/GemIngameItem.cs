@@ -1,4 +1,4 @@
-// Stand-in for the game's gem pickup: gems added to the player's gems, doubled by the DoubleGems feature, flying to the HUD's gem counter.
+// Gem pickup: gems added to the player's gems, doubled by the DoubleGems feature, flying to the HUD's gem counter.
 public sealed class GemIngameItem : IngameItemBase
 {
     const int GemObjectId = 832;

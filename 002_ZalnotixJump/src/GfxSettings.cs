@@ -1,4 +1,4 @@
-// Stand-in for the game's GfxSettings: device class and texture qualities used to pick assets and speeds.
+// GfxSettings: device class and texture qualities used to pick assets and speeds.
 using UnityEngine;
 using ZalnotixJump;
 

@@ -1,4 +1,4 @@
-// Stand-in for the game's GoalData: the three goals of a career map with their parameters and completion flags.
+// GoalData: the three goals of a career map with their parameters and completion flags.
 
 /// <summary>
 /// Defaults match a pattern file without goal attributes. "Earlier" flags come from saved

@@ -1,4 +1,4 @@
-// Stand-in for the game's store list row: one product's title, description, price and picture, bought through PopupManager.BuyProduct.
+// Store list row: one product's title, description, price and picture, bought through PopupManager.BuyProduct.
 using System;
 using UnityEngine;
 using ZalnotixJump;

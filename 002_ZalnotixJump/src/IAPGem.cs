@@ -1,4 +1,4 @@
-// Stand-in for the game's gem store panel: the gem packs as IAPField rows, beside IAPCoin.
+// Gem store panel: the gem packs as IAPField rows, beside IAPCoin.
 using UnityEngine;
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// Stand-in for the game's gem store overlay: a gem pack page and a free gems page, switched by tabs; OnBack runs when it closes.
+// Gem store overlay: a gem pack page and a free gems page, switched by tabs; OnBack runs when it closes.
 using System;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Stand-in for the game's challenge ticket store panel: the ticket packs as IAPField rows, beside IAPCoin.
+// Challenge ticket store panel: the ticket packs as IAPField rows, beside IAPCoin.
 using UnityEngine;
 using System.Collections.Generic;
 

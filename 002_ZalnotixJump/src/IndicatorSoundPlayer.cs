@@ -1,4 +1,4 @@
-// Stand-in for the game's IndicatorSoundPlayer: the HUD's looping warning sound for an item indicator, started and stopped every frame by IngameHud and only acting on a change.
+// IndicatorSoundPlayer: the HUD's looping warning sound for an item indicator, started and stopped every frame by IngameHud and only acting on a change.
 using System;
 
 [Serializable]

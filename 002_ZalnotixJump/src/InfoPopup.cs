@@ -1,4 +1,4 @@
-// Stand-in for the game's info popup: a message with a success or failure picture and one button that closes it.
+// Info popup: a message with a success or failure picture and one button that closes it.
 using System;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Stand-in for the game's IngameItemBase: the pickup behind a U3DIngameItem, with its linked object and what picking it up credits.
+// IngameItemBase: the pickup behind a U3DIngameItem, with its linked object and what picking it up credits.
 public abstract class IngameItemBase
 {
     protected readonly U3DIngameItem U3DObject;

@@ -1,4 +1,4 @@
-// Stand-in for the game's IngameItemFactory: builds the pickup behind a U3DIngameItem for its item type.
+// IngameItemFactory: builds the pickup behind a U3DIngameItem for its item type.
 using Items;
 
 public static class IngameItemFactory

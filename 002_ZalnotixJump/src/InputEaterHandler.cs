@@ -1,4 +1,4 @@
-// Stand-in for the game's InputEaterHandler: hands out the one full-screen InputEater (Resources prefab "InputEater") that dims and blocks input behind popups.
+// InputEaterHandler: hands out the one full-screen InputEater (Resources prefab "InputEater") that dims and blocks input behind popups.
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Stand-in for the game's JumpMotionBlur: blurs the character's clothes while it shoots upward fast and removes the blur when it slows down.
+// JumpMotionBlur: blurs the character's clothes while it shoots upward fast and removes the blur when it slows down.
 using UnityEngine;
 
 public class JumpMotionBlur : MonoBehaviour

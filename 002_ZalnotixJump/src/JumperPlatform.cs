@@ -1,4 +1,4 @@
-// Stand-in for the game's JumperPlatform: a springy platform giving a middle jump, counted for the jumper goal.
+// JumperPlatform: a springy platform giving a middle jump, counted for the jumper goal.
 public class JumperPlatform : NormalPlatform
 {
     public JumperPlatform() : base(PlatformControllers.Jumper)

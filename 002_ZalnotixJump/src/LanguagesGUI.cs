@@ -1,4 +1,4 @@
-// Stand-in for the game's language screen: one row per Localizer language; a tap switches and saves the language and re-reads the labels.
+// Language screen: one row per Localizer language; a tap switches and saves the language and re-reads the labels.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Stand-in for the game's achievement row: level, goal text with progress, gem reward, and a claim button once completed.
+// Achievement row: level, goal text with progress, gem reward, and a claim button once completed.
 using UnityEngine;
 
 public class LiAchievment : MonoBehaviour

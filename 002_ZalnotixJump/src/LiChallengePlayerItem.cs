@@ -1,4 +1,4 @@
-// Stand-in for the game's challenge friend row: the friend's name and picture with a tick that toggles the selection.
+// Challenge friend row: the friend's name and picture with a tick that toggles the selection.
 using System;
 using UnityEngine;
 

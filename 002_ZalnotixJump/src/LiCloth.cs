@@ -1,4 +1,4 @@
-// Stand-in for the game's clothing set row: the set's picture with a selected state; a tap reports the row.
+// Clothing set row: the set's picture with a selected state; a tap reports the row.
 using System;
 using UnityEngine;
 using ZalnotixJump;

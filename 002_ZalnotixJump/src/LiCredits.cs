@@ -1,4 +1,4 @@
-// Stand-in for the game's credits row: a role title over the names, one per line.
+// Credits row: a role title over the names, one per line.
 using UnityEngine;
 
 public class LiCredits : MonoBehaviour

@@ -1,4 +1,4 @@
-// Stand-in for the game's slot machine prize list row: two prizes side by side, each a picture and a label.
+// Slot machine prize list row: two prizes side by side, each a picture and a label.
 using System;
 using UnityEngine;
 using ZalnotixJump;

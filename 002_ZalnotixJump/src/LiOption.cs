@@ -1,4 +1,4 @@
-// Stand-in for the game's options list row: marks a row prefab whose UIButton sits on the root or among its children.
+// Options list row: marks a row prefab whose UIButton sits on the root or among its children.
 using UnityEngine;
 
 public class LiOption : MonoBehaviour

@@ -1,4 +1,4 @@
-// Stand-in for the game's slot machine reel cell: one reward's picture and amount; WonIt lights the cell.
+// Slot machine reel cell: one reward's picture and amount; WonIt lights the cell.
 using System;
 using UnityEngine;
 using ZalnotixJump;

@@ -1,4 +1,4 @@
-// Stand-in for the game's star map content: a planet on each anchor with its stars and lock state; a planet tap selects its map.
+// Star map content: a planet on each anchor with its stars and lock state; a planet tap selects its map.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

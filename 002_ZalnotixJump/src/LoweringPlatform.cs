@@ -1,4 +1,4 @@
-// Stand-in for the game's LoweringPlatform: a platform that sinks a step under each landing.
+// LoweringPlatform: a platform that sinks a step under each landing.
 using System.Collections;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Stand-in for the game's MotionBlurInterpolate: easing helpers used by MotionBlur.
+// MotionBlurInterpolate: easing helpers used by MotionBlur.
 public static class MotionBlurInterpolate
 {
     public enum EaseType

@@ -1,4 +1,4 @@
-// Stand-in for the game's mystery box pickup: one more slot machine roll for the round (Froggy.SlotMachineCoins).
+// Mystery box pickup: one more slot machine roll for the round (Froggy.SlotMachineCoins).
 public sealed class MysteryBoxIngameItem : IngameItemBase
 {
     const int MysteryBoxObjectId = 1085;

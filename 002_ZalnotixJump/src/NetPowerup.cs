@@ -1,4 +1,4 @@
-// Stand-in for the game's NetPowerup: a net across the track at the bottom of the view that catches the falling character once with a big jump, for its time; with NetMajorUpgrade its collider also collects items.
+// NetPowerup: a net across the track at the bottom of the view that catches the falling character once with a big jump, for its time; with NetMajorUpgrade its collider also collects items.
 using UnityEngine;
 
 public class NetPowerup : MonoBehaviour

@@ -1,4 +1,4 @@
-// Stand-in for the game's NormalPlatform: a plain platform that bounces the falling character with a normal jump; the simple bouncing platforms build on it.
+// NormalPlatform: a plain platform that bounces the falling character with a normal jump; the simple bouncing platforms build on it.
 using UnityEngine;
 
 public class NormalPlatform : PlatformController

@@ -1,4 +1,4 @@
-// Stand-in for the game's OneTouchPlatform: bears one jump and then vanishes like a breaking platform.
+// OneTouchPlatform: bears one jump and then vanishes like a breaking platform.
 public class OneTouchPlatform : BreakingPlatform
 {
     public OneTouchPlatform() : base(PlatformControllers.OneTouch)

@@ -1,4 +1,4 @@
-// Stand-in for the game's ParachutePowerup: caps the character's falling speed for its time.
+// ParachutePowerup: caps the character's falling speed for its time.
 using UnityEngine;
 
 public class ParachutePowerup : MonoBehaviour

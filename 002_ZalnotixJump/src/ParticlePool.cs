@@ -1,4 +1,4 @@
-// Stand-in for the game's ParticlePool: parked ParticleSystem copies per particle type and index, copied from the given prefab when none is free.
+// ParticlePool: parked ParticleSystem copies per particle type and index, copied from the given prefab when none is free.
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Stand-in for the game's PatternEditor: the pattern tool's platform prefab per controller type, kept on the scene's "Patterns" object.
+// PatternEditor: the pattern tool's platform prefab per controller type, kept on the scene's "Patterns" object.
 using System;
 using UnityEngine;
 

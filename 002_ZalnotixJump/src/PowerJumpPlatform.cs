@@ -1,4 +1,4 @@
-// Stand-in for the game's PowerJumpPlatform: a power jumper giving a big jump, counted for the jumper goal.
+// PowerJumpPlatform: a power jumper giving a big jump, counted for the jumper goal.
 public class PowerJumpPlatform : NormalPlatform
 {
     public PowerJumpPlatform() : base(PlatformControllers.PowerJumper)

@@ -1,4 +1,4 @@
-// Stand-in for the game's powerup pickups (coin magnet, balloon, parachute, net) and the deadly pickup: each starts its powerup on the character at once.
+// Powerup pickups (coin magnet, balloon, parachute, net) and the deadly pickup: each starts its powerup on the character at once.
 public sealed class PowerupIngameItem : IngameItemBase
 {
     readonly IngameItemTypes type;

@@ -1,4 +1,4 @@
-// Stand-in for the game's ProtectedFloat: a float kept in memory as its bit pattern XOR-masked with a random per-instance key.
+// ProtectedFloat: a float kept in memory as its bit pattern XOR-masked with a random per-instance key.
 using System;
 
 /// <summary>

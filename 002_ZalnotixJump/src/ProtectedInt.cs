@@ -1,4 +1,4 @@
-// Stand-in for the game's ProtectedInt: an int kept in memory XOR-masked with a random per-instance key.
+// ProtectedInt: an int kept in memory XOR-masked with a random per-instance key.
 using System;
 
 /// <summary>

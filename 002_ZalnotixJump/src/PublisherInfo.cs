@@ -1,4 +1,4 @@
-// Stand-in for the game's PublisherInfo: ad locations, store ids and the ad-network open flag. Ids are placeholders like the other SDK keys.
+// PublisherInfo: ad locations, store ids and the ad-network open flag. Ids are placeholders like the other SDK keys.
 public static class PublisherInfo
 {
     public const string chartboostMainMenu = "Main Menu";

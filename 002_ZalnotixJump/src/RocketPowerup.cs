@@ -1,4 +1,4 @@
-// Stand-in for the game's RocketPowerup: carries the character straight up at rocket speed for its time (or to dest for the auto rocket), collecting items on the way, then falls back to a normal jump.
+// RocketPowerup: carries the character straight up at rocket speed for its time (or to dest for the auto rocket), collecting items on the way, then falls back to a normal jump.
 using UnityEngine;
 
 public class RocketPowerup : MonoBehaviour

@@ -1,4 +1,4 @@
-// Stand-in for the game's SecurePlayerPrefs: PlayerPrefs whose values are stored as FixKeyEncryptor text.
+// SecurePlayerPrefs: PlayerPrefs whose values are stored as FixKeyEncryptor text.
 using System;
 using System.Globalization;
 using UnityEngine;

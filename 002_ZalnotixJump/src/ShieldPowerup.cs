@@ -1,4 +1,4 @@
-// Stand-in for the game's ShieldPowerup: the short shield burst shown when a shield is used up, facing up against debris and down against spikes.
+// ShieldPowerup: the short shield burst shown when a shield is used up, facing up against debris and down against spikes.
 using UnityEngine;
 
 public class ShieldPowerup : MonoBehaviour

@@ -1,4 +1,4 @@
-// Stand-in for the game's shop panel: one LiUpFrogBase row per upgrade chain; a row tap buys the chain's next level.
+// Shop panel: one LiUpFrogBase row per upgrade chain; a row tap buys the chain's next level.
 using System.Collections.Generic;
 using UnityEngine;
 

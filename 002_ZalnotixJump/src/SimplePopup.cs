@@ -1,4 +1,4 @@
-// Stand-in for the game's consumable offer popup: shows one helper item with its price and buys it with coins or gems.
+// Consumable offer popup: shows one helper item with its price and buys it with coins or gems.
 using System;
 using UnityEngine;
 using ZalnotixJump;

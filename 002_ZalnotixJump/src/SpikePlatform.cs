@@ -1,4 +1,4 @@
-// Stand-in for the game's SpikePlatform: landing on the spikes kills the character unless a shield is used up, which gives a shielded jump instead.
+// SpikePlatform: landing on the spikes kills the character unless a shield is used up, which gives a shielded jump instead.
 public class SpikePlatform : NormalPlatform
 {
     public SpikePlatform() : base(PlatformControllers.Spike)

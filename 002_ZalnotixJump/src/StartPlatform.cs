@@ -1,4 +1,4 @@
-// Stand-in for the game's StartPlatform: the platform the character stands on in the menu; it gives the start jump during a round and shows the slot machine and free gem props in free play.
+// StartPlatform: the platform the character stands on in the menu; it gives the start jump during a round and shows the slot machine and free gem props in free play.
 public class StartPlatform : NormalPlatform
 {
     const string SlotMachineBone = "slotmachine";

@@ -1,4 +1,4 @@
-// Stand-in for the game's theme resource pickup: one unit of the current theme's resource, with the theme's own object and pickup sound.
+// Theme resource pickup: one unit of the current theme's resource, with the theme's own object and pickup sound.
 public sealed class ThemeResourceIngameItem : IngameItemBase
 {
     public ThemeResourceIngameItem(U3DIngameItem u3dItem) : base(u3dItem, Froggy.CurrentTheme.ResourceObjectId)

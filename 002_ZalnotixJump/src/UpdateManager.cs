@@ -1,4 +1,4 @@
-// Stand-in for the game's UpdateManager: the per-frame hub that drives IUpdateable/ILateUpdateable objects and one-off coroutines from one engine object.
+// UpdateManager: the per-frame hub that drives IUpdateable/ILateUpdateable objects and one-off coroutines from one engine object.
 using System;
 using System.Collections;
 using System.Collections.Generic;

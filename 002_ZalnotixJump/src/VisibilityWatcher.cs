@@ -1,4 +1,4 @@
-// Stand-in for the game's VisibilityWatcher: reports its renderer becoming visible or invisible to its Target.
+// VisibilityWatcher: reports its renderer becoming visible or invisible to its Target.
 using UnityEngine;
 
 public class VisibilityWatcher : MonoBehaviour

@@ -1,4 +1,4 @@
-// Stand-in for the game's VoiceMaker: names and paths of the player's recorded voices (read by VMCustomSoundProvider).
+// VoiceMaker: names and paths of the player's recorded voices (read by VMCustomSoundProvider).
 using System.IO;
 using UnityEngine;
 

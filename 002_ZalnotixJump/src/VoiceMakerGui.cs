@@ -1,4 +1,4 @@
-// Stand-in for the game's voice maker screen: only its frame (title and close); IsOpen is true while it exists.
+// Voice maker screen: only its frame (title and close); IsOpen is true while it exists.
 using System;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Stand-in for the game's wait popup: a dimmed "please wait" overlay shown while the store works, gone after its lifetime.
+// Wait popup: a dimmed "please wait" overlay shown while the store works, gone after its lifetime.
 using System;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Stand-in for the game's WordGameCharIngameItem: a letter of the daily word game, given to WordGame when picked and flying to the HUD's word.
+// WordGameCharIngameItem: a letter of the daily word game, given to WordGame when picked and flying to the HUD's word.
 public sealed class WordGameCharIngameItem : IngameItemBase
 {
     const int LetterObjectId = 1086;

@@ -1,4 +1,4 @@
-// Stand-in for the game's WormholeExitPlatform: landing on it inside the wormhole brings the character back out (clears Gamelogic.IsInWormhole) with a big jump.
+// WormholeExitPlatform: landing on it inside the wormhole brings the character back out (clears Gamelogic.IsInWormhole) with a big jump.
 public class WormholeExitPlatform : NormalPlatform
 {
     public WormholeExitPlatform() : base(PlatformControllers.WormholeExit)

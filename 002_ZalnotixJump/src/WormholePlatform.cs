@@ -1,4 +1,4 @@
-// Stand-in for the game's WormholePlatform: landing on it throws the character into the wormhole (Gamelogic.toWormhole); passing it by counts as avoiding it.
+// WormholePlatform: landing on it throws the character into the wormhole (Gamelogic.toWormhole); passing it by counts as avoiding it.
 public class WormholePlatform : NormalPlatform
 {
     public WormholePlatform() : base(PlatformControllers.Wormhole)

@@ -1,4 +1,4 @@
-// Stand-in for the game's FeatureDefaults: the base value of each feature before any passive item adds to it.
+// FeatureDefaults: the base value of each feature before any passive item adds to it.
 using System.Collections.Generic;
 
 namespace Items
