@@ -1,4 +1,4 @@
-// Stand-in for the game's Gamelogic: the round controller on the in-game camera (start platform, climbing, platforms from the level segments, death, results, career maps).
+// Gamelogic: the round controller on the in-game camera (start platform, climbing, platforms from the level segments, death, results, career maps).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -263,6 +263,7 @@ public class Gamelogic : MonoBehaviour
 
         if ((MenuManager.Instance.MenuMask & Screens.MainMenu) == Screens.Empty)
             MenuManager.Instance.MenuMask = Screens.MainMenu;
+        MenuManager.RunAction<MainMenu>(Screens.MainMenu, m => m.DoStartStuff());
 
         MissionSystem.ReportProgresses();
     }
@@ -857,6 +858,7 @@ public class Gamelogic : MonoBehaviour
             ItemSpawnManager.GemRushBarChargeValue += score;
         }
         Froggy.Save();
+        backgroundManager.AddEndBG("end");
 
         MenuManager.Instance.MenuMask = Screens.EndgameScreen;
         EndgameScreen screen = MenuManager.GetMenu<EndgameScreen>(Screens.EndgameScreen);
