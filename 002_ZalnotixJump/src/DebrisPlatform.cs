@@ -27,7 +27,8 @@ public class DebrisPlatform : PlatformController
 
     public override void Update(PlatformBase platform, float currentTime, float dTime)
     {
-        if (platform.BreakState != BreakStates.None)
+        // The splash warms the pool up before there is a character to fall past.
+        if (platform.BreakState != BreakStates.None || Froggy.FroggyObj == null)
             return;
 
         platform.Trans.position += Vector3.up * (Gamelogic.IsInWormhole ? ThemeStore.Shared.DebrisWormHoleFallSpeed : ThemeStore.Shared.DebrisNormalFallSpeed) * dTime;
