@@ -20,6 +20,7 @@ public class SplashScript : MonoBehaviour, IUpdateable {
                 if (loader == null && !loading)
                 {
                     Froggy.ResetCaches();
+                    ThemeStore.Shared.DisableCaches = false;
                     Application.LoadLevel(SceneToLoad);
                     if (froggy.SkeletonImpl != null) froggy.SkeletonImpl.StopAnimation();
                     loading = true;

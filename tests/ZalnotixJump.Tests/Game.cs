@@ -24,6 +24,9 @@ public abstract class Game : IDisposable
         typeof(SplashScript).GetField("firstStart", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
         typeof(TutorialManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(PopupManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null); // holds the reset engine's prefabs
+        // The store object is the reset engine's: the next test builds it anew, as the first start does, on empty product lists.
+        ((System.Collections.IDictionary)typeof(InAppPurchase).GetField("productIDs", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        InAppPurchase.paydProductIDs.Clear();
     }
 
     public void Dispose()
