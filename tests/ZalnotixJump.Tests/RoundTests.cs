@@ -122,6 +122,9 @@ public class RoundTests : Game
     public void PlatformsBounceBreakKillOrUseTheShield()
     {
         Host();
+        WaitsForNetwork = true;
+        Assert.True(RunUntil(() => MissionSystem.MissionsById.ContainsKey(23))); // once a run, from the server
+        WaitsForNetwork = false;
         int jumps = MissionSystem.MissionsById[23].Progress;
         var normal = Platform(PlatformControllers.Normal, new Vector3(0, 2000, 0));
         FallOnto(normal);
