@@ -498,7 +498,8 @@ public class Gamelogic : MonoBehaviour
         if (!segments.TryGetValue(group, out list))
         {
             list = new List<Pattern>();
-            for (Pattern p; (p = Pattern.Load(group.ToString(), list.Count.ToString())) != null; )
+            for (Pattern p; Resources.Load("Segments/" + group + "/" + list.Count, typeof(TextAsset)) != null
+                && (p = Pattern.Load(group.ToString(), list.Count.ToString())) != null; )
                 list.Add(p);
             segments.Add(group, list);
         }

@@ -27,6 +27,10 @@ public abstract class Game : IDisposable
         // The store object is the reset engine's: the next test builds it anew, as the first start does, on empty product lists.
         ((System.Collections.IDictionary)typeof(InAppPurchase).GetField("productIDs", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         InAppPurchase.paydProductIDs.Clear();
+        WaitsForNetwork = false; // a test class that waits for the server says so in its own constructor
+        // The update list outlives the engine: a login watchdog of an earlier test would time out this test's login.
+        foreach (var timer in ((System.Collections.Generic.List<IUpdateable>)typeof(UpdateManager).GetField("Updateables", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).FindAll(u => u is FBLoggingTimer))
+            UpdateManager.Unregister(timer);
     }
 
     public void Dispose()
