@@ -151,6 +151,23 @@ public static class FroggyItems
         return activeConsumables.Contains(id);
     }
 
+    /// <summary>
+    /// A used-up consumable's features count from the round's start (add) to its end.
+    /// </summary>
+    public static void SetRoundFeatures(Consumable item, bool add)
+    {
+        if (item.Features == null)
+            return;
+
+        foreach (var feature in item.Features)
+        {
+            if (add)
+                features[(int)feature.Type].AddItem(item, feature);
+            else
+                features[(int)feature.Type].RemItem(item);
+        }
+    }
+
     #endregion
 
     #region Clothing

@@ -59,6 +59,7 @@ public class Gamelogic : MonoBehaviour
 
     readonly List<PlatformBase> spawned = new List<PlatformBase>();
     readonly List<Pattern> course = new List<Pattern>();
+    readonly List<Consumable> helpersUsed = new List<Consumable>();
     readonly int[] goalCounts = new int[(int)eGoals.Max];
     int courseIdx;
     float courseHeight;
@@ -78,6 +79,7 @@ public class Gamelogic : MonoBehaviour
     int saveMePrice;
     bool dying;
     float dieTime;
+    bool autoRocket;
 
     int CollectedCoins { get { return Froggy.Coins - coinsAtStart; } }
 
@@ -188,6 +190,49 @@ public class Gamelogic : MonoBehaviour
         Froggy.Jump(JumpModes.Start);
         if (headStart)
             Froggy.SaveMeRocket();
+
+        // Helpers switched on in the shop are used up by an endless round: a head start rides a
+        // rocket up to the theme's low height (hyper: its mid height), the auto rocket is a rocket
+        // that fires by itself once the character falls, the others count their features.
+        if (track == ChallangeModes.Endless)
+        {
+            float headStartTo = 0;
+            if (UseHelper(ConsumableMapping.HeadStart))
+                headStartTo = Froggy.CurrentTheme.HeightLow;
+            if (UseHelper(ConsumableMapping.HyperHeadStart))
+                headStartTo = Froggy.CurrentTheme.HeightMid;
+            if (headStartTo > 0)
+                Froggy.SaveMeRocket(new Vector3(0, headStartTo - HeightOffset, 0));
+            autoRocket = UseHelper(ConsumableMapping.AutoRocket) && Froggy.AddRocket();
+            UseHelper(ConsumableMapping.DoubleCoins);
+            UseHelper(ConsumableMapping.RubyHighScores);
+        }
+    }
+
+    /// <summary>
+    /// A switched-on helper is used up: one fewer owned, switched off, its features counted until
+    /// the round ends.
+    /// </summary>
+    bool UseHelper(ConsumableMapping helper)
+    {
+        int id = (int)helper;
+        if (!FroggyItems.IsActive(id))
+            return false;
+
+        FroggyItems.AddConsumable(id, -1);
+        FroggyItems.Deactivate(id);
+        MissionSystem.IncrementProgress(MissionTypes.ConsumeItem, id, 1);
+        helpersUsed.Add(ItemStore.Consumables[id]);
+        FroggyItems.SetRoundFeatures(ItemStore.Consumables[id], true);
+        return true;
+    }
+
+    void EndHelpers()
+    {
+        foreach (Consumable helper in helpersUsed)
+            FroggyItems.SetRoundFeatures(helper, false);
+        helpersUsed.Clear();
+        autoRocket = false;
     }
 
     /// <summary>
@@ -271,6 +316,7 @@ public class Gamelogic : MonoBehaviour
         saveMePrice = SaveMeBasePrice;
         wormholeSegmentsLeft = 0;
         Array.Clear(goalCounts, 0, goalCounts.Length);
+        EndHelpers();
 
         // The start platform goes back to the pool once it leaves the view.
         if (!StartPlatform || StartPlatform.Recicled)
@@ -382,8 +428,22 @@ public class Gamelogic : MonoBehaviour
         // A character killed in view (spikes) counts as fallen after two seconds.
         if (Froggy.Died)
             dieTime += dt;
-        if (GameState == eGameState.Ingame && (pos.y < cam.position.y - half - 100 || dieTime > 2f))
+        if (GameState == eGameState.Ingame && (pos.y < cam.position.y - half - 100 || dieTime > 2f) && !AutoRocket(cam.position.y - half))
             FroggyFell();
+    }
+
+    /// <summary>
+    /// The auto rocket helper fires once instead of the fall, from the bottom of the view.
+    /// </summary>
+    bool AutoRocket(float bottom)
+    {
+        if (!autoRocket || !Froggy.UseRocket(true))
+            return false;
+
+        autoRocket = false;
+        Froggy.Position = new Vector3(Froggy.Position.x, bottom, 0);
+        Froggy.Velocity = Vector3.zero;
+        return true;
     }
 
     void LateUpdate()
@@ -645,7 +705,7 @@ public class Gamelogic : MonoBehaviour
     static readonly IngameItemTypes[] slotItems = {
         IngameItemTypes.WordGameCharacter, IngameItemTypes.Gem, IngameItemTypes.ChallengeTicket, IngameItemTypes.MsyteryBox,
         IngameItemTypes.Rocket, IngameItemTypes.Shield, IngameItemTypes.CoinMagnet, IngameItemTypes.Balloon,
-        IngameItemTypes.Parachute, IngameItemTypes.Net, IngameItemTypes.Resource
+        IngameItemTypes.Parachute, IngameItemTypes.Net, IngameItemTypes.Resource, IngameItemTypes.CollectionItem
     };
 
     static IngameItemTypes PickItem(ePatternGroup group, Vector3 pos)
@@ -831,6 +891,7 @@ public class Gamelogic : MonoBehaviour
         GameState = eGameState.End;
         ItemSpawnManager.EndSession();
         Froggy.IsKinematic = true;
+        EndHelpers();
 
         bool isHighScore = false;
         if (track == ChallangeModes.Endless)

@@ -139,6 +139,7 @@ public static class ItemSpawnManager
         SetItemSpawnChances(IngameItemTypes.Parachute,    	    new float[] {0,     0,      0,      0,      0,      0,      0,      0,    0});
         SetItemSpawnChances(IngameItemTypes.Net, 		        new float[] {0,     0,      0,      0.3f,   0.8f,   1,      0.6f,   0.1f, 0});
         SetItemSpawnChances(IngameItemTypes.Resource, 		    new float[] {0,     0.5f,     0.5f,     0.5f,     0.5f,     0.5f,     0.5f,     0.5f,     0.5f});
+        SetItemSpawnChances(IngameItemTypes.CollectionItem, 	new float[] {0,     0.5f,     0.5f,     0.5f,     0.5f,     0.5f,     0.5f,     0.5f,     0.5f});
     }
 
     public static ProtectedFloat IngameTime
@@ -315,6 +316,10 @@ public static class ItemSpawnManager
                 }
             case IngameItemTypes.CollectionItem:
                 {
+                    if (Froggy.CurrentTheme.GetCollectableIds().Count == 0)
+                        chance = 0;
+                    else
+                        chance = (byte)section > 8 ? 0 : itemSpawnChances[(byte)itemType, (byte)section];
 
                     break;
                 }

@@ -35,7 +35,8 @@ public class MainMenu : MonoBehaviour
                       btn_Ticket,
                       btn_Missions,
                       btn_Torunament,
-                      btn_Achievements;
+                      btn_Achievements,
+                      btn_Collections;
 
     public UIButton btn_Starmap, btn_Options, btn_MoreGames, btn_Left, btn_Right;
 
@@ -112,6 +113,7 @@ public class MainMenu : MonoBehaviour
     public GameObject pWeeklyT;
     public GameObject pWeeklyMission;
     public GameObject pAchievemntsGui;
+    public GameObject pCollections;
 
     #endregion
 
@@ -213,6 +215,7 @@ public class MainMenu : MonoBehaviour
             btn_Missions.controlIsEnabled =value;
             btn_Torunament.controlIsEnabled = value;
             btn_Achievements.controlIsEnabled = value;
+            btn_Collections.controlIsEnabled = value;
             btn_Left.controlIsEnabled = value;
             btn_Right.controlIsEnabled = value;
             btn_Starmap.controlIsEnabled = value;
@@ -264,8 +267,8 @@ public class MainMenu : MonoBehaviour
         
         // Each radio button's Data holds its slot on one side. Left: shop=left, clothes=midLeft,
         // coins=mid, gems=midRight, tickets=right. Right: missions=midLeft, achievements=mid,
-        // tournament=midRight. SwitchToPanel maps the same values back to prefabs, so the two
-        // mappings must be changed together.
+        // tournament=midRight, collections=right. SwitchToPanel maps the same values back to
+        // prefabs, so the two mappings must be changed together.
         btn_Shop.SetValueChangedDelegate(OnBtn_ShopValueChanged);
         btn_Shop.Data = eState.left;
         btn_Dresses.SetValueChangedDelegate(OnBtn_DressesValueChanged);
@@ -283,6 +286,8 @@ public class MainMenu : MonoBehaviour
         btn_Achievements.Data = eState.mid;
         btn_Torunament.SetValueChangedDelegate(OnBtn_TorunamentValueChanged);
         btn_Torunament.Data = eState.midRight;
+        btn_Collections.SetValueChangedDelegate(OnBtn_CollectionsValueChanged);
+        btn_Collections.Data = eState.right;
 
         btn_CloseLeft.SetInputDelegate(OnBtn_CloseLeftInput);
         btn_CloseRight.SetInputDelegate(OnBtn_CloseRightInput);
@@ -1080,6 +1085,10 @@ public class MainMenu : MonoBehaviour
                     AddPage(pWeeklyT, aRight);
                     GA_Froggy.TrackView(GA_Froggy.View.WeeklyTournament);
                     break;
+                case eState.right:
+                    lbl_RightTitle.Text = "COLLECTIONS".Localize();
+                    AddPage(pCollections, aRight);
+                    break;
                 #endregion
             }
         }
@@ -1193,6 +1202,7 @@ public class MainMenu : MonoBehaviour
 
         _nwm = WeeklyMissionClient.Instance.Evaluated == false ? 1 : 0;
         _twt = WeeklyTournament.Instance.Evaluated == false ? 1 : 0;
+        int _col = Froggy.CurrentTheme.IsCollectionCompleted() ? 1 : 0;
 
         #endregion
 
@@ -1200,8 +1210,9 @@ public class MainMenu : MonoBehaviour
 
         SetWMBadge(_nwm);
         SetWTBadge(_twt);
+        SetCollectionsBadge(_col);
 
-        SetRightBadge(MissionSystem.GetCompletedAchievementCount() + _nwm + _twt);
+        SetRightBadge(MissionSystem.GetCompletedAchievementCount() + _nwm + _twt + _col);
 
         #endregion
     }
@@ -1435,6 +1446,19 @@ public class MainMenu : MonoBehaviour
 
             SoundPlayer.Play(SoundPlayer.eGUISound.tap);
             HandleState(Right, eState.midRight);
+        }
+    }
+
+    private void OnBtn_CollectionsValueChanged(IUIObject obj)
+    {
+        UIRadioBtn btn = (UIRadioBtn)obj;
+        if (btn.Value)
+        {
+            if (rightState == eState.right)
+                btn.Value = false;
+
+            SoundPlayer.Play(SoundPlayer.eGUISound.tap);
+            HandleState(Right, eState.right);
         }
     }
 
