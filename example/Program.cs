@@ -43,6 +43,7 @@ public static class Program
             try { Run(line); }
             catch (Exception e) { Console.WriteLine("error: " + e.Message); }
         }
+        EngineHost.Quit();
         server.Stop();
         return 0;
     }
@@ -65,7 +66,14 @@ public static class Program
             EngineHost.RegisterScene(name, () => PrefabFile.Load(file));
         }
         Application.LoadLevel("Splash");
-        for (float t = 0f; t < 20f && Application.loadedLevelName != "ingame"; t += Frame) Step();
+        string funny = "";
+        for (float t = 0f; t < 20f && Application.loadedLevelName != "ingame"; t += Frame)
+        {
+            Step();
+            // The splash's funny texts, as the player reads them while the game loads.
+            foreach (SplashScript splash in UnityEngine.Object.FindObjectsOfType(typeof(SplashScript)))
+                if (splash.FunnyText && splash.FunnyText.Text != funny) Console.WriteLine("splash: " + (funny = splash.FunnyText.Text));
+        }
         Wait(1f);
     }
 
@@ -193,6 +201,9 @@ public static class Program
         {
             foreach (Transform t in mm.transform) if (t.localPosition.x > -5000f) shown.Add(t);
             if (GuiManagerExtra.ortoCam) foreach (Transform t in GuiManagerExtra.ortoCam.transform) shown.Add(t);
+            // Overlays the game puts in the world in front of the cameras (e.g. HowToPlay).
+            foreach (var go in EngineHost.AllObjects)
+                if (go.transform.parent == null && go.GetComponent<MonoBehaviour>() && go.GetComponentsInChildren<SpriteText>().Length > 0 && !go.GetComponent<GuiManagerExtra>()) shown.Add(go.transform);
             // Screens put beside the GUI camera (e.g. the round's slot machine) are shown too.
             var gui = GuiManagerExtra.ortoCam ? GuiManagerExtra.ortoCam.transform.parent : null;
             if (gui) foreach (Transform t in gui) if (t != mm.transform && t != GuiManagerExtra.ortoCam.transform) shown.Add(t);

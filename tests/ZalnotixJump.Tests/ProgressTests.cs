@@ -85,8 +85,10 @@ public class ProgressTests : Game
     [Fact]
     public void GemRushBarOpensItsFillPanelAndClosesIt()
     {
-        // The first tap may show the gem rush tutorial, whose target is the same button.
-        string seen = Host("tap MainMenu.btn_FillBar", "wait 1", "tap MainMenu.btn_FillBar", "wait 1", "look");
+        // The first tap shows the gem rush tutorial, whose target is the same button: its next tap opens the panel without
+        // instant fill (the tutorial is still up), so the panel is opened once more.
+        Host("tap MainMenu.btn_FillBar", "wait 1", "tap MainMenu.btn_FillBar", "wait 1", "tap GemRushFill.btn_Close", "wait 1");
+        string seen = Host("tap MainMenu.btn_FillBar", "wait 1", "look");
         Assert.Contains("lbl_Title: Gem rush", seen);
         Assert.Contains("[btn_InstantFill]: Fill now", seen);
         Assert.Contains("lbl_GemRushTapToOpen", Host("tap GemRushFill.btn_Close", "wait 1", "look"));
