@@ -118,6 +118,7 @@ public class GameCenterAdapter
 	{
 		if (State == eState.connected)
 		{
+			Social.ReportScore(score, leaderboardID, (success) => Debug.Log("GC score " + score + " to " + leaderboardID + ": " + success));
 		}
 	}
 	

@@ -62,6 +62,7 @@ public class OptionsGui : MonoBehaviour
 		btn_VM = AddOption(pLiVMItem);
 		btn_Rate = AddOption(pLiRateItem);
 		btn_Login = AddOption(pLiLoginItem);
+		btn_GC = AddOption(pLiGCItem);
 		btn_GooglePlay = AddOption(pLiGooglePlayItem);
 		btn_Feedback = AddOption(pLiFeedbackItem);
 		btn_Restore = AddOption(pLiRestoreItem);
@@ -73,6 +74,7 @@ public class OptionsGui : MonoBehaviour
 		btn_Rate.SetInputDelegate(OnBtn_RateInput);
 		btn_Feedback.SetInputDelegate(OnBtn_FeedbackInput);
 		btn_Login.SetInputDelegate(OnBtn_LoginInput);
+		btn_GC.SetInputDelegate(OnBtn_GCInput);
 		btn_GooglePlay.SetInputDelegate(OnBtn_GooglePlayInput);
 		btn_Restore.SetInputDelegate(OnBtn_RestoreInput);
 		btn_About.SetInputDelegate(OnBtn_AboutInput);
@@ -193,6 +195,7 @@ public class OptionsGui : MonoBehaviour
 			lbl_MON.Text = string.Empty;
 		}
 		btn_GooglePlay.Text = "ACHIEVEMENTS".Localize();
+		btn_GC.Text = "GAMECENTER".Localize();
 		refreshFBBtnState(Froggy.Friends.FBAdapter.State);
 	}
 
@@ -498,6 +501,8 @@ public class OptionsGui : MonoBehaviour
 		switch (ptr.evt)
 		{
 		case POINTER_INFO.INPUT_EVENT.TAP:
+			SoundPlayer.Play(SoundPlayer.eGUISound.tap);
+			Froggy.Friends.LoginToGameCenter();
 			break;
 		}
 	}

@@ -15,6 +15,7 @@ public class ThemeSelectGui : MonoBehaviour
 	public UIButton btn_Close;
 	
 	public UIScrollList sL_Themes;
+	public GameObject pLiThemeItem;
 	
 	public ThemeSectionGui themeSectionGui;
 	public GameObject themeSection;
@@ -27,6 +28,18 @@ public class ThemeSelectGui : MonoBehaviour
 		
 		// Set before OnThemeSelected so the section hands this handler down to its mode entries.
 		themeSectionGui.OnCloseThemeSelect = Back;
+		
+		// One row per theme; a tap shows that theme's section.
+		foreach (Theme theme in ThemeStore.Themes)
+		{
+			if (theme == null)
+				continue;
+			GameObject item = Instantiate(pLiThemeItem) as GameObject;
+			sL_Themes.AddItem(item);
+			poUpListItem row = item.GetComponent<poUpListItem>();
+			row.Set((int)theme.Id, theme.Name.Localize().ToUpper(), theme.Resources);
+			row.OnSelect = id => OnThemeSelected((ThemeIds)id);
+		}
 		
 		// Earth is shown straight away; a locked theme leaves the section hidden.
 		OnThemeSelected(ThemeIds.Earth);
