@@ -1,0 +1,63 @@
+using System;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+using Xunit;
+
+// Choosing another theme in the theme screen, and Game Center from the options, played through the host.
+public class ThemeTests : Game, IDisposable
+{
+    // The engine's statics outlive a test: the next one starts on Earth, signed in nowhere, as a fresh start does.
+    void IDisposable.Dispose()
+    {
+        if (Froggy.CurrentTheme.Id != ThemeIds.Earth)
+            Froggy.ChangeTheme(ThemeIds.Earth);
+        typeof(Froggy).GetProperty("Friends").SetValue(null, new FriendsService());
+        Social.localUser = new LocalPlayer();
+        WaitsForNetwork = false;
+        Dispose();
+    }
+
+    static bool InMenu()
+    {
+        return Application.loadedLevelName == "ingame" && MenuManager.GetMenu<MainMenu>(Screens.MainMenu) != null;
+    }
+
+    [Fact]
+    public void ChoosingMegapolisReloadsThroughTheSplashIntoARoundOnMegapolis()
+    {
+        string seen = Host("tap WelcomePopup.btn_Ok", "tap MainMenu.btn_ThemeSelect", "look");
+        Assert.Contains("lbl_Lvl: JURASSIC", seen);
+        seen = Host("tap poUpListItem[1].btn_Input", "look");
+        Assert.Contains("lbl_ThemeName: MEGAPOLIS", seen);
+
+        Host("tap ThemeModeGui[0].btn_Select");
+        Assert.True(RunUntil(() => Application.loadedLevelName == "Splash") && RunUntil(InMenu));
+        Assert.Equal(ThemeIds.Megapolis, Froggy.CurrentTheme.Id);
+
+        UnityEngine.Random.seed = 7;
+        seen = Host("tap MainMenu.btn_Start", "wait 1.5", "look");
+        Assert.Contains("state Ingame", seen);
+        Assert.True(Gamelogic.Instance.FroggyMaxHeight > 1000);
+    }
+
+    [Fact]
+    public void GameCenterLoginFromTheOptionsReportsTheRoundsScoreToItsLeaderboard()
+    {
+        Host("tap WelcomePopup.btn_Ok", "tap MainMenu.btn_Options");
+        string old = Environment.GetEnvironmentVariable(SignInSetting.Variable);
+        Environment.SetEnvironmentVariable(SignInSetting.Variable, "8801;Gina Frog;8802");
+        try { Host("tap OptionsGui.btn_GC"); }
+        finally { Environment.SetEnvironmentVariable(SignInSetting.Variable, old); }
+        WaitsForNetwork = true;
+        Assert.True(RunUntil(() => Froggy.Friends.GCAdapter.State == GameCenterAdapter.eState.connected));
+        Assert.Equal("Gina Frog", Froggy.Friends.GCAdapter.Me.DisplayName);
+
+        UnityEngine.Random.seed = 7;
+        string seen = Host("tap OptionsGui.btn_Close", "tap MainMenu.btn_Start", "wait 1.5", "left", "wait 12", "look");
+        Assert.Contains("state End", seen);
+        IScore[] scores = null;
+        Social.LoadScores(GameCenterAdapter.GetLeaderboardID(ThemeIds.Earth, ChallangeModes.Endless), s => scores = s);
+        Assert.True(RunUntil(() => scores != null));
+        Assert.Contains(scores, s => s.userID == "8801" && s.value == (int)Gamelogic.Instance.FroggyMaxHeight);
+    }
+}
