@@ -6,12 +6,17 @@ using Xunit;
 // Choosing another theme in the theme screen, and Game Center from the options, played through the host.
 public class ThemeTests : Game, IDisposable
 {
-    // The engine's statics outlive a test: the next one starts on Earth, signed in nowhere, as a fresh start does.
+    // The engine's statics outlive a test: the next one starts on Earth, signed in nowhere.
     void IDisposable.Dispose()
     {
         if (Froggy.CurrentTheme.Id != ThemeIds.Earth)
             Froggy.ChangeTheme(ThemeIds.Earth);
-        typeof(Froggy).GetProperty("Friends").SetValue(null, new FriendsService());
+        // The game has no Game Center logout: the session is dropped as a fresh start has none.
+        GameCenterAdapter gc = Froggy.Friends.GCAdapter;
+        typeof(GameCenterAdapter).GetProperty("Me").SetValue(gc, null);
+        typeof(GameCenterAdapter).GetProperty("State").SetValue(gc, GameCenterAdapter.eState.disconnected);
+        gc.Friends = null;
+        Froggy.Friends.Friends = null;
         Social.localUser = new LocalPlayer();
         WaitsForNetwork = false;
         Dispose();
@@ -59,5 +64,6 @@ public class ThemeTests : Game, IDisposable
         Social.LoadScores(GameCenterAdapter.GetLeaderboardID(ThemeIds.Earth, ChallangeModes.Endless), s => scores = s);
         Assert.True(RunUntil(() => scores != null));
         Assert.Contains(scores, s => s.userID == "8801" && s.value == (int)Gamelogic.Instance.FroggyMaxHeight);
+        Assert.True(RunUntil(() => !WWWClient.Instance.RegisteredForUpdate)); // the session's server calls have answered
     }
 }
