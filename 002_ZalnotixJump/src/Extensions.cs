@@ -7,6 +7,7 @@ using System.Security.Cryptography;
 using System;
 using System.Text;
 using System.Globalization;
+using ZalnotixJump;
 
 /// <summary>
 /// Typed XML read/write helpers: each writer emits the text form its matching reader parses, so
@@ -375,5 +376,31 @@ public static class Extensions
 			list[k] = list[count];
 			list[count] = value;
 		}
+	}
+
+	/// <summary>
+	/// Shows the thumbnail of an FJ object on a sprite, at once when its atlas is loaded, else when it loads.
+	/// </summary>
+	public static void SetThumbnail(this PackedSprite ps, int linkedObjectId)
+	{
+		if (linkedObjectId <= 0)
+			return;
+
+		FJObject obj = ObjectStore.Objects[linkedObjectId];
+		if (obj.Thumbnail == null || ObjectStore.Atlases[obj.Thumbnail.AtlasId].Material == null)
+			return;
+
+		Action<FJAtlas> onLoaded = null;
+		onLoaded = atlas =>
+		{
+			atlas.OnLoaded -= onLoaded;
+			ps.SetMaterial(atlas.Material);
+			ps.SetUVs(obj.Thumbnail.UV);
+		};
+		FJAtlas a = ObjectStore.Atlases[obj.Thumbnail.AtlasId];
+		if (a.IsLoaded)
+			onLoaded(a);
+		else
+			a.OnLoaded += onLoaded;
 	}
 }

@@ -1,7 +1,6 @@
 // Store list row: one product's title, description, price and picture, bought through PopupManager.BuyProduct.
 using System;
 using UnityEngine;
-using ZalnotixJump;
 
 public class IAPField : MonoBehaviour
 {
@@ -33,30 +32,7 @@ public class IAPField : MonoBehaviour
             btn_Buy.Text = '\u0085' + product.GemPrice.ToString();
         else
             btn_Buy.Text = product.FormattedPrice;
-        SetPic(product.IconId);
-    }
-
-    private void SetPic(int linkedObjectId)
-    {
-        if (linkedObjectId <= 0)
-            return;
-
-        FJObject obj = ObjectStore.Objects[linkedObjectId];
-        if (obj.Thumbnail == null || ObjectStore.Atlases[obj.Thumbnail.AtlasId].Material == null)
-            return;
-
-        Action<FJAtlas> onLoaded = null;
-        onLoaded = atlas =>
-        {
-            atlas.OnLoaded -= onLoaded;
-            pS_Pic.SetMaterial(atlas.Material);
-            pS_Pic.SetUVs(obj.Thumbnail.UV);
-        };
-        FJAtlas a = ObjectStore.Atlases[obj.Thumbnail.AtlasId];
-        if (a.IsLoaded)
-            onLoaded(a);
-        else
-            a.OnLoaded += onLoaded;
+        pS_Pic.SetThumbnail(product.IconId);
     }
 
     private void OnBtn_BuyInput(ref POINTER_INFO ptr)

@@ -1,7 +1,6 @@
 // Clothing set row: the set's picture with a selected state; a tap reports the row.
 using System;
 using UnityEngine;
-using ZalnotixJump;
 
 public class LiCloth : MonoBehaviour
 {
@@ -23,35 +22,12 @@ public class LiCloth : MonoBehaviour
     {
         listId = id;
         cSet = set;
-        SetPic(set.LinkedObjectId);
+        pS_Pic.SetThumbnail(set.LinkedObjectId);
     }
 
     public void SetSelectedState(bool isSelected)
     {
         pS_Bgr.SetState(isSelected ? 1 : 0);
-    }
-
-    private void SetPic(int linkedObjectId)
-    {
-        if (linkedObjectId <= 0)
-            return;
-
-        FJObject obj = ObjectStore.Objects[linkedObjectId];
-        if (obj.Thumbnail == null || ObjectStore.Atlases[obj.Thumbnail.AtlasId].Material == null)
-            return;
-
-        Action<FJAtlas> onLoaded = null;
-        onLoaded = atlas =>
-        {
-            atlas.OnLoaded -= onLoaded;
-            pS_Pic.SetMaterial(atlas.Material);
-            pS_Pic.SetUVs(obj.Thumbnail.UV);
-        };
-        FJAtlas a = ObjectStore.Atlases[obj.Thumbnail.AtlasId];
-        if (a.IsLoaded)
-            onLoaded(a);
-        else
-            a.OnLoaded += onLoaded;
     }
 
     private void OnBtn_BgrInput(ref POINTER_INFO ptr)

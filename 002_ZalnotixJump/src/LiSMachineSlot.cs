@@ -1,7 +1,5 @@
 // Slot machine reel cell: one reward's picture and amount; WonIt lights the cell.
-using System;
 using UnityEngine;
-using ZalnotixJump;
 
 public class LiSMachineSlot : MonoBehaviour
 {
@@ -18,34 +16,11 @@ public class LiSMachineSlot : MonoBehaviour
         // Rewards with data show its localized name, the others their amount.
         lbl_Amount.Text = reward.Data == null ? "x" + reward.Amount : reward.Data.ToString().Localize();
         pS_Bgr.SetState(0);
-        SetPic(reward.LinkedObjectId);
+        pS_Pic.SetThumbnail(reward.LinkedObjectId);
     }
 
     public void WonIt()
     {
         pS_Bgr.SetState(1);
-    }
-
-    private void SetPic(int linkedObjectId)
-    {
-        if (linkedObjectId <= 0)
-            return;
-
-        FJObject obj = ObjectStore.Objects[linkedObjectId];
-        if (obj.Thumbnail == null || ObjectStore.Atlases[obj.Thumbnail.AtlasId].Material == null)
-            return;
-
-        Action<FJAtlas> onLoaded = null;
-        onLoaded = atlas =>
-        {
-            atlas.OnLoaded -= onLoaded;
-            pS_Pic.SetMaterial(atlas.Material);
-            pS_Pic.SetUVs(obj.Thumbnail.UV);
-        };
-        FJAtlas a = ObjectStore.Atlases[obj.Thumbnail.AtlasId];
-        if (a.IsLoaded)
-            onLoaded(a);
-        else
-            a.OnLoaded += onLoaded;
     }
 }

@@ -1,7 +1,6 @@
 // Consumable offer popup: shows one helper item with its price and buys it with coins or gems.
 using System;
 using UnityEngine;
-using ZalnotixJump;
 
 public class SimplePopup : MonoBehaviour
 {
@@ -39,33 +38,10 @@ public class SimplePopup : MonoBehaviour
             btn_Buy.Text = '\u0084' + cons.PriceCoins.ToString();
         else
             btn_Buy.Text = '\u0085' + cons.PriceGems.ToString();
-        SetPic(cons.LinkedObjectId);
+        pS_Pic.SetThumbnail(cons.LinkedObjectId);
 
         lastBackAction = GuiManagerExtra.OnBackPressed;
         GuiManagerExtra.OnBackPressed = Close;
-    }
-
-    private void SetPic(int linkedObjectId)
-    {
-        if (linkedObjectId <= 0)
-            return;
-
-        FJObject obj = ObjectStore.Objects[linkedObjectId];
-        if (obj.Thumbnail == null || ObjectStore.Atlases[obj.Thumbnail.AtlasId].Material == null)
-            return;
-
-        Action<FJAtlas> onLoaded = null;
-        onLoaded = atlas =>
-        {
-            atlas.OnLoaded -= onLoaded;
-            pS_Pic.SetMaterial(atlas.Material);
-            pS_Pic.SetUVs(obj.Thumbnail.UV);
-        };
-        FJAtlas a = ObjectStore.Atlases[obj.Thumbnail.AtlasId];
-        if (a.IsLoaded)
-            onLoaded(a);
-        else
-            a.OnLoaded += onLoaded;
     }
 
     private void Close()
