@@ -71,6 +71,7 @@ public class ModeTests : Game, IDisposable
 
         Assert.Contains("tickets " + (tickets + 4), Host("tap Career.btn_Start", "look"));
         Assert.Equal(ChallangeModes.Career, Gamelogic.Instance.track);
+        Host("left"); // steered off the platforms the map is lost
         Assert.True(RunUntil(() => Gamelogic.Instance.GameState == eGameState.End, 60f));
         seen = Host("wait 3", "look");
         Assert.Contains("lbl_Desc2: Coins ", seen); // the career part of the results
