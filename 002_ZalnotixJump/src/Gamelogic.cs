@@ -165,6 +165,12 @@ public class Gamelogic : MonoBehaviour
         if (GameState == eGameState.Ingame)
             return;
 
+        // A map started from the star map the end screen went back to: the character and the background of the ended round are reset first.
+        if (GameState == eGameState.End)
+        {
+            Froggy.Reset();
+            backgroundManager.Reset();
+        }
         ResetRound();
         track = Froggy.CurrentTheme.CurrentMode;
         CurrentMapGoals = track == ChallangeModes.Career || track == ChallangeModes.Challange2 ? GetMapGoals(CurrentMap) : null;

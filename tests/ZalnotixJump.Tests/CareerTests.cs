@@ -5,13 +5,19 @@ using Xunit;
 public class CareerTests : Game
 {
     [Fact]
-    public void MapOneClimbedToTheTopIsWonGivesItsStarsAndGoesBackToTheMap()
+    public void MapOneLostThenClimbedToTheTopIsWonGivesItsStarsAndGoesBackToTheMap()
     {
         Host("tap WelcomePopup.btn_Ok", "tap MainMenu.btn_Starmap", "wait 1", "tap TutorialPopup.btn_Ok", "wait 1",
              "tap MainMenu.btn_Starmap", "wait 2", "tap Planet[0].btn_Bgr", "wait 1", "tap TutorialPopup.btn_Ok", "wait 1");
-        // The start jump lands on the map's first part; from there the character is steered from platform to platform.
-        string seen = Host(("tap Career.btn_Start;wait 1.75;right;wait 0.2;none;wait 0.6;left;wait 0.53;none;wait 0.25;right;wait 0.27;none;" +
-                            "wait 0.5;right;wait 0.23;none;wait 0.1;left;wait 0.5;none;wait 0.3;right;wait 0.23;none;wait 3;look").Split(';'));
+        // Steered off the platforms the character falls: the map ends lost.
+        string seen = Host("tap Career.btn_Start", "left", "wait 8", "none", "look");
+        Assert.Contains("state End", seen);
+        Assert.False(Gamelogic.Instance.CurrentMapGoals.isFirstGoalCompletedNow);
+
+        // Again from the map: the start jump lands on the map's first part, then the character is steered from platform to platform.
+        Host("tap EndgameScreen.btn_BackToMap", "wait 2", "tap Planet[0].btn_Bgr", "wait 1");
+        seen = Host(("tap Career.btn_Start;wait 1.75;right;wait 0.2;none;wait 0.6;left;wait 0.53;none;wait 0.25;right;wait 0.27;none;" +
+                     "wait 0.5;right;wait 0.23;none;wait 0.1;left;wait 0.5;none;wait 0.3;right;wait 0.23;none;wait 3;look").Split(';'));
         Assert.Contains("state End", seen);
         Assert.Contains("lbl_Desc1: Reach the top", seen);
         GoalData goals = Gamelogic.Instance.CurrentMapGoals;
