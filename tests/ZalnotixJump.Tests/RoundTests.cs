@@ -186,6 +186,8 @@ public class RoundTests : Game
         Assert.Equal(1, (int)Froggy.ShieldCount);
         Assert.True(Froggy.Magnet && Froggy.Parachute && Froggy.Net);
         Assert.Single(Froggy.CurrentTheme.CollectedCollectionItemIds);
+        // The theme's pieces outlive the test: the next one starts without any.
+        typeof(Theme).GetField("collectedCollectionItemIds", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(Froggy.CurrentTheme, null);
 
         ItemOnFroggy(IngameItemTypes.Balloon);
         EngineHost.RunFor(0.2f, 1f / 30f);
