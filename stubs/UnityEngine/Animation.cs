@@ -185,12 +185,14 @@ namespace UnityEngine
                     foreach (AnimationEvent e in state.clip.events)
                         if (state.speed >= 0 ? e.time > from && e.time <= to || from == 0f && e.time == 0f : e.time < from && e.time >= to)
                             SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
+                if (!state.enabled)
+                    continue;
                 if (loop && length > 0f)
                     state.time = to % length;
                 else if (to >= length || to <= 0f && state.speed < 0)
                 {
-                    state.time = Mathf.Clamp(to, 0f, length);
                     state.enabled = wrap == WrapMode.ClampForever;
+                    state.time = state.enabled ? Mathf.Clamp(to, 0f, length) : 0f;
                 }
                 else
                     state.time = to;

@@ -61,8 +61,15 @@ public class RoundTests : Game
         Assert.Equal(score.ToString(), Score(seen, "lbl_HSScore"));
         Assert.Equal(score, (int)SecurePlayerPrefs.GetFloat(Froggy.CurrentTheme.Id.ToString(), 0));
 
-        seen = Host("tap MainMenu.btn_Start", "wait 0.5", "look");
-        Assert.Contains("state Ingame", seen);
+        // More rounds in the same launch: each Next goes back to the menu.
+        for (int round = 2; round <= 3; round++)
+        {
+            seen = Host("none", "tap MainMenu.btn_Start", "wait 0.5", "look");
+            Assert.Contains("state Ingame", seen);
+            seen = Host("left", "wait 12", "tap EndgameScreen.btn_Next", "wait 2", "look");
+            Assert.Contains("state Start", seen);
+            Assert.DoesNotContain("screen EndgameScreen", seen);
+        }
     }
 
     [Fact]
