@@ -169,6 +169,7 @@ public static class Program
         var value = f.GetValue(live[which >= 0 ? which : live.Length - 1]);
         var control = value as IUIObject ?? (value is Component ? ((Component)value).GetComponent(typeof(IUIObject)) as IUIObject : null);
         if (control == null) throw new ArgumentException(path + " is not a control");
+        if (!control.gameObject.activeInHierarchy) throw new ArgumentException(path + " is not shown");
         return control;
     }
 

@@ -33,6 +33,9 @@ public class UIManager : MonoBehaviour
     // Host: the pointer moved by delta (screen pixels) since it was pressed on the control.
     public void Deliver(IUIObject control, POINTER_INFO.INPUT_EVENT evt, Vector3 delta)
     {
+        // A hidden control (its object inactive in the hierarchy) takes no input.
+        if (!control.gameObject.activeInHierarchy)
+            return;
         POINTER_INFO ptr = new POINTER_INFO();
         ptr.evt = evt;
         ptr.targetObj = control;

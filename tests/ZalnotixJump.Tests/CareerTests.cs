@@ -7,7 +7,7 @@ public class CareerTests : Game
     [Fact]
     public void MapOneLostThenClimbedToTheTopIsWonGivesItsStarsAndGoesBackToTheMap()
     {
-        Host("tap WelcomePopup.btn_Ok", "tap MainMenu.btn_Starmap", "wait 1", "tap TutorialPopup.btn_Ok", "wait 1",
+        Host("tap WelcomePopup.btn_Ok", "tap MainMenu.btn_Starmap", "wait 1",
              "tap MainMenu.btn_Starmap", "wait 2", "tap Planet[0].btn_Bgr", "wait 1", "tap TutorialPopup.btn_Ok", "wait 1");
         // Steered off the platforms the character falls: the map ends lost.
         string seen = Host("tap Career.btn_Start", "left", "wait 8", "none", "look");

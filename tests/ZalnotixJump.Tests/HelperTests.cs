@@ -14,7 +14,7 @@ public class HelperTests : Game
         FroggyItems.AddConsumable(117, 2);
         try
         {
-            Host("tap MainMenu.btn_Shop", "wait 0.5", "tap ConsumableActivator[0].btn_Cons", "tap MainMenu.btn_CloseLeft", "wait 1",
+            Host("tap MainMenu.btn_Shop", "wait 1.5", "tap ConsumableActivator[0].btn_Cons", "tap MainMenu.btn_CloseLeft", "wait 1",
                  "tap MainMenu.btn_Start", "wait 1");
             Assert.True(Froggy.Rocket);
             Assert.Equal(1, FroggyItems.Consumables[117]);
