@@ -639,6 +639,7 @@ public class MainMenu : MonoBehaviour
         btn_Missions.Value = false;
         btn_Achievements.Value = false;
         btn_Torunament.Value = false;
+        btn_Collections.Value = false;
         HandleState(Right, eState.off);
         GuiManagerExtra.OnBackPressed = null;
         EnableControls(true);
@@ -1593,6 +1594,7 @@ public class MainMenu : MonoBehaviour
         btn_Missions.Value = false;
         btn_Achievements.Value = false;
         btn_Torunament.Value = false;
+        btn_Collections.Value = false;
 
         HandleState(Right, eState.off);
         EnableControls(true);
