@@ -21,13 +21,14 @@ public static class GoogleIAB
         PluginDispatcher.Post(GoogleIABManager.RaiseBillingSupported);
     }
 
-    // Answers every asked sku, with no purchases.
+    // Answers every asked sku, with the purchases owned (bought and not consumed).
     public static void queryInventory(string[] skus)
     {
+        List<GooglePurchase> purchases = owned.ConvertAll(sku => new GooglePurchase { productId = sku, purchaseState = GooglePurchase.GooglePurchaseState.Purchased });
         List<GoogleSkuInfo> skuInfos = new List<GoogleSkuInfo>();
         foreach (string sku in skus)
             skuInfos.Add(new GoogleSkuInfo { productId = sku, price = Price, description = sku });
-        PluginDispatcher.Post(() => GoogleIABManager.RaiseQueryInventorySucceeded(new List<GooglePurchase>(), skuInfos));
+        PluginDispatcher.Post(() => GoogleIABManager.RaiseQueryInventorySucceeded(purchases, skuInfos));
     }
 
     public static void purchaseProduct(string sku)
