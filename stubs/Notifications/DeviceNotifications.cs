@@ -1,6 +1,7 @@
-// Stand-in for the device's local notifications: keeps each scheduled notification (id, time, text); nothing is shown.
+// Stand-in for the device's local notifications: keeps each scheduled notification (id, time, text) and logs it; nothing is shown.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 public static class DeviceNotifications
 {
@@ -18,6 +19,7 @@ public static class DeviceNotifications
     {
         Cancel(id);
         Scheduled.Add(new Notification { Id = id, Time = time, Text = text });
+        Debug.Log("Notification scheduled: " + id + " at " + time.ToString("yyyy-MM-dd HH:mm:ss") + ": " + text);
     }
 
     public static void Cancel(int id)
