@@ -155,7 +155,8 @@ public static class Program
     static IUIObject Control(string path)
     {
         int dot = path.LastIndexOf('.');
-        if (dot < 0) throw new ArgumentException("tap Screen.field");
+        // "LiOption[2]": no field; the control (button) on the live behaviour's own object.
+        if (dot < 0) dot = path.Length;
         // "Planet[2].btn_Bgr": the third live behaviour of that class, in the order they were made.
         var screen = path.Substring(0, dot);
         int which = -1, open = screen.IndexOf('[');
@@ -164,9 +165,11 @@ public static class Program
         var live = UnityEngine.Object.FindObjectsOfType(type);
         if (live.Length <= Math.Max(which, 0)) throw new ArgumentException("no live " + type.Name + (which >= 0 ? "[" + which + "]" : ""));
         FieldInfo f = null;
-        for (var t = type; t != null && f == null; t = t.BaseType) f = t.GetField(path.Substring(dot + 1), Fields | BindingFlags.DeclaredOnly);
-        if (f == null) throw new ArgumentException(type.Name + " has no field " + path.Substring(dot + 1));
-        var value = f.GetValue(live[which >= 0 ? which : live.Length - 1]);
+        var name = dot < path.Length ? path.Substring(dot + 1) : "";
+        for (var t = type; t != null && f == null && name != ""; t = t.BaseType) f = t.GetField(name, Fields | BindingFlags.DeclaredOnly);
+        if (f == null && name != "") throw new ArgumentException(type.Name + " has no field " + name);
+        var owner = (Component)live[which >= 0 ? which : live.Length - 1];
+        var value = f != null ? f.GetValue(owner) : owner.GetComponent(typeof(AutoSpriteControlBase)) ?? owner;
         var control = value as IUIObject ?? (value is Component ? ((Component)value).GetComponent(typeof(IUIObject)) as IUIObject : null);
         if (control == null) throw new ArgumentException(path + " is not a control");
         if (!control.gameObject.activeInHierarchy) throw new ArgumentException(path + " is not shown");
