@@ -95,6 +95,7 @@ public static class Program
             var iw = m.GetAttribute("IW");
             if (iw == "1" || iw == "true") ids.Add(int.Parse(m.GetAttribute("I")));
         }
+        ids.Sort(); // in id order, as MissionSystem sorts the game's own list
         return ids.ToArray();
     }
 
