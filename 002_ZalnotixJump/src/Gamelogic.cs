@@ -165,6 +165,9 @@ public class Gamelogic : MonoBehaviour
         if (GameState == eGameState.Ingame)
             return;
 
+        // The top bar goes back to the main menu first: the screen it was lent to (the star map) may be on its way out.
+        MenuManager.RunAction<MainMenu>(Screens.MainMenu, m => m.ResetTopBar());
+
         // A map started from the star map the end screen went back to: the character and the background of the ended round are reset first.
         if (GameState == eGameState.End)
         {

@@ -217,13 +217,13 @@ public class RoundTests : Game
     [Fact]
     public void PausedCareerRoundRestartsForATicketOrGoesToTheMap()
     {
-        Host();
-        Froggy.ChallangeTickets = 5;
-        Gamelogic.Instance.SetMap(1);
-        Gamelogic.Instance.StartFroggy(false);
+        // Map 1 started from the star map, as the player does.
+        Host("tap WelcomePopup.btn_Ok", "tap MainMenu.btn_Starmap", "wait 1", "tap TutorialPopup.btn_Ok", "wait 1",
+             "tap MainMenu.btn_Starmap", "wait 2", "tap Planet[0].btn_Bgr", "wait 1", "tap TutorialPopup.btn_Ok", "wait 1", "tap Career.btn_Start");
+        int tickets = Froggy.ChallangeTickets;
         string seen = Host("wait 0.5", "tap IngameHud.btn_Pause", "tap PauseScreen.btn_Restart", "wait 1.7", "look");
         Assert.Contains("state Ingame", seen);
-        Assert.Equal(3, (int)Froggy.ChallangeTickets);
+        Assert.Equal(tickets - 1, (int)Froggy.ChallangeTickets);
         Assert.Equal(ChallangeModes.Career, Froggy.CurrentTheme.CurrentMode);
 
         seen = Host("tap IngameHud.btn_Pause", "tap PauseScreen.btn_Map", "wait 2", "look");
