@@ -131,6 +131,10 @@ public static class Program
                 EngineHost.SetKey(key, false);
                 Step();
                 break;
+            case "touch":
+                EngineHost.TouchScreen();
+                Step();
+                break;
             case "left":
             case "right":
             case "none":
@@ -146,7 +150,7 @@ public static class Program
                 Look();
                 break;
             default:
-                Console.WriteLine("commands: tap Screen.field, drag Screen.field dx dy, key KeyName, left, right, none, wait seconds, look, quit");
+                Console.WriteLine("commands: tap Screen.field, drag Screen.field dx dy, key KeyName, touch, left, right, none, wait seconds, look, quit");
                 break;
         }
     }

@@ -421,6 +421,9 @@ public class Gamelogic : MonoBehaviour
 
         roundTime += dt;
         UpdateWormhole();
+        // Touching the screen fires a picked-up rocket.
+        if (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began)
+            Froggy.UseRocket(false);
         MoveFroggy(dt);
 
         Vector3 pos = Froggy.Position;

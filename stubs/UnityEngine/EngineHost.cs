@@ -41,6 +41,7 @@ namespace UnityEngine
         }
 
         public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }
+        public static void TouchScreen() { Input.TouchScreen(); }
 
         // The application ends: as Unity does, every live script gets OnApplicationQuit, then PlayerPrefs are written to disk.
         public static void Quit()

@@ -1,11 +1,19 @@
-// Stand-in for the Unity engine's Input: keys, tilt and the horizontal axis as the host sets them for each frame.
+// Stand-in for the Unity engine's Input: keys, touches, tilt and the horizontal axis as the host sets them for each frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    public struct Touch
+    {
+        public TouchPhase phase { get; internal set; }
+    }
+
     public static class Input
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        static readonly List<Touch> touches = new List<Touch>();
         internal static float horizontal;
 
         public static bool multiTouchEnabled { get; set; }
@@ -15,6 +23,11 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
         public static float GetAxis(string axisName) { return axisName == "Horizontal" ? horizontal : 0f; }
+        public static int touchCount { get { return touches.Count; } }
+        public static Touch GetTouch(int index) { return touches[index]; }
+
+        // A finger touches the screen for the one frame that follows the host's call.
+        internal static void TouchScreen() { touches.Add(new Touch { phase = TouchPhase.Began }); }
 
         internal static void SetKey(KeyCode key, bool isDown)
         {
@@ -23,11 +36,11 @@ namespace UnityEngine
         }
 
         // Called after each frame: down/up answer for the one frame that follows the host's call.
-        internal static void EndFrame() { down.Clear(); up.Clear(); }
+        internal static void EndFrame() { down.Clear(); up.Clear(); touches.Clear(); }
 
         internal static void Reset()
         {
-            held.Clear(); down.Clear(); up.Clear();
+            held.Clear(); down.Clear(); up.Clear(); touches.Clear();
             horizontal = 0f; acceleration = Vector3.zero; multiTouchEnabled = false;
         }
     }

@@ -154,12 +154,13 @@ public class RoundTests : Game
     }
 
     [Fact]
-    public void RocketLiftsForItsTimeThenEnds()
+    public void TouchFiresARocketThatLiftsForItsTimeThenEnds()
     {
         Host("tap MainMenu.btn_Start", "wait 0.5");
         Froggy.RestoreRockets(1);
-        Assert.True(Froggy.UseRocket(false));
         float from = Froggy.Position.y;
+        Host("touch");
+        Assert.Equal(0, (int)Froggy.RocketCount);
         EngineHost.RunFor(2f, 1f / 30f);
         Assert.True(Froggy.Rocket);
         Assert.True(Froggy.Position.y > from + 3000);
