@@ -161,12 +161,13 @@ public class RoundTests : Game
     }
 
     [Fact]
-    public void RocketLiftsForItsTimeThenEnds()
+    public void TouchFiresARocketThatLiftsForItsTimeThenEnds()
     {
         Host("tap MainMenu.btn_Start", "wait 0.5");
         Froggy.RestoreRockets(1);
-        Assert.True(Froggy.UseRocket(false));
         float from = Froggy.Position.y;
+        Host("touch");
+        Assert.Equal(0, (int)Froggy.RocketCount);
         EngineHost.RunFor(2f, 1f / 30f);
         Assert.True(Froggy.Rocket);
         Assert.True(Froggy.Position.y > from + 3000);
@@ -224,13 +225,13 @@ public class RoundTests : Game
     [Fact]
     public void PausedCareerRoundRestartsForATicketOrGoesToTheMap()
     {
-        Host();
-        Froggy.ChallangeTickets = 5;
-        Gamelogic.Instance.SetMap(1);
-        Gamelogic.Instance.StartFroggy(false);
+        // Map 1 started from the star map, as the player does.
+        Host("tap WelcomePopup.btn_Ok", "tap MainMenu.btn_Starmap", "wait 1", "tap TutorialPopup.btn_Ok", "wait 1",
+             "tap MainMenu.btn_Starmap", "wait 2", "tap Planet[0].btn_Bgr", "wait 1", "tap TutorialPopup.btn_Ok", "wait 1", "tap Career.btn_Start");
+        int tickets = Froggy.ChallangeTickets;
         string seen = Host("wait 0.5", "tap IngameHud.btn_Pause", "tap PauseScreen.btn_Restart", "wait 1.7", "look");
         Assert.Contains("state Ingame", seen);
-        Assert.Equal(3, (int)Froggy.ChallangeTickets);
+        Assert.Equal(tickets - 1, (int)Froggy.ChallangeTickets);
         Assert.Equal(ChallangeModes.Career, Froggy.CurrentTheme.CurrentMode);
 
         seen = Host("tap IngameHud.btn_Pause", "tap PauseScreen.btn_Map", "wait 2", "look");
