@@ -828,6 +828,7 @@ public class Gamelogic : MonoBehaviour
         Froggy.IsKinematic = true;
         Froggy.Velocity = Vector3.zero;
         Froggy.Die();
+        backgroundManager.ClearBackground();
         backgroundManager.AddDieBG(IsInWormhole);
 
         MenuManager.RunAction<IngameHud>(Screens.IngameHUD, hud => hud.ShowSaveMe(saveMePrice));
@@ -926,6 +927,8 @@ public class Gamelogic : MonoBehaviour
             ItemSpawnManager.GemRushBarChargeValue += score;
         }
         Froggy.Save();
+        if (dieTime == 0)
+            backgroundManager.ClearBackground();
         backgroundManager.AddEndBG("end");
 
         MenuManager.Instance.MenuMask = Screens.EndgameScreen;

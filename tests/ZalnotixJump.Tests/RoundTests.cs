@@ -65,18 +65,34 @@ public class RoundTests : Game
         Assert.Contains("state Ingame", seen);
     }
 
+    // Climbed through every height band of the background, fallen, saved and fallen again: no tile pool runs out.
     [Fact]
     public void FallenCharacterIsOfferedSaveMeAndGemsBringItBack()
     {
         Host("tap MainMenu.btn_Start", "wait 1");
-        Froggy.Gems = 3;
-        Froggy.Position = Froggy.Position + Vector3.down * 3000;
-        string seen = Host("wait 0.5", "tap IngameHud.btn_SaveMe", "wait 0.2", "look");
-        Assert.Contains("state Ingame", seen);
-        Assert.Equal(2, (int)Froggy.Gems);
-        Assert.False(Froggy.Died);
-        Assert.True(Froggy.Rocket);
-        Assert.True(Froggy.Velocity.y > 0);
+        var log = new System.IO.StringWriter();
+        var stderr = System.Console.Error;
+        System.Console.SetError(log);
+        try
+        {
+            Froggy.SaveMeRocket(new Vector3(0, 30000 - Gamelogic.Instance.HeightOffset, 0));
+            Assert.True(RunUntil(() => !Froggy.Rocket, 25));
+            Froggy.Gems = 3;
+            Froggy.Position = Froggy.Position + Vector3.down * 3000;
+            string seen = Host("wait 2.5", "tap IngameHud.btn_SaveMe", "wait 0.2", "look");
+            Assert.Contains("state Ingame", seen);
+            Assert.Equal(2, (int)Froggy.Gems);
+            Assert.False(Froggy.Died);
+            Assert.True(Froggy.Rocket);
+            Assert.True(Froggy.Velocity.y > 0);
+
+            Assert.True(RunUntil(() => !Froggy.Rocket, 5));
+            Froggy.Position = Froggy.Position + Vector3.down * 3000;
+            Host("wait 2.5");
+            Assert.True(Froggy.Died);
+        }
+        finally { System.Console.SetError(stderr); }
+        Assert.DoesNotContain("Empty list", log.ToString());
     }
 
     [Fact]
