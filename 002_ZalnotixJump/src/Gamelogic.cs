@@ -534,7 +534,7 @@ public class Gamelogic : MonoBehaviour
             IsInWormhole = true;
             courseDone = false;
             wormholeSegmentsLeft = WormholeSegments;
-            wormholeTopY = nextSegmentY;
+            wormholeTopY = float.MaxValue;
             backgroundManager.CreateWormhole();
             MenuManager.RunAction<IngameHud>(Screens.IngameHUD, hud => hud.SetIsInWormHole(true));
             MissionSystem.IncrementProgress(MissionTypes.WormholeUsed, 1);

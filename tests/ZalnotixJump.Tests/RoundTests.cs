@@ -169,6 +169,27 @@ public class RoundTests : Game
         Assert.True(Froggy.Died);
     }
 
+    // A wormhole platform throws the character into the wormhole, whose segments end with the exit: the wormhole lasts up to it
+    // and the exit brings the character back out.
+    [Fact]
+    public void WormholeCarriesTheFrogToItsExit()
+    {
+        Host("tap MainMenu.btn_Start", "wait 1");
+        FallOnto(Platform(PlatformControllers.Wormhole, new Vector3(0, 3000, 0)));
+        Assert.True(RunUntil(() => Gamelogic.IsInWormhole, 1));
+        PlatformBase exit = null;
+        Assert.True(RunUntil(() => (exit = Object.FindObjectsOfType(typeof(PlatformBase)).Cast<PlatformBase>()
+            .Where(p => p.ControllerType == PlatformControllers.WormholeExit && !p.Recicled).OrderBy(p => p.Trans.position.y).FirstOrDefault()) != null, 2));
+
+        Froggy.Position = exit.Trans.position + Vector3.down * 300;
+        EngineHost.Step(1f / 30f);
+        Assert.True(Gamelogic.IsInWormhole);
+        FallOnto(exit);
+        EngineHost.Step(1f / 30f);
+        Assert.False(Gamelogic.IsInWormhole);
+        Assert.True(Froggy.Velocity.y > 0);
+    }
+
     [Fact]
     public void RocketLiftsForItsTimeThenEnds()
     {
