@@ -540,7 +540,7 @@ public class Gamelogic : MonoBehaviour
             IsInWormhole = true;
             courseDone = false;
             wormholeSegmentsLeft = WormholeSegments;
-            wormholeTopY = nextSegmentY;
+            wormholeTopY = float.MaxValue;
             backgroundManager.CreateWormhole();
             MenuManager.RunAction<IngameHud>(Screens.IngameHUD, hud => hud.SetIsInWormHole(true));
             MissionSystem.IncrementProgress(MissionTypes.WormholeUsed, 1);
@@ -834,6 +834,7 @@ public class Gamelogic : MonoBehaviour
         Froggy.IsKinematic = true;
         Froggy.Velocity = Vector3.zero;
         Froggy.Die();
+        backgroundManager.ClearBackground();
         backgroundManager.AddDieBG(IsInWormhole);
 
         MenuManager.RunAction<IngameHud>(Screens.IngameHUD, hud => hud.ShowSaveMe(saveMePrice));
@@ -932,6 +933,8 @@ public class Gamelogic : MonoBehaviour
             ItemSpawnManager.GemRushBarChargeValue += score;
         }
         Froggy.Save();
+        if (dieTime == 0)
+            backgroundManager.ClearBackground();
         backgroundManager.AddEndBG("end");
 
         MenuManager.Instance.MenuMask = Screens.EndgameScreen;

@@ -72,18 +72,34 @@ public class RoundTests : Game
         }
     }
 
+    // Climbed through every height band of the background, fallen, saved and fallen again: no tile pool runs out.
     [Fact]
     public void FallenCharacterIsOfferedSaveMeAndGemsBringItBack()
     {
         Host("tap MainMenu.btn_Start", "wait 1");
-        Froggy.Gems = 3;
-        Froggy.Position = Froggy.Position + Vector3.down * 3000;
-        string seen = Host("wait 0.5", "tap IngameHud.btn_SaveMe", "wait 0.2", "look");
-        Assert.Contains("state Ingame", seen);
-        Assert.Equal(2, (int)Froggy.Gems);
-        Assert.False(Froggy.Died);
-        Assert.True(Froggy.Rocket);
-        Assert.True(Froggy.Velocity.y > 0);
+        var log = new System.IO.StringWriter();
+        var stderr = System.Console.Error;
+        System.Console.SetError(log);
+        try
+        {
+            Froggy.SaveMeRocket(new Vector3(0, 30000 - Gamelogic.Instance.HeightOffset, 0));
+            Assert.True(RunUntil(() => !Froggy.Rocket, 25));
+            Froggy.Gems = 3;
+            Froggy.Position = Froggy.Position + Vector3.down * 3000;
+            string seen = Host("wait 2.5", "tap IngameHud.btn_SaveMe", "wait 0.2", "look");
+            Assert.Contains("state Ingame", seen);
+            Assert.Equal(2, (int)Froggy.Gems);
+            Assert.False(Froggy.Died);
+            Assert.True(Froggy.Rocket);
+            Assert.True(Froggy.Velocity.y > 0);
+
+            Assert.True(RunUntil(() => !Froggy.Rocket, 5));
+            Froggy.Position = Froggy.Position + Vector3.down * 3000;
+            Host("wait 2.5");
+            Assert.True(Froggy.Died);
+        }
+        finally { System.Console.SetError(stderr); }
+        Assert.DoesNotContain("Empty list", log.ToString());
     }
 
     [Fact]
@@ -158,6 +174,27 @@ public class RoundTests : Game
         FallOnto(spike);
         EngineHost.Step(1f / 30f);
         Assert.True(Froggy.Died);
+    }
+
+    // A wormhole platform throws the character into the wormhole, whose segments end with the exit: the wormhole lasts up to it
+    // and the exit brings the character back out.
+    [Fact]
+    public void WormholeCarriesTheFrogToItsExit()
+    {
+        Host("tap MainMenu.btn_Start", "wait 1");
+        FallOnto(Platform(PlatformControllers.Wormhole, new Vector3(0, 3000, 0)));
+        Assert.True(RunUntil(() => Gamelogic.IsInWormhole, 1));
+        PlatformBase exit = null;
+        Assert.True(RunUntil(() => (exit = Object.FindObjectsOfType(typeof(PlatformBase)).Cast<PlatformBase>()
+            .Where(p => p.ControllerType == PlatformControllers.WormholeExit && !p.Recicled).OrderBy(p => p.Trans.position.y).FirstOrDefault()) != null, 2));
+
+        Froggy.Position = exit.Trans.position + Vector3.down * 300;
+        EngineHost.Step(1f / 30f);
+        Assert.True(Gamelogic.IsInWormhole);
+        FallOnto(exit);
+        EngineHost.Step(1f / 30f);
+        Assert.False(Gamelogic.IsInWormhole);
+        Assert.True(Froggy.Velocity.y > 0);
     }
 
     [Fact]
