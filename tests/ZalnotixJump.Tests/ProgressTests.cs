@@ -76,6 +76,7 @@ public class ProgressTests : Game
 
         WordGame.Complete(); // as the letters picked up in rounds do
         DWG.Instance.Setup();
+        Assert.DoesNotContain("lbl_Dwg", Host("look")); // the word goes with its background
         int gems = Froggy.Gems;
         Host("tap DWG.btn_ClaimReward");
         Assert.Equal(gems + WordGame.CurrentWord.Length, (int)Froggy.Gems);

@@ -75,6 +75,7 @@ public class ShopTests : Game
         Assert.Null(FroggyItems.EquippedSet);
         Assert.False(ItemStore.Cloths[300].IsAttached);
         Assert.True(head.activeSelf);
+        Assert.DoesNotContain("lbl_Clothing", Host("look")); // the only set the gems paid for is bought: its badge goes
     }
 
     // Issue 9: buying a passive takes its price and raises its feature, a second buy is refused, the save holds it;
