@@ -67,4 +67,43 @@ public class HelperTests : Game
         }
         finally { typeof(Theme).GetField("collectedCollectionItemIds", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Froggy.CurrentTheme, null); }
     }
+
+    // A full collection is a puzzle: a tile next to the gap slides into it; the solved puzzle pays once and starts the next collection.
+    [Fact]
+    public void FullCollectionsPuzzleSlidesItsTilesAndPaysOnceSolved()
+    {
+        Host("key Escape");
+        Theme theme = Froggy.CurrentTheme;
+        try
+        {
+            foreach (int id in theme.GetCollectableIds()) theme.AddCollectedItemId(id); // as the pickups of rounds do
+            string seen = Host("tap MainMenu.btn_Collections", "wait 1", "look");
+            Assert.Contains("lbl_Desc: Solve the puzzle", seen);
+            var gui = Object.FindObjectsOfType(typeof(CollectionsGui))[0];
+            var tiles = (System.Collections.Generic.List<PuzzleElement>)typeof(CollectionsGui).GetField("lPuzzleElements", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gui);
+            int gap = tiles.FindIndex(t => t.IsEmpty), next = gap % 3 == 0 ? gap + 1 : gap - 1;
+            PuzzleElement tile = tiles[next];
+            Vector3 from = tile.transform.localPosition;
+            UIManager.instance.Drag(tile.btn_Pic, new Vector3(next < gap ? 100 : -100, 0, 0));
+            Assert.True(Mathf.Abs(tile.transform.localPosition.x - from.x) > 100);
+            Assert.Same(tile, tiles[gap]);
+
+            // Solved but for the last tile, which the gap left of it lets slide home.
+            tiles.Sort((a, b) => a.Id.CompareTo(b.Id));
+            tiles.Reverse(7, 2);
+            typeof(CollectionsGui).GetMethod("SetNeighboors", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(gui, null);
+            int gems = Froggy.Gems, collection = theme.CurrentCollectionIdx;
+            UIManager.instance.Drag(tiles[8].btn_Pic, new Vector3(-100, 0, 0));
+            seen = Host("tap InfoPopup.btn_Ok", "wait 1", "look");
+            Assert.Equal(gems + 20, (int)Froggy.Gems);
+            Assert.Equal((collection + 1) % theme.CollectionItemIds.Length, theme.CurrentCollectionIdx);
+            Assert.Contains("lbl_Desc: Gather the pieces", seen);
+            Assert.DoesNotContain("screen InfoPopup", seen);
+        }
+        finally
+        {
+            typeof(Theme).GetField("collectedCollectionItemIds", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(theme, null);
+            typeof(Theme).GetProperty("CurrentCollectionIdx").SetValue(theme, 0);
+        }
+    }
 }
