@@ -130,6 +130,39 @@ public class SocialTests : Game
         finally { Server.Start(Server.Port); }
     }
 
+    // Issue 19: last week's rewards are paid once: each panel's claim button goes with last week's results.
+    [Fact]
+    public void LastWeeksMissionAndTournamentRewardsAreClaimedOnce()
+    {
+        Host();
+        LogOut();
+        bool sent = false, reported = false;
+        WeeklyTournamentCommunications.SendPoints(7701, "", GameServer.Server.Week - 1, 900, ok => sent = ok);
+        WeeklyMissionCommunication.SendProgress(7701, "", GameServer.Server.Week - 1, 100000, ok => reported = ok);
+        Assert.True(Until(() => sent && reported));
+        TutorialManager.Instance.CompleteWeekly();
+        try
+        {
+            AsPlayer("7701;Ada Frog", () => Froggy.Friends.LoginToFacebook());
+            Assert.True(Until(() => Connected() && WeeklyMissionClient.Instance.Evaluated == false && WeeklyTournament.Instance.Evaluated == false));
+            int gems = Froggy.Gems, coins = Froggy.Coins;
+            Host("tap MainMenu.btn_Missions", "wait 1");
+            Assert.True(Sees("[btn_ClaimReward]"));
+            Host("tap WeeklyMissionGui.btn_ClaimReward");
+            Assert.True(Until(() => Froggy.Gems > gems));
+            Assert.Equal(gems + WeeklyMissionClient.Instance.GetActReward(), (int)Froggy.Gems);
+            Assert.DoesNotContain("[btn_ClaimReward]", Host("wait 1", "look"));
+
+            Host("tap MainMenu.btn_CloseRight", "wait 1", "tap MainMenu.btn_Torunament", "wait 1");
+            Assert.True(Sees("[btn_ClaimReward]"));
+            Host("tap WeeklyTournamentGui.btn_ClaimReward");
+            Assert.True(Until(() => Froggy.Coins > coins));
+            Assert.Equal(coins + 2000, (int)Froggy.Coins); // first of one
+            Assert.DoesNotContain("[btn_ClaimReward]", Host("wait 1", "look"));
+        }
+        finally { LogOut(); }
+    }
+
     // Issue 6: the Facebook adapter signs in as the setting's player, and fails without one.
     [Fact]
     public void FacebookAdapterLogsInWithTheSettingsPlayerOnly()
