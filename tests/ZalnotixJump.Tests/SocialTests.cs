@@ -130,6 +130,42 @@ public class SocialTests : Game
         finally { Server.Start(Server.Port); }
     }
 
+    // Issue 19: a jump on a moving platform moves this week's mission, which goes to the server after the round and shows on its panel.
+    [Fact]
+    public void WeeklyMissionMovesInARoundAndItsProgressGoesToTheServer()
+    {
+        MissionSystem.ActiveWeeklyMission = null; // a test that loads the missions again leaves the old one here
+        Host();
+        LogOut();
+        Assert.True(Until(() => MissionSystem.WeeklyMissions.Count > 0));
+        WeeklyMission jumps = MissionSystem.WeeklyMissions.Single(m => m.Type == MissionTypes.JumpOnMovingPlatform);
+        int[] weekly = Server.WeeklyMissionIds;
+        Server.WeeklyMissionIds = new[] { jumps.Id };
+        try
+        {
+            TutorialManager.Instance.CompleteWeekly();
+            AsPlayer("7601;Ada Frog", () => Froggy.Friends.LoginToFacebook());
+            Assert.True(Until(() => Connected() && MissionSystem.ActiveWeeklyMission == jumps));
+            Host("tap MainMenu.btn_Start");
+            Assert.True(Until(() => Froggy.Velocity.y < 0));
+            var p = PlatformPool.Pop(Gamelogic.Instance.Platforms.First(b => b.ControllerType == PlatformControllers.Normal));
+            p.Trans.parent = null;
+            p.Trans.position = Froggy.Position;
+            p.IsMoveable = true;
+            p.SetupMoveParams();
+            Froggy.Position = p.Trans.position + Vector3.down * 10; // falling onto it
+            Froggy.Velocity = Vector3.down * 300;
+            Assert.True(Until(() => Froggy.Velocity.y > 0));
+            Assert.Equal(1, (int)jumps.Progress);
+
+            Froggy.Position = Froggy.Position + Vector3.down * 3000;
+            Assert.True(Until(() => Gamelogic.Instance.GameState == eGameState.End));
+            Host("wait 4", "tap EndgameScreen.btn_Next", "wait 2", "tap MainMenu.btn_Missions", "wait 1");
+            Assert.True(Sees("lbl_SelfScore: 1"));
+        }
+        finally { Server.WeeklyMissionIds = weekly; LogOut(); }
+    }
+
     // Issue 19: last week's rewards are paid once: each panel's claim button goes with last week's results.
     [Fact]
     public void LastWeeksMissionAndTournamentRewardsAreClaimedOnce()
