@@ -59,7 +59,6 @@ public class OptionsGui : MonoBehaviour
 	{
 		btn_HTP = AddOption(pLiHTPItem);
 		btn_Languages = AddOption(pLiLangItem);
-		btn_VM = AddOption(pLiVMItem);
 		btn_Rate = AddOption(pLiRateItem);
 		btn_Login = AddOption(pLiLoginItem);
 		btn_GC = AddOption(pLiGCItem);
@@ -70,7 +69,6 @@ public class OptionsGui : MonoBehaviour
 		btn_About = AddOption(pLiAboutItem);
 		btn_HTP.SetInputDelegate(OnBtn_HTPInput);
 		btn_Languages.SetInputDelegate(OnBtn_LanguagesInput);
-		btn_VM.SetInputDelegate(OnBtn_VMInput);
 		btn_Rate.SetInputDelegate(OnBtn_RateInput);
 		btn_Feedback.SetInputDelegate(OnBtn_FeedbackInput);
 		btn_Login.SetInputDelegate(OnBtn_LoginInput);
@@ -168,7 +166,6 @@ public class OptionsGui : MonoBehaviour
 		lbl_Sounds.Text = "SOUNDS".Localize();
 		btn_HTP.Text = "HOWTOPLAY".Localize();
 		btn_Languages.Text = "LANGUAGE".Localize();
-		btn_VM.Text = "VOICEMAKER".Localize();
 		btn_Rate.Text = "RATE".Localize();
 		btn_Feedback.Text = "FEEDBACK".Localize();
 		btn_Restore.Text = "RESTORE_TRANSACTIONS".Localize();

@@ -1,4 +1,4 @@
-// Voice maker screen: only its frame (title and close); IsOpen is true while it exists.
+// Voice maker screen: what OptionsGui asks of it, whether it is open and what to do on close.
 using System;
 using UnityEngine;
 
@@ -7,42 +7,4 @@ public class VoiceMakerGui : MonoBehaviour
     public static bool IsOpen;
 
     public Action OnClose;
-
-    public UIButton btn_Close;
-    public SpriteText lbl_Title;
-
-    private void Awake()
-    {
-        IsOpen = true;
-        btn_Close.SetInputDelegate(OnBtn_CloseInput);
-        GuiManagerExtra.OnBackPressed = Close;
-    }
-
-    private void Start()
-    {
-        lbl_Title.Text = "VOICEMAKER".Localize();
-    }
-
-    private void OnDestroy()
-    {
-        IsOpen = false;
-    }
-
-    private void Close()
-    {
-        IsOpen = false;
-        Destroy(gameObject);
-        GuiManagerExtra.OnBackPressed = null;
-        if (OnClose != null)
-            OnClose();
-    }
-
-    private void OnBtn_CloseInput(ref POINTER_INFO ptr)
-    {
-        if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP)
-        {
-            SoundPlayer.Play(SoundPlayer.eGUISound.tap);
-            Close();
-        }
-    }
 }

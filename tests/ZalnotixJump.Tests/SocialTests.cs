@@ -257,9 +257,11 @@ public class SocialTests : Game
         Assert.Contains("lbl_Info: " + "ABOUT_DESC".Localize(), Host("tap OptionsGui.btn_About", "wait 1", "look"));
         Assert.Contains("lbl_Title: " + "CREDITS_programmers".Localize(), Host("tap AboutGui.btn_Close", "tap OptionsGui.btn_Credits", "wait 1", "look"));
         Assert.Contains("lbl_HTP_Jump", Host("tap CreditsGUI.btn_Close", "tap OptionsGui.btn_HTP", "wait 1", "look"));
-        Assert.Contains("lbl_Title: " + "VOICEMAKER".Localize(), Host("key Escape", "tap OptionsGui.btn_VM", "wait 1", "look"));
+        string seen = Host("key Escape", "wait 1", "look");
+        Assert.Contains("[pLiOption(Clone)]: " + "LANGUAGE".Localize(), seen);
+        Assert.DoesNotContain("[pLiOption(Clone)]: " + "VOICEMAKER".Localize(), seen); // nothing records voices: no row for them
 
-        Host("tap VoiceMakerGui.btn_Close", "tap OptionsGui.btn_Languages", "wait 1");
+        Host("tap OptionsGui.btn_Languages", "wait 1");
         try
         {
             var german = UnityEngine.Object.FindObjectsOfType(typeof(LiOption)).Cast<LiOption>()
