@@ -130,6 +130,75 @@ public class SocialTests : Game
         finally { Server.Start(Server.Port); }
     }
 
+    // Issue 19: a jump on a moving platform moves this week's mission, which goes to the server after the round and shows on its panel.
+    [Fact]
+    public void WeeklyMissionMovesInARoundAndItsProgressGoesToTheServer()
+    {
+        MissionSystem.ActiveWeeklyMission = null; // a test that loads the missions again leaves the old one here
+        Host();
+        LogOut();
+        Assert.True(Until(() => MissionSystem.WeeklyMissions.Count > 0));
+        WeeklyMission jumps = MissionSystem.WeeklyMissions.Single(m => m.Type == MissionTypes.JumpOnMovingPlatform);
+        int[] weekly = Server.WeeklyMissionIds;
+        Server.WeeklyMissionIds = new[] { jumps.Id };
+        try
+        {
+            TutorialManager.Instance.CompleteWeekly();
+            AsPlayer("7601;Ada Frog", () => Froggy.Friends.LoginToFacebook());
+            Assert.True(Until(() => Connected() && MissionSystem.ActiveWeeklyMission == jumps));
+            Host("tap MainMenu.btn_Start");
+            Assert.True(Until(() => Froggy.Velocity.y < 0));
+            var p = PlatformPool.Pop(Gamelogic.Instance.Platforms.First(b => b.ControllerType == PlatformControllers.Normal));
+            p.Trans.parent = null;
+            p.Trans.position = Froggy.Position;
+            p.IsMoveable = true;
+            p.SetupMoveParams();
+            Froggy.Position = p.Trans.position + Vector3.down * 10; // falling onto it
+            Froggy.Velocity = Vector3.down * 300;
+            Assert.True(Until(() => Froggy.Velocity.y > 0));
+            Assert.Equal(1, (int)jumps.Progress);
+
+            Froggy.Position = Froggy.Position + Vector3.down * 3000;
+            Assert.True(Until(() => Gamelogic.Instance.GameState == eGameState.End));
+            Host("wait 4", "tap EndgameScreen.btn_Next", "wait 2", "tap MainMenu.btn_Missions", "wait 1");
+            Assert.True(Sees("lbl_SelfScore: 1"));
+        }
+        finally { Server.WeeklyMissionIds = weekly; LogOut(); }
+    }
+
+    // Issue 19: last week's rewards are paid once: each panel's claim button goes with last week's results.
+    [Fact]
+    public void LastWeeksMissionAndTournamentRewardsAreClaimedOnce()
+    {
+        Host();
+        LogOut();
+        bool sent = false, reported = false;
+        WeeklyTournamentCommunications.SendPoints(7701, "", GameServer.Server.Week - 1, 900, ok => sent = ok);
+        WeeklyMissionCommunication.SendProgress(7701, "", GameServer.Server.Week - 1, 100000, ok => reported = ok);
+        Assert.True(Until(() => sent && reported));
+        TutorialManager.Instance.CompleteWeekly();
+        try
+        {
+            AsPlayer("7701;Ada Frog", () => Froggy.Friends.LoginToFacebook());
+            Assert.True(Until(() => Connected() && WeeklyMissionClient.Instance.Evaluated == false && WeeklyTournament.Instance.Evaluated == false));
+            int gems = Froggy.Gems, coins = Froggy.Coins;
+            Host("tap MainMenu.btn_Missions", "wait 1");
+            Assert.True(Sees("[btn_ClaimReward]"));
+            Host("tap WeeklyMissionGui.btn_ClaimReward");
+            Assert.True(Until(() => Froggy.Gems > gems));
+            Assert.Equal(gems + WeeklyMissionClient.Instance.GetActReward(), (int)Froggy.Gems);
+            Assert.DoesNotContain("[btn_ClaimReward]", Host("wait 1", "look"));
+
+            Host("tap MainMenu.btn_CloseRight", "wait 1", "tap MainMenu.btn_Torunament", "wait 1");
+            Assert.True(Sees("[btn_ClaimReward]"));
+            Host("tap WeeklyTournamentGui.btn_ClaimReward");
+            Assert.True(Until(() => Froggy.Coins > coins));
+            Assert.Equal(coins + 2000, (int)Froggy.Coins); // first of one
+            Assert.DoesNotContain("[btn_ClaimReward]", Host("wait 1", "look"));
+        }
+        finally { LogOut(); }
+    }
+
     // Issue 6: the Facebook adapter signs in as the setting's player, and fails without one.
     [Fact]
     public void FacebookAdapterLogsInWithTheSettingsPlayerOnly()
@@ -188,9 +257,11 @@ public class SocialTests : Game
         Assert.Contains("lbl_Info: " + "ABOUT_DESC".Localize(), Host("tap OptionsGui.btn_About", "wait 1", "look"));
         Assert.Contains("lbl_Title: " + "CREDITS_programmers".Localize(), Host("tap AboutGui.btn_Close", "tap OptionsGui.btn_Credits", "wait 1", "look"));
         Assert.Contains("lbl_HTP_Jump", Host("tap CreditsGUI.btn_Close", "tap OptionsGui.btn_HTP", "wait 1", "look"));
-        Assert.Contains("lbl_Title: " + "VOICEMAKER".Localize(), Host("key Escape", "tap OptionsGui.btn_VM", "wait 1", "look"));
+        string seen = Host("key Escape", "wait 1", "look");
+        Assert.Contains("[pLiOption(Clone)]: " + "LANGUAGE".Localize(), seen);
+        Assert.DoesNotContain("[pLiOption(Clone)]: " + "VOICEMAKER".Localize(), seen); // nothing records voices: no row for them
 
-        Host("tap VoiceMakerGui.btn_Close", "tap OptionsGui.btn_Languages", "wait 1");
+        Host("tap OptionsGui.btn_Languages", "wait 1");
         try
         {
             var german = UnityEngine.Object.FindObjectsOfType(typeof(LiOption)).Cast<LiOption>()
