@@ -263,7 +263,7 @@ public class RoundTests : Game
     public void PausedCareerRoundRestartsForATicketOrGoesToTheMap()
     {
         // Map 1 started from the star map, as the player does.
-        Host("tap WelcomePopup.btn_Ok", "tap MainMenu.btn_Starmap", "wait 1", "tap TutorialPopup.btn_Ok", "wait 1",
+        Host("tap WelcomePopup.btn_Ok", "tap MainMenu.btn_Starmap", "wait 1",
              "tap MainMenu.btn_Starmap", "wait 2", "tap Planet[0].btn_Bgr", "wait 1", "tap TutorialPopup.btn_Ok", "wait 1", "tap Career.btn_Start");
         int tickets = Froggy.ChallangeTickets;
         string seen = Host("wait 0.5", "tap IngameHud.btn_Pause", "tap PauseScreen.btn_Restart", "wait 1.7", "look");
