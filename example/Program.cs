@@ -226,9 +226,15 @@ public static class Program
             foreach (var b in t.GetComponents<MonoBehaviour>()) names.Add(b.GetType().Name);
             Console.WriteLine("screen " + (names.Count > 0 ? string.Join("+", names) : t.name));
             foreach (var label in t.GetComponentsInChildren<SpriteText>())
-                if (!string.IsNullOrEmpty(label.Text)) Console.WriteLine("  " + label.name + ": " + label.Text);
+                if (!string.IsNullOrEmpty(label.Text)) Console.WriteLine("  " + label.name + ": " + Shown(label.Text));
             foreach (var control in t.GetComponentsInChildren<AutoSpriteControlBase>())
-                if (!string.IsNullOrEmpty(control.Text)) Console.WriteLine("  [" + control.name + "]: " + control.Text);
+                if (!string.IsNullOrEmpty(control.Text)) Console.WriteLine("  [" + control.name + "]: " + Shown(control.Text));
         }
+    }
+
+    // A text as the player reads it: SpriteText takes an inline colour code, a colour's RGBA(...) form, as a colour, not as letters.
+    static string Shown(string text)
+    {
+        return System.Text.RegularExpressions.Regex.Replace(text, @"RGBA\([^)]*\)", "");
     }
 }

@@ -187,7 +187,9 @@ public class SocialTests : Game
             Host("tap WeeklyMissionGui.btn_ClaimReward");
             Assert.True(Until(() => Froggy.Gems > gems));
             Assert.Equal(gems + WeeklyMissionClient.Instance.GetActReward(), (int)Froggy.Gems);
-            Assert.DoesNotContain("[btn_ClaimReward]", Host("wait 1", "look"));
+            string seen = Host("wait 1", "look");
+            Assert.DoesNotContain("[btn_ClaimReward]", seen);
+            Assert.DoesNotContain("lbl_ResultsReward", seen); // last week's results go with it
 
             Host("tap MainMenu.btn_CloseRight", "wait 1", "tap MainMenu.btn_Torunament", "wait 1");
             Assert.True(Sees("[btn_ClaimReward]"));
