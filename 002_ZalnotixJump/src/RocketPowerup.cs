@@ -1,4 +1,4 @@
-// RocketPowerup: carries the character straight up at rocket speed for its time (or to dest for the auto rocket), collecting items on the way, then falls back to a normal jump.
+// RocketPowerup: carries the character straight up at rocket speed for its time (or to dest's height for a head start or save-me), collecting items on the way, then falls back to a normal jump.
 using UnityEngine;
 
 public class RocketPowerup : MonoBehaviour
@@ -32,7 +32,7 @@ public class RocketPowerup : MonoBehaviour
 
     /// <summary>
     /// Starts the rocket or gives a running one its full time again; the RocketUpgrade feature is
-    /// the time in seconds. With dest set it seeks that point instead.
+    /// the time in seconds. With dest set it rises to that point's height instead, the steering keeping the side.
     /// </summary>
     public void ResetTime()
     {
@@ -82,7 +82,7 @@ public class RocketPowerup : MonoBehaviour
             if (toDest.y <= 0)
                 End();
             else
-                Froggy.Velocity = toDest.normalized * Speed;
+                Froggy.Velocity = Vector3.up * Speed;
         }
         else if (State == RocketStates.Carry)
         {

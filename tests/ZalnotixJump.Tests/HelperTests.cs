@@ -6,7 +6,7 @@ using Xunit;
 // live in process-wide statics, so each test puts them back.
 public class HelperTests : Game
 {
-    // A head start switched on in the shop rides a rocket up to the theme's low height and is used up.
+    // A head start switched on in the shop rides a rocket up to the theme's low height, steered or not, and is used up.
     [Fact]
     public void HeadStartCarriesTheFrogUpAndIsUsedUp()
     {
@@ -15,7 +15,7 @@ public class HelperTests : Game
         try
         {
             Host("tap MainMenu.btn_Shop", "wait 1.5", "tap ConsumableActivator[0].btn_Cons", "tap MainMenu.btn_CloseLeft", "wait 1",
-                 "tap MainMenu.btn_Start", "wait 1");
+                 "tap MainMenu.btn_Start", "right", "wait 0.2", "none", "wait 0.8");
             Assert.True(Froggy.Rocket);
             Assert.Equal(1, FroggyItems.Consumables[117]);
             Assert.False(FroggyItems.IsActive(117));
