@@ -485,7 +485,7 @@ public class WeeklyMissionClient : MonoBehaviour
             }
 
             if (OnLastWeeklyMissionResultsArrived != null)
-                OnLastWeeklyMissionResultsArrived(wms.lmId, wmfs, reward, eRewardType.Nothing);
+                OnLastWeeklyMissionResultsArrived(wms.lmId, wmfs, reward, GetActRewardType());
 
             return;
         }
@@ -499,7 +499,7 @@ public class WeeklyMissionClient : MonoBehaviour
                     {         
                         if (wmfs.missionProgress >= 1 && wmfs.progress > 0)
                         {
-                            OnLastWeeklyMissionResultsArrived(wms.lmId, wmfs, GetActReward(), eRewardType.Nothing);
+                            OnLastWeeklyMissionResultsArrived(wms.lmId, wmfs, GetActReward(), GetActRewardType());
                         }
                         else
                         {

@@ -183,7 +183,7 @@ public class SocialTests : Game
             Assert.True(Until(() => Connected() && WeeklyMissionClient.Instance.Evaluated == false && WeeklyTournament.Instance.Evaluated == false));
             int gems = Froggy.Gems, coins = Froggy.Coins;
             Host("tap MainMenu.btn_Missions", "wait 1");
-            Assert.True(Sees("[btn_ClaimReward]"));
+            Assert.True(Sees("[btn_ClaimReward]: Claim reward " + WeeklyMissionClient.Instance.GetActReward() + (char)WeeklyMissionClient.Instance.GetActRewardType()));
             Host("tap WeeklyMissionGui.btn_ClaimReward");
             Assert.True(Until(() => Froggy.Gems > gems));
             Assert.Equal(gems + WeeklyMissionClient.Instance.GetActReward(), (int)Froggy.Gems);
