@@ -244,10 +244,13 @@ public class RoundTests : Game
     {
         string seen = Host("tap MainMenu.btn_Start", "wait 1", "tap IngameHud.btn_Pause", "wait 1", "look");
         Assert.Contains("screen PauseScreen", seen);
+        Assert.DoesNotContain("lbl_PauseGameMission", seen); // the endless part only
+        Assert.Contains("not shown", Assert.Throws<System.ArgumentException>(() => Host("tap PauseScreen.btn_Restart")).Message);
         Assert.Equal(0f, Time.timeScale);
 
         seen = Host("tap PauseScreen.btn_Continue", "wait 1", "look");
         Assert.Contains("lbl_321: 2", seen);
+        Assert.DoesNotContain("Paused", seen);
         seen = Host("wait 2.5", "look");
         Assert.Equal(1f, Time.timeScale);
         Assert.DoesNotContain("screen PauseScreen", seen);
@@ -266,7 +269,10 @@ public class RoundTests : Game
         Host("tap WelcomePopup.btn_Ok", "tap MainMenu.btn_Starmap", "wait 1",
              "tap MainMenu.btn_Starmap", "wait 2", "tap Planet[0].btn_Bgr", "wait 1", "tap TutorialPopup.btn_Ok", "wait 1", "tap Career.btn_Start");
         int tickets = Froggy.ChallangeTickets;
-        string seen = Host("wait 0.5", "tap IngameHud.btn_Pause", "tap PauseScreen.btn_Restart", "wait 1.7", "look");
+        string seen = Host("wait 0.5", "tap IngameHud.btn_Pause", "look");
+        Assert.DoesNotContain("lbl_PauseGame:", seen); // the career part only
+        Assert.Contains("not shown", Assert.Throws<System.ArgumentException>(() => Host("tap PauseScreen.btn_Continue")).Message);
+        seen = Host("tap PauseScreen.btn_Restart", "wait 1.7", "look");
         Assert.Contains("state Ingame", seen);
         Assert.Equal(tickets - 1, (int)Froggy.ChallangeTickets);
         Assert.Equal(ChallangeModes.Career, Froggy.CurrentTheme.CurrentMode);
