@@ -256,6 +256,7 @@ public class IngameHud : MonoBehaviour, IUpdateable
 	public void SetToMode ()
 	{
 		btn_SaveMe.gameObject.SetActive( false );
+		prevTime = 0;	// a time trial's first second shows its clock again (SetTime)
 		aRockets.gameObject.SetActive(true);
 		aShields.gameObject.SetActive(true);
 		this.lbl_WG.gameObject.SetActive(false);

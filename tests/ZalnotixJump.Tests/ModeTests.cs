@@ -48,6 +48,10 @@ public class ModeTests : Game, IDisposable
         seen = Host("tap MainMenu.btn_Start", "wait 1", "look");
         Assert.Equal(ChallangeModes.Challange1, Gamelogic.Instance.track);
         Assert.Matches(new Regex("lbl_Sec: 5[0-9]"), seen); // the countdown of the time trial
+
+        seen = Host("left", "wait 12", "tap EndgameScreen.btn_Next", "wait 2", "tap MainMenu.btn_ThemeSelect", "tap ThemeModeGui[0].btn_Select",
+                    "none", "tap MainMenu.btn_Start", "wait 1", "look");
+        Assert.DoesNotContain("lbl_Sec", seen); // the time trial's clock went with it
     }
 
     [Fact]

@@ -89,6 +89,7 @@ public class RoundTests : Game
             string seen = Host("wait 2.5", "tap IngameHud.btn_SaveMe", "wait 0.2", "look");
             Assert.Contains("state Ingame", seen);
             Assert.Equal(2, (int)Froggy.Gems);
+            Assert.DoesNotContain("Save me", seen); // hidden with its button
             Assert.False(Froggy.Died);
             Assert.True(Froggy.Rocket);
             Assert.True(Froggy.Velocity.y > 0);
