@@ -76,6 +76,8 @@ public class ModeTests : Game, IDisposable
         seen = Host("wait 3", "look");
         Assert.Contains("lbl_Desc2: Coins ", seen); // the career part of the results
         Assert.Contains("lbl_Desc3: Finish within 41 seconds", seen);
+        Assert.DoesNotContain("lbl_DistScore", seen); // the distance and ticket rows are hidden, their labels with them
+        Assert.DoesNotContain("lbl_TicketScore", seen);
 
         seen = Host("tap EndgameScreen.btn_BackToMap", "wait 1", "look");
         Assert.Contains("screen StarMapGui", seen);
