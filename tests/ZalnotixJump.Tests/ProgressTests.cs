@@ -42,7 +42,10 @@ public class ProgressTests : Game
         Host("tap WelcomePopup.btn_Ok");
         Assert.Equal(gems + 50, (int)Froggy.Gems);
 
-        Host("tap MainMenu.btn_SlotMachine", "wait 3.5", "drag SlotMachineGui.btn_LeverKnob 0 -400", "wait 0.5");
+        Assert.DoesNotContain("lbl_L:", Host("tap MainMenu.btn_SlotMachine", "wait 3.5", "look")); // the prize list waits for "Win these"
+        Host("tap SlotMachineGui.btn_ShowItemList");
+        Assert.True(Live<SlotMachineGui>().btn_LeverKnob.transform.position.x < -5000f); // which pushes the machine, lever and all, aside
+        Host("tap SlotMachineGui.btn_ShowItemList", "drag SlotMachineGui.btn_LeverKnob 0 -400", "wait 0.5");
         Assert.Equal(1, (int)SecurePlayerPrefs.GetInt("SMRolls", 0));
         Assert.True(Froggy.Gems - gems - 40 + Froggy.Coins + Froggy.ChallangeTickets > 0); // 10 gems paid, a prize won
 
