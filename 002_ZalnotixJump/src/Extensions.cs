@@ -179,7 +179,7 @@ public static class Extensions
 		var doc = node.OwnerDocument;
 
 		XmlAttribute atr = doc.CreateAttribute(name);
-		atr.Value = value.ToString();
+		atr.Value = value.ToString(CultureInfo.InvariantCulture);
 		node.Attributes.Append(atr);
 	}
 
@@ -220,7 +220,7 @@ public static class Extensions
 		if (value != null)
 		{
 			if (!value.Equals(default_value))
-				AddAttribute(node, name, value.ToString());
+				AddAttribute(node, name, Convert.ToString(value, CultureInfo.InvariantCulture));
 		}
 	}
 

@@ -18,7 +18,7 @@ public struct KeyFrameData {
 	public void LoadFromXml(XmlNode node) {
 		Frame = node.GetAttribute_b("F", 0);
 		Vector3 pos = node.GetAttribute("P", Vector3.zero);
-		// X is mirrored when loading, but SaveToXml writes Position as it is.
+		// X is mirrored when loading, and SaveToXml mirrors it back.
 		Position = new Vector3(pos.x * -1f, pos.y * 1f, pos.z);
 		Rotation = node.GetAttribute("R", 0d);
 		Ease = node.GetAttribute("E", 1d);
@@ -27,7 +27,7 @@ public struct KeyFrameData {
 
 	public void SaveToXml(XmlNode node) {
 		node.AddAttribute("F", (int)Frame, 0);
-		node.AddAttribute("P", Position, Vector3.zero);
+		node.AddAttribute("P", new Vector3(Position.x * -1f, Position.y, Position.z), Vector3.zero);
 		node.AddAttribute("R", Rotation, 0d);
 		node.AddAttribute("E", Ease, 1d);
 		node.AddAttribute("S", Scale, Vector2.one);

@@ -43,8 +43,9 @@ public class Pattern
     public void SaveToXml(XmlNode node, PlatformData pd)
     {
         node.AddAttribute("type", (byte)pd.type);
-        node.AddAttribute("posx", pd.posx);
-        node.AddAttribute("posy", pd.posy);
+        // Positions are stored divided by PATTERN_SIZE, which LoadFromXml multiplies back.
+        node.AddAttribute("posx", pd.posx / PATTERN_SIZE);
+        node.AddAttribute("posy", pd.posy / PATTERN_SIZE);
 		node.AddAttribute("moveable", pd.moveable, false);
         node.AddAttribute("checkpoint", pd.checkpoint, false);
         // Speeds are written only for moveable platforms, and loading reads them only for moveable

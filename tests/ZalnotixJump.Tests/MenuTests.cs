@@ -1,8 +1,11 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
+using System.Xml;
 using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
@@ -111,6 +114,54 @@ public class MenuTests : Game
             }
         }
         finally { Localizer.Current = Localizer.Locals.English; }
+    }
+
+    // Issue 27: object store entries and a shipped segment's platforms, saved and loaded again, read back as first loaded,
+    // also where the decimal separator is a comma.
+    [Fact]
+    public void ObjectStoreEntriesAndSegmentPlatformsSavedReadBackAsLoaded()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        CultureInfo.CurrentCulture = comma;
+        try
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml("<F><Sp I=\"90\" AI=\"1\">" + string.Concat(Enumerable.Repeat("<F U=\"0.5;0;0.25;0.25\"/>", 300)) + "</Sp>"
+                + "<B I=\"2\" N=\"arm\" R=\"12.5\"><AD><A N=\"wave\"><D F=\"3\" P=\"5;4;0\"/></A></AD></B></F>");
+            XmlNode copy;
+
+            var sprite = new ZalnotixJump.FJSprite();
+            var load = new Thread(() => sprite.LoadOptimizedXml(doc.DocumentElement["Sp"])) { IsBackground = true };
+            load.Start();
+            Assert.True(load.Join(5000)); // all 300 frames
+            sprite.SaveToXmlOptimized(copy = doc.CreateElement("Sp"));
+            var spriteAgain = new ZalnotixJump.FJSprite();
+            spriteAgain.LoadOptimizedXml(copy);
+            Assert.Equal(sprite.UVs, spriteAgain.UVs);
+
+            var thumbnail = ObjectStore.Objects[829].Thumbnail;
+            thumbnail.SaveOptimizedXml(copy = doc.CreateElement("THBNL"));
+            Assert.Equal(thumbnail.UV, new ZalnotixJump.FJThumbnail(copy).UV);
+
+            var bone = new ZalnotixJump.FJBone(null);
+            bone.LoadOptimizedXml(doc.DocumentElement["B"]);
+            bone.SaveToXmlOptimized(copy = doc.CreateElement("B"));
+            var boneAgain = new ZalnotixJump.FJBone(null);
+            boneAgain.LoadOptimizedXml(copy);
+            Assert.Equal(12.5f, boneAgain.Rotation);
+            Assert.Equal(bone.AnimationDatas["wave"][0].Position, boneAgain.AnimationDatas["wave"][0].Position);
+
+            Pattern segment = Pattern.Load("Challenge1_2", "1"), segmentAgain = new Pattern("again");
+            foreach (PlatformData platform in segment.platforms)
+            {
+                segment.SaveToXml(copy = doc.CreateElement("platform"), platform);
+                segmentAgain.LoadFromXml(copy);
+            }
+            Assert.Equal(segment.platforms.Select(p => (p.posx, p.posy, p.blinkTime)), segmentAgain.platforms.Select(p => (p.posx, p.posy, p.blinkTime)));
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     static string Run(string data, params string[] commands)

@@ -60,7 +60,7 @@ namespace ZalnotixJump {
             this.Id = node.GetAttribute_b("I", 1);
             this.Name = node.GetAttribute("N");
             this.Position = node.GetAttribute("P", Vector3.zero);
-            this.Rotation = node.GetAttribute("R", 0);
+            this.Rotation = (Single)node.GetAttribute("R", 0d);
             XmlNode bonesNode = node["B"];
             if (bonesNode != null && bonesNode.ChildNodes.Count > 0) {
                 // Slots are sized by all child nodes, so any child whose name is not "B" leaves a

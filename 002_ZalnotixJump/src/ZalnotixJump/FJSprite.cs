@@ -81,7 +81,7 @@ namespace ZalnotixJump {
             if (node.ChildNodes.Count > 0) {
                 this.UVs = new Rect[node.ChildNodes.Count];
                 Rect defRect = new Rect(0f, 0f, 0f, 0f);
-                for (Byte i = 0; i < this.UVs.Length; i++) {
+                for (Int32 i = 0; i < this.UVs.Length; i++) {
                     XmlNode frame = node.ChildNodes[i];
                     this.UVs[i] = frame.GetAttribute("U", defRect);
                 }
@@ -89,7 +89,7 @@ namespace ZalnotixJump {
         }
 
         /// <summary>
-        /// The frame UVs are not written here, so a save and reload drops them.
+        /// Each frame UV is written as a child node, the form LoadOptimizedXml reads back.
         /// </summary>
         public override void SaveToXmlOptimized(XmlNode node) {
             base.SaveToXmlOptimized(node);
@@ -101,6 +101,11 @@ namespace ZalnotixJump {
             node.AddAttribute("L", this.Loop, false);
             node.AddAttribute("R", this.RandomVariation, false);
             node.AddAttribute("S", this.Size, Vector2.zero);
+            if (this.UVs != null) {
+                foreach (Rect uv in this.UVs) {
+                    node.AddElement("F").AddAttribute("U", uv, new Rect(0f, 0f, 0f, 0f));
+                }
+            }
         }
 
         public Rect GetUV(Int32 frameIdx) {

@@ -32,9 +32,8 @@ namespace ZalnotixJump {
 
         public void SaveOptimizedXml(XmlNode node) {
             node.AddAttribute("I", AtlasId, 0);
-            // Written with y moved to the top edge and the height negated, e.g. (0, 10, 20, 30)
-            // becomes (0, 40, 20, -30). Load reads the value back without reversing this.
-            node.AddAttribute("UV", new Rect(UV.x, UV.y + UV.height, UV.width, UV.height * -1), new Rect(0f,0f,0f,0f));
+            // Written as it is held, the form LoadOptimizedXml reads back.
+            node.AddAttribute("UV", UV, new Rect(0f,0f,0f,0f));
             node.AddAttribute("S", Size, new Vector2(94f,94f));
         }
 
