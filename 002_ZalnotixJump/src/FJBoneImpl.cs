@@ -24,9 +24,9 @@ public sealed class FJBoneImpl
 			// rest z so sprite layering is kept.
 			Position = kfData.Position + refData.Position;
 			Position.z = refData.Position.z; // set back z from the bone data
-			// Rotation is negated so keyframe and rest angles are applied in the opposite sense to
-			// AngleAxis about +z.
-			Rotation = Quaternion.AngleAxis(-kfData.Rotation - refData.Rotation, Vector3.forward);
+			// Keyframe rotation is negated, as its x is mirrored, and added to the rest angle, which
+			// is applied about +z as everywhere else.
+			Rotation = Quaternion.AngleAxis(-kfData.Rotation + refData.Rotation, Vector3.forward);
 			Ease = kfData.Ease;
 			Scale = kfData.Scale;
 		}

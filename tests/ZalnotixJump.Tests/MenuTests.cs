@@ -164,6 +164,26 @@ public class MenuTests : Game
         finally { CultureInfo.CurrentCulture = culture; }
     }
 
+    // Issue 27: a bone turned at rest keeps its rest angle on a keyframe that adds no turn, as its reset pose has it.
+    [Fact]
+    public void BoneTurnedAtRestKeepsItsAngleOnAKeyframeThatAddsNoTurn()
+    {
+        var doc = new XmlDocument();
+        doc.LoadXml("<Sk I=\"9001\" N=\"arm\"><B I=\"1\" N=\"root\"><B><B I=\"2\" N=\"arm\" R=\"30\"><AD><A N=\"wave\"><D F=\"0\"/><D F=\"4\" R=\"10\"/></A></AD></B></B></B>"
+            + "<A><A N=\"wave\" F=\"5\" L=\"0\"/></A></Sk>");
+        var skeleton = new ZalnotixJump.FJSkeleton();
+        skeleton.LoadOptimizedXml(doc.DocumentElement);
+        ObjectStore.Skeletons.Add(9001, skeleton);
+        try
+        {
+            var arm = new FJSkeletonImpl(9001);
+            arm.PlayAnimation("wave");
+            arm.UpdateActors(1f, 0.1f); // frame 0
+            Assert.Equal(30f, arm.GetBoneById(2).Trans.localEulerAngles.z, 3);
+        }
+        finally { ObjectStore.Skeletons.Remove(9001); }
+    }
+
     static string Run(string data, params string[] commands)
     {
         var start = new ProcessStartInfo("dotnet", new[] { Path.Combine(AppContext.BaseDirectory, "Example.dll"), "--data", data, "--fast" })
