@@ -278,7 +278,7 @@ public sealed class FJSkeletonImpl {
 		for (byte i = 0; i < Actors.Count; i++) {
 			if (Actors[i].IsAnimating) {
 				isAnimationRunning = true;
-				Actors[i].SetNextFrame(CurrentFrameIdx, currentTime, dTime);
+				Actors[i].SetNextFrame(currentFrameIdx, currentTime, dTime);
 			}
 		}
 		return isAnimationRunning;
@@ -392,7 +392,7 @@ public sealed class FJSkeletonImpl {
 			}
 		}
 
-		if (Actors != null) {
+		if (Actors != null && Actors.Count > 0) {
 			IsMoveingToDefaultPosition = true;
 			IsAnimating = true;
 			// The reset takes the frame length of the animation that was interrupted.
