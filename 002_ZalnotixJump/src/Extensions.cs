@@ -140,8 +140,7 @@ public static class Extensions
 			return defValue;
 
 		int val = defValue;
-		int.TryParse(el.InnerText, out val);
-		return val;
+		return int.TryParse(el.InnerText, out val) ? val : defValue;
 	}
 
 	public static bool GetElement(this XmlNode node, string element, bool defValue)
@@ -151,8 +150,7 @@ public static class Extensions
 			return defValue;
 
 		bool val = defValue;
-		bool.TryParse(el.InnerText, out val);
-		return val;
+		return bool.TryParse(el.InnerText, out val) ? val : defValue;
 	}
 
 

@@ -201,6 +201,8 @@ public sealed class FJSpriteImpl : IUpdateable {
 	public void Purge() {
 		UnityEngine.Object.Destroy(SpriteMesh);
 		UnityEngine.Object.Destroy(U3DObject);
+		// The mesh is made in code, so it does not go with its object.
+		UnityEngine.Object.Destroy(Mesh);
 
 		if (RegisteredForUpdate) {
 			UpdateManager.Unregister(this);
@@ -210,6 +212,7 @@ public sealed class FJSpriteImpl : IUpdateable {
 		SpriteMesh = null;
 		SpriteRenderer = null;
 		U3DObject = null;
+		Mesh = null;
 	}
 
 	#endregion

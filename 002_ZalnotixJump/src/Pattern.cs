@@ -90,10 +90,10 @@ public class Pattern
         pData.blinkTime = (float)node.GetAttribute("blinkTime", 0d);
 
         //Security check
-        if (platforms.Count > 1)
+        if (platforms.Count > 0)
         {
             // A platform within 5 units of the previous one on both axes is dropped and reported
-            // as a duplicate. This check runs only once at least two platforms are held.
+            // as a duplicate. This check runs once a previous platform is held.
             if (Mathf.Abs(pData.posx - platforms[platforms.Count-1].posx) < 5 && Mathf.Abs(pData.posy - platforms[platforms.Count - 1].posy) < 5)
             {
                 //this is dup platform

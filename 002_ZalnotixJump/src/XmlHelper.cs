@@ -38,9 +38,10 @@ public static class XmlHelper
 
 	public static void LoadResource(Action<XmlDocument> impl, string resourceName)
 	{
+		TextAsset textAsset = null;
 		try
 		{
-			var textAsset = Resources.Load(resourceName, typeof (TextAsset)) as TextAsset;
+			textAsset = Resources.Load(resourceName, typeof (TextAsset)) as TextAsset;
 			if (textAsset == null)
 			{
 				Debug.LogError(string.Format("Can't find '{0}'",resourceName));
@@ -51,10 +52,13 @@ public static class XmlHelper
 			doc.LoadXml(textAsset.text);
 
 			impl(doc);
-			
-			Resources.UnloadAsset(textAsset);
 		}
         catch { }
+		finally
+		{
+			if (textAsset != null)
+				Resources.UnloadAsset(textAsset);
+		}
 	}
 	
     public static void Load(Action<XmlDocument> impl, string name)
@@ -93,7 +97,8 @@ public static class XmlHelper
 				impl(doc);
 			}
         }
-        catch { }
+        // Passed on, so the caller can tell nothing was loaded and fall back to its resource.
+        catch { throw; }
 	}
     
     private static Stream CreateWriteStream(Stream inStream)
