@@ -140,8 +140,7 @@ public static class Extensions
 			return defValue;
 
 		int val = defValue;
-		int.TryParse(el.InnerText, out val);
-		return val;
+		return int.TryParse(el.InnerText, out val) ? val : defValue;
 	}
 
 	public static bool GetElement(this XmlNode node, string element, bool defValue)
@@ -151,8 +150,7 @@ public static class Extensions
 			return defValue;
 
 		bool val = defValue;
-		bool.TryParse(el.InnerText, out val);
-		return val;
+		return bool.TryParse(el.InnerText, out val) ? val : defValue;
 	}
 
 
@@ -179,7 +177,7 @@ public static class Extensions
 		var doc = node.OwnerDocument;
 
 		XmlAttribute atr = doc.CreateAttribute(name);
-		atr.Value = value.ToString();
+		atr.Value = value.ToString(CultureInfo.InvariantCulture);
 		node.Attributes.Append(atr);
 	}
 
@@ -220,7 +218,7 @@ public static class Extensions
 		if (value != null)
 		{
 			if (!value.Equals(default_value))
-				AddAttribute(node, name, value.ToString());
+				AddAttribute(node, name, Convert.ToString(value, CultureInfo.InvariantCulture));
 		}
 	}
 

@@ -43,8 +43,9 @@ public class Pattern
     public void SaveToXml(XmlNode node, PlatformData pd)
     {
         node.AddAttribute("type", (byte)pd.type);
-        node.AddAttribute("posx", pd.posx);
-        node.AddAttribute("posy", pd.posy);
+        // Positions are stored divided by PATTERN_SIZE, which LoadFromXml multiplies back.
+        node.AddAttribute("posx", pd.posx / PATTERN_SIZE);
+        node.AddAttribute("posy", pd.posy / PATTERN_SIZE);
 		node.AddAttribute("moveable", pd.moveable, false);
         node.AddAttribute("checkpoint", pd.checkpoint, false);
         // Speeds are written only for moveable platforms, and loading reads them only for moveable
@@ -89,10 +90,10 @@ public class Pattern
         pData.blinkTime = (float)node.GetAttribute("blinkTime", 0d);
 
         //Security check
-        if (platforms.Count > 1)
+        if (platforms.Count > 0)
         {
             // A platform within 5 units of the previous one on both axes is dropped and reported
-            // as a duplicate. This check runs only once at least two platforms are held.
+            // as a duplicate. This check runs once a previous platform is held.
             if (Mathf.Abs(pData.posx - platforms[platforms.Count-1].posx) < 5 && Mathf.Abs(pData.posy - platforms[platforms.Count - 1].posy) < 5)
             {
                 //this is dup platform
