@@ -159,7 +159,7 @@ public class SplashScript : MonoBehaviour, IUpdateable {
         else 
             FroggyAnalitics.CustomEvent(FroggyAnalitics.CustomEvents.NextDay);
 
-        SecurePlayerPrefs.SetString("LastStartTime", lastDateTime.ToString());
+        SecurePlayerPrefs.SetString("LastStartTime", System.DateTime.Now.ToString());
     }
     
     void OnLevelWasLoaded(int level)

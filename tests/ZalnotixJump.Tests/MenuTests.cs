@@ -12,7 +12,9 @@ public class MenuTests : Game
     [Fact]
     public void StartShowsSplashTextsThenTheMainMenuWithHowToPlayOnce()
     {
+        SecurePlayerPrefs.SetString("LastStartTime", DateTime.Now.AddDays(-1).ToString()); // the game was last started yesterday
         string seen = Host("look");
+        Assert.Equal(DateTime.Now.Date, DateTime.Parse(SecurePlayerPrefs.GetString("LastStartTime", "")).Date); // this start is kept
         Assert.Matches(@"splash: \S", seen);
         Assert.Contains("screen MainMenu", seen);
         Assert.Contains("lbl_HTP: How to play", seen);
