@@ -224,7 +224,8 @@ public class SplashScript : MonoBehaviour, IUpdateable {
     string GetFunnyText()
     {   
         if (FunnyTexts.Count == 0)
-            FunnyTexts = new List<string>(ThemeStore.Shared.FunnyTexts);
+            FunnyTexts = new List<string>(ThemeStore.Shared.FunnyTexts.FindAll(tex => ThemeStore.Shared.DisableCaches ?
+                                                                           (tex.StartsWith("FUN_") || tex.StartsWith("TIP_")) : (tex.StartsWith("FUN_")) ) );
         
         if (FunnyTexts.Count == 0) return string.Empty;
         
