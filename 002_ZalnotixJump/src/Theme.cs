@@ -441,9 +441,8 @@ public sealed class Theme
 	{
 		for (int i = 0; i < paths.Length; ++i)
 		{
-			// Only an exact empty string skips loading; a null path from an unlisted platform type
-			// is passed to Resources.Load.
-			particles[i] = (paths[i] == string.Empty) ? null : UnityEngine.Resources.Load(paths[i], typeof(UnityEngine.ParticleSystem)) as UnityEngine.ParticleSystem;
+			// An empty path, or a null one from an unlisted platform type, skips loading.
+			particles[i] = string.IsNullOrEmpty(paths[i]) ? null : UnityEngine.Resources.Load(paths[i], typeof(UnityEngine.ParticleSystem)) as UnityEngine.ParticleSystem;
 		}
 	}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Xml;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using Xunit;
@@ -43,6 +44,20 @@ public class ThemeTests : Game, IDisposable
         seen = Host("tap MainMenu.btn_Start", "wait 1.5", "look");
         Assert.Contains("state Ingame", seen);
         Assert.True(Gamelogic.Instance.FroggyMaxHeight > 1000);
+    }
+
+    // A theme whose document maps only some platform types loads those types' particles and none for the rest.
+    [Fact]
+    public void ThemeMappingFewerPlatformTypesLoadsOnlyTheirParticles()
+    {
+        Host();
+        var doc = new XmlDocument();
+        doc.LoadXml("<T I=\"1\" N=\"Earth\"><OM><M N=\"0\" O=\"600\" J=\"Particles/PlatformJump\"/></OM></T>");
+        var theme = new Theme();
+        theme.LoadFromXml(doc.DocumentElement);
+        theme.LoadResources();
+        Assert.NotNull(theme.JumpParticlesMapping[0]);
+        Assert.Null(theme.JumpParticlesMapping[1]);
     }
 
     [Fact]
