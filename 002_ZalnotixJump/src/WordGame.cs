@@ -130,9 +130,10 @@ public static class WordGame
 
 		try
 		{
-			// Words may be separated by commas or newlines. Trim below strips stray spaces and
-			// carriage returns, and ToLower makes history matches case-insensitive.
-			string[]  allWords = words.text.Split( new[] {',', '\n'} );
+			// Words may be separated by commas or newlines; empty entries (a trailing newline, a comma
+			// before a newline) are dropped. Trim below strips stray spaces and carriage returns, and
+			// ToLower makes history matches case-insensitive.
+			string[]  allWords = words.text.Split( new[] {',', '\n'}, StringSplitOptions.RemoveEmptyEntries );
 
 			var lastWords = new List<String>( WordHistorySize + 1 );
 			lastWords.AddRange( SecurePlayerPrefs.GetString( DailyWordGameSavedatas.LastWordGameWords.ToString() ).Split(new []{'\n'}, StringSplitOptions.RemoveEmptyEntries ) );

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -84,6 +85,21 @@ public class ProgressTests : Game
         Host("tap DWG.btn_ClaimReward");
         Assert.Equal(gems + WordGame.CurrentWord.Length, (int)Froggy.Gems);
         Assert.True(WordGame.IsRewarded);
+
+        // A word list ending in a newline, with a comma before each newline, gives no empty word.
+        string words = Directory.CreateTempSubdirectory("zj").FullName, resources = EngineHost.ResourcesFolder;
+        File.WriteAllText(Path.Combine(words, "WordGameWords.txt"), "lake,\nreed,\nlily,\nmoss,\nfern,\nbug,\n");
+        EngineHost.ResourcesFolder = words;
+        try
+        {
+            for (int i = 0; i < 5; i++)
+            {
+                Froggy.Coins = WordGame.NewWordPrice;
+                WordGame.BuyNewWord(); // as the menu's buy button does
+                Assert.NotEmpty(WordGame.CurrentWord);
+            }
+        }
+        finally { EngineHost.ResourcesFolder = resources; }
     }
 
     [Fact]
