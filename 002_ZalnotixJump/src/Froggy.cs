@@ -357,6 +357,8 @@ public static class Froggy {
             FJBoneImpl rightArm = skeleton.GetBoneById( 10 );            
             FJBoneImpl rightForearm = skeleton.GetBoneById( 11 );            
 
+            // A new Setup builds new bones: those of the character it tore down are dropped.
+            bones.Clear();
             bones.Add( body );
             bones.Add( leftThigh );
             bones.Add( leftShin );

@@ -39,6 +39,7 @@ public class ThemeTests : Game, IDisposable
         Host("tap ThemeModeGui[0].btn_Select");
         Assert.True(RunUntil(() => Application.loadedLevelName == "Splash") && RunUntil(InMenu));
         Assert.Equal(ThemeIds.Megapolis, Froggy.CurrentTheme.Id);
+        Froggy.AutoEnableRagdoll(); // the ragdoll is the reloaded character's
 
         UnityEngine.Random.seed = 7;
         seen = Host("tap MainMenu.btn_Start", "wait 1.5", "look");
