@@ -10,6 +10,12 @@ public class CollectPowerupMission : Mission
 
     public PowerupTypes PowerupType { get; set; }
 
+    public override void SaveToXml(XmlNode node)
+    {
+        base.SaveToXml(node);
+        node.AddAttribute("P", PowerupType.ToString(), PowerupTypes.Rocket.ToString());
+    }
+
     public override void LoadFromXml(XmlNode node)
     {
         base.LoadFromXml(node);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Xml;
 using UnityEngine;
 using Xunit;
 
@@ -100,6 +101,20 @@ public class ProgressTests : Game
             }
         }
         finally { EngineHost.ResourcesFolder = resources; }
+    }
+
+    [Fact]
+    public void PowerupMissionKeepsItsPowerupWhenSavedAndLoadedAgain()
+    {
+        var doc = new XmlDocument();
+        doc.LoadXml("<M I=\"7\" D=\"M_COLLECTPOWERUP\" G=\"2\" IS=\"0\" P=\"Shield\"/>");
+        var mission = new CollectPowerupMission();
+        mission.LoadFromXml(doc.DocumentElement);
+        var saved = doc.CreateElement("M");
+        mission.SaveToXml(saved);
+        var loaded = new CollectPowerupMission();
+        loaded.LoadFromXml(saved);
+        Assert.Equal(PowerupTypes.Shield, loaded.PowerupType);
     }
 
     [Fact]
