@@ -70,6 +70,7 @@ public class Achievement : Mission
 		CurrentLevel = 0;
 		Goal = Goals[CurrentLevel];
 		IsCompleted = false;
+		CompletedAll = false;
 	}
 	
 	public void ReportProgress()
