@@ -416,8 +416,9 @@ public static class ItemSpawnManager
 
     private static void Save()
     {
-        SecurePlayerPrefs.SetString("LastPlay", LastPlay.ToString());
+        // The charge is read first: a first read takes off the time away and moves LastPlay on.
         SecurePlayerPrefs.SetFloat("GemRushBarChargeValue", GemRushBarChargeValue);
+        SecurePlayerPrefs.SetString("LastPlay", LastPlay.ToString());
 
         if (isIsSeesion)
             SaveIngameTimers();
