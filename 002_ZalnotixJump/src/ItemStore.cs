@@ -66,8 +66,7 @@ public static class ItemStore
 
     /// <summary>
     /// Counts chains, not levels: each power-upgrade chain adds at most one, once any level in it
-    /// is affordable. The last level of a chain (Next == null) is never tested, so a chain with a
-    /// single level never counts.
+    /// is affordable.
     /// </summary>
     public static int GetBuyablePowerupsCount()
     {
@@ -75,8 +74,8 @@ public static class ItemStore
         int buyable = 0;
         for (int i = 0; i < powerups.Count; i++)
         {
-            // Stops before the tail node; the break keeps a chain from counting twice.
-            for (Passive item = powerups[i]; item.Next != null; item = item.Next)
+            // The break keeps a chain from counting twice.
+            for (Passive item = powerups[i]; item != null; item = item.Next)
             {
                 if (Froggy.CanBuyItem(item))
                 {
@@ -97,7 +96,7 @@ public static class ItemStore
         int buyable = 0;
         for (int i = 0; i < powerups.Count; i++)
         {
-            for (Passive item = powerups[i]; item.Next != null; item = item.Next)
+            for (Passive item = powerups[i]; item != null; item = item.Next)
             {
                 if (Froggy.CanBuyItem(item))
                 {
