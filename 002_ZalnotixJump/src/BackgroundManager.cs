@@ -115,14 +115,6 @@ public class BackgroundManager : MonoBehaviour
         ingameCamera = GetComponent<Camera>();
         cameraTransform = ingameCamera.transform;
         InitBackgroundTiles();
-
-        // Each zoomed layer is wider than the screen by (zoom - 1) * worldWidth. Shifting it left
-        // by half of that keeps it centred. With the defaults, (1.05 - 1) / 2 * 640 = 16 units for
-        // Main, 32 for Pattern and 48 for Dof. These use the default worldWidth, because Start
-        // runs after Awake and only then measures the camera.
-        zoomMainOffset = ((zoomMain - 1) / 2) * worldWidth;
-        zoomPatternOffset = ((zoomPattern - 1) / 2) * worldWidth;
-        zoomDofOffset = ((zoomDof - 1) / 2) * worldWidth;
     }
 
     void Start()
@@ -132,6 +124,12 @@ public class BackgroundManager : MonoBehaviour
         halfWorldWidth = ingameCamera.orthographicSize * ingameCamera.aspect;
         worldWidth = halfWorldWidth * 2f;
         worldScale = worldWidth / 640f; // initial sprites are 640x960 as initially background was there was 640px wide
+        // Each zoomed layer is wider than the screen by (zoom - 1) * worldWidth. Shifting it left
+        // by half of that keeps it centred. On a 640 wide view, (1.05 - 1) / 2 * 640 = 16 units for
+        // Main, 32 for Pattern and 48 for Dof.
+        zoomMainOffset = ((zoomMain - 1) / 2) * worldWidth;
+        zoomPatternOffset = ((zoomPattern - 1) / 2) * worldWidth;
+        zoomDofOffset = ((zoomDof - 1) / 2) * worldWidth;
         backgroundRoot = new GameObject("BackgroundRoot").transform;
         bgRootDof = new GameObject("bgDofRoot").transform;
         bgRootMain = new GameObject("bgMainRoot").transform;
