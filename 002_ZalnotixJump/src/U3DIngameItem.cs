@@ -227,10 +227,10 @@ using Items;
                 return;
             }
 
-            // With the net upgrade the net also collects items. The roll draws from the range 0 to
-            // the feature value and compares it with that same value.
+            // With the net upgrade the net also collects items, with the feature value as the
+            // percentage chance.
             if (Froggy.Net && Froggy.Net.Collider == col && 
-                FroggyItems.HasFeature(Items.Features.NetMajorUpgrade) && UnityEngine.Random.Range(0f, FroggyItems.GetValue(Items.Features.NetMajorUpgrade)) < FroggyItems.GetValue(Items.Features.NetMajorUpgrade))
+                FroggyItems.HasFeature(Items.Features.NetMajorUpgrade) && UnityEngine.Random.Range(0f, 100f) < FroggyItems.GetValue(Items.Features.NetMajorUpgrade))
             {
                 IngameItem.Picked = true;
                 IngameItem.PickedUp();
