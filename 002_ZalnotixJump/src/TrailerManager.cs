@@ -32,11 +32,10 @@ public class TrailerManager : MonoBehaviour
 		// Slot 0 is left empty to mean no clothing set; real set ids start at index 1.
 		ids = new int[ItemStore.ClothingSets.Count + 1];
 		ItemStore.ClothingSets.Keys.CopyTo(ids, 1);
-		// Created here but only installed when no frog object exists yet.
-		froggy = new FJObjectImpl(112); // standard froggy id
-		
+		// Created and installed only when no frog object exists yet.
 		if (Froggy.FroggyObj == null)
 		{
+			froggy = new FJObjectImpl(112); // standard froggy id
 			Froggy.FroggyObj = froggy;
 		}
 	}
