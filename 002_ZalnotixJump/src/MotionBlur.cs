@@ -135,8 +135,8 @@ public class MotionBlur : MonoBehaviour {
 		m_rRenderer = renderer; 
 		if( m_rRenderer == null )
 		{
-			// Falls back to the parent's renderer, which throws if the object has no parent.
-			m_rRenderer = transform.parent.renderer;
+			// Falls back to the parent's renderer, if there is a parent.
+			m_rRenderer = transform.parent != null ? transform.parent.renderer : null;
 			
 			if( m_rRenderer == null )
 			{
@@ -147,7 +147,7 @@ public class MotionBlur : MonoBehaviour {
 		m_rMeshFilter = GetComponent<MeshFilter>();
 		if( m_rMeshFilter == null )
 		{
-			m_rMeshFilter = transform.parent.GetComponent<MeshFilter>();
+			m_rMeshFilter = transform.parent != null ? transform.parent.GetComponent<MeshFilter>() : null;
 			
 			if( m_rMeshFilter == null )
 			{
