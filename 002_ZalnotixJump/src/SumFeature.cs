@@ -11,7 +11,7 @@ public class SumFeature
     public SumFeature(Items.Features type)
     {
         this.Type = type;
-        this.Sum = 0f;
+        this.SetDefault();
     }
 
     public Items.Features Type
