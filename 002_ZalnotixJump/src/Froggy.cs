@@ -1023,7 +1023,8 @@ public static class Froggy {
     }
 
     /// <summary>
-    /// Calls the same code as SetClothingBlur; removing blur is done by RemoveBlur.
+    /// Deactivates the blur nodes on the worn set's bones, as RemoveBlur does for the whole
+    /// character.
     /// </summary>
     public static void RemoveClothingBlur( MotionBlurTypes type ) {
         if( FJAtlas.Quality != TextureQuality.High )
@@ -1034,7 +1035,9 @@ public static class Froggy {
                 if( FroggyItems.CurrentSet.Mapping[ i ] != 0 ) {
                     var attachebones = ItemStore.Cloths[ FroggyItems.CurrentSet.Mapping[ i ] ].AttachedBones;
                     if( attachebones != null )
-                        SetBlurOnBones( attachebones, type );
+                        foreach( var bone in attachebones )
+                            if( bone != null && bone.Sprite != null && bone.Sprite.BlurNode )
+                                bone.Sprite.BlurNode.SetActive( false );
                 }
             }
         }
