@@ -607,6 +607,7 @@ public static class Froggy {
                         break;
                     case 9:// head
                         forceX = force.x * 5;
+                        forceY = 0;
                         break;
                     default:
                         forceX = forceY = 0;
