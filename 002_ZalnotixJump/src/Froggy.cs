@@ -1289,9 +1289,12 @@ public static class Froggy {
                         PopupManager.Instance.ClosePopup();
                         if( btnToHandle != null )
                             btnToHandle.SetControlState( UIButton.CONTROL_STATE.NORMAL );
-                        BuyItem( item );
-                        if( buySucceed != null )
-                            buySucceed();
+                        // Checked again as in TryToBuyItem: balances may have changed meanwhile.
+                        if( CanBuyItem( item ) ) {
+                            BuyItem( item );
+                            if( buySucceed != null )
+                                buySucceed();
+                        }
                     };
 
                     InAppPurchase.Instance.PurchaseProduct( prod );
