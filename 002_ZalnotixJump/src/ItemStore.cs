@@ -65,12 +65,12 @@ public static class ItemStore
     }
 
     /// <summary>
-    /// Counts chains, not levels: each power-upgrade chain adds at most one, once any level in it
-    /// is affordable.
+    /// Counts chains, not levels: each power-upgrade chain the shop lists adds at most one, once any
+    /// level in it is affordable.
     /// </summary>
     public static int GetBuyablePowerupsCount()
     {
-        List<Passive> powerups = PassivesByType[(byte)PassiveTypes.PowerUpgrade];
+        List<Passive> powerups = GetPassivesByType(PassiveTypes.PowerUpgrade);
         int buyable = 0;
         for (int i = 0; i < powerups.Count; i++)
         {
@@ -92,7 +92,7 @@ public static class ItemStore
     /// </summary>
     public static int GetBuyableFroggyUpgCount()
     {
-        List<Passive> powerups = PassivesByType[(byte)PassiveTypes.FroggyUpgrade];
+        List<Passive> powerups = GetPassivesByType(PassiveTypes.FroggyUpgrade);
         int buyable = 0;
         for (int i = 0; i < powerups.Count; i++)
         {
