@@ -357,6 +357,8 @@ public static class Froggy {
             FJBoneImpl rightArm = skeleton.GetBoneById( 10 );            
             FJBoneImpl rightForearm = skeleton.GetBoneById( 11 );            
 
+            // A new Setup builds new bones: those of the character it tore down are dropped.
+            bones.Clear();
             bones.Add( body );
             bones.Add( leftThigh );
             bones.Add( leftShin );
@@ -605,6 +607,7 @@ public static class Froggy {
                         break;
                     case 9:// head
                         forceX = force.x * 5;
+                        forceY = 0;
                         break;
                     default:
                         forceX = forceY = 0;
@@ -1021,7 +1024,8 @@ public static class Froggy {
     }
 
     /// <summary>
-    /// Calls the same code as SetClothingBlur; removing blur is done by RemoveBlur.
+    /// Deactivates the blur nodes on the worn set's bones, as RemoveBlur does for the whole
+    /// character.
     /// </summary>
     public static void RemoveClothingBlur( MotionBlurTypes type ) {
         if( FJAtlas.Quality != TextureQuality.High )
@@ -1032,7 +1036,9 @@ public static class Froggy {
                 if( FroggyItems.CurrentSet.Mapping[ i ] != 0 ) {
                     var attachebones = ItemStore.Cloths[ FroggyItems.CurrentSet.Mapping[ i ] ].AttachedBones;
                     if( attachebones != null )
-                        SetBlurOnBones( attachebones, type );
+                        foreach( var bone in attachebones )
+                            if( bone != null && bone.Sprite != null && bone.Sprite.BlurNode )
+                                bone.Sprite.BlurNode.SetActive( false );
                 }
             }
         }
@@ -1283,9 +1289,12 @@ public static class Froggy {
                         PopupManager.Instance.ClosePopup();
                         if( btnToHandle != null )
                             btnToHandle.SetControlState( UIButton.CONTROL_STATE.NORMAL );
-                        BuyItem( item );
-                        if( buySucceed != null )
-                            buySucceed();
+                        // Checked again as in TryToBuyItem: balances may have changed meanwhile.
+                        if( CanBuyItem( item ) ) {
+                            BuyItem( item );
+                            if( buySucceed != null )
+                                buySucceed();
+                        }
                     };
 
                     InAppPurchase.Instance.PurchaseProduct( prod );

@@ -65,18 +65,17 @@ public static class ItemStore
     }
 
     /// <summary>
-    /// Counts chains, not levels: each power-upgrade chain adds at most one, once any level in it
-    /// is affordable. The last level of a chain (Next == null) is never tested, so a chain with a
-    /// single level never counts.
+    /// Counts chains, not levels: each power-upgrade chain the shop lists adds at most one, once any
+    /// level in it is affordable.
     /// </summary>
     public static int GetBuyablePowerupsCount()
     {
-        List<Passive> powerups = PassivesByType[(byte)PassiveTypes.PowerUpgrade];
+        List<Passive> powerups = GetPassivesByType(PassiveTypes.PowerUpgrade);
         int buyable = 0;
         for (int i = 0; i < powerups.Count; i++)
         {
-            // Stops before the tail node; the break keeps a chain from counting twice.
-            for (Passive item = powerups[i]; item.Next != null; item = item.Next)
+            // The break keeps a chain from counting twice.
+            for (Passive item = powerups[i]; item != null; item = item.Next)
             {
                 if (Froggy.CanBuyItem(item))
                 {
@@ -93,11 +92,11 @@ public static class ItemStore
     /// </summary>
     public static int GetBuyableFroggyUpgCount()
     {
-        List<Passive> powerups = PassivesByType[(byte)PassiveTypes.FroggyUpgrade];
+        List<Passive> powerups = GetPassivesByType(PassiveTypes.FroggyUpgrade);
         int buyable = 0;
         for (int i = 0; i < powerups.Count; i++)
         {
-            for (Passive item = powerups[i]; item.Next != null; item = item.Next)
+            for (Passive item = powerups[i]; item != null; item = item.Next)
             {
                 if (Froggy.CanBuyItem(item))
                 {
