@@ -11,6 +11,12 @@ public class FeatureValueMission : Mission
 
     public Items.Features Feature { get; set; }
 
+    public override void SaveToXml(XmlNode node)
+    {
+        base.SaveToXml(node);
+        node.AddAttribute("P", Feature.ToString(), Items.Features.Max.ToString());
+    }
+
     public override void LoadFromXml(XmlNode node)
     {
         base.LoadFromXml(node);

@@ -9,6 +9,12 @@ public class JumpOnPlatformMission : Mission
 
     public PlatformControllers PlatformType { get; set; }
 
+    public override void SaveToXml(XmlNode node)
+    {
+        base.SaveToXml(node);
+        node.AddAttribute("P", PlatformType.ToString(), PlatformControllers.Normal.ToString());
+    }
+
     public override void LoadFromXml(XmlNode node)
     {
         base.LoadFromXml(node);

@@ -11,6 +11,12 @@ public class MissionOnTheme : Mission
 
 	public ThemeIds ThemeId { get; set; }
 
+	public override void SaveToXml(XmlNode node)
+	{
+		base.SaveToXml(node);
+		node.AddAttribute("P", ThemeId.ToString(), ThemeIds.None.ToString());
+	}
+
 	public override void LoadFromXml(XmlNode node)
 	{
 		base.LoadFromXml(node);
