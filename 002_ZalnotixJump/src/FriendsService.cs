@@ -67,11 +67,12 @@ public class FriendsService
 				
 				Db.SetScore(fbId, gcId, theme, mode, score, null);
 				
-				if (FBAdapter.Me != null)
+				// Each side's known best is raised only where the score beats it.
+				if (setFbscore)
 				{
 					FBAdapter.Me[theme][mode] = score;
 				}
-				if (GCAdapter.Me != null && GCAdapter.Me.DBUser != null)
+				if (setGcScore)
 				{
 					GCAdapter.Me.DBUser[theme][mode] = score;
 				}

@@ -98,7 +98,10 @@ public class GameCenterAdapter
 		}
 		else
 		{
-			// Already authenticated: Me is not set on this path, but FriendsLoaded reads Me.GCId.
+			// Already authenticated: Me is kept from an earlier login, or made for the signed-in
+			// player, since FriendsLoaded reads Me.GCId.
+			if (Me == null)
+				Me = new GameCenterFriend(Social.localUser);
 			Social.localUser.LoadFriends(FriendsLoaded);
 		}
 	}

@@ -18,8 +18,8 @@ public class GameCenterFriend : IFriend
 	{
 		get 
 		{
-			// Reading Avatar logs the image size, which throws if the profile has no image.
-			Debug.Log("GameCenterFriend.Avatar.get() " + DisplayName + " " + GCUser.image.width + "x" + GCUser.image.height);
+			// Reading Avatar logs the image size, or that the profile has no image yet.
+			Debug.Log("GameCenterFriend.Avatar.get() " + DisplayName + " " + (GCUser.image != null ? GCUser.image.width + "x" + GCUser.image.height : "no image"));
 			return GCUser.image;
 		}
 		set 

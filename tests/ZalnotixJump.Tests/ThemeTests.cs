@@ -18,8 +18,19 @@ public class ThemeTests : Game, IDisposable
         gc.Friends = null;
         Froggy.Friends.Friends = null;
         Social.localUser = new LocalPlayer();
+        if (Froggy.Friends.FBAdapter.State != FacebookAdapter.eState.disconnected)
+            Froggy.Friends.LogoutFromFacebook();
         WaitsForNetwork = false;
         Dispose();
+    }
+
+    // ZALNOTIX_PLAYER only around the calls that sign in.
+    static void AsPlayer(string player, Action calls)
+    {
+        string old = Environment.GetEnvironmentVariable(SignInSetting.Variable);
+        Environment.SetEnvironmentVariable(SignInSetting.Variable, player);
+        try { calls(); }
+        finally { Environment.SetEnvironmentVariable(SignInSetting.Variable, old); }
     }
 
     static bool InMenu()
@@ -49,13 +60,17 @@ public class ThemeTests : Game, IDisposable
     public void GameCenterLoginFromTheOptionsReportsTheRoundsScoreToItsLeaderboard()
     {
         Host("tap WelcomePopup.btn_Ok", "tap MainMenu.btn_Options");
-        string old = Environment.GetEnvironmentVariable(SignInSetting.Variable);
-        Environment.SetEnvironmentVariable(SignInSetting.Variable, "8801;Gina Frog;8802");
-        try { Host("tap OptionsGui.btn_GC"); }
-        finally { Environment.SetEnvironmentVariable(SignInSetting.Variable, old); }
+        AsPlayer("8801;Gina Frog;8802", () => Host("tap OptionsGui.btn_GC"));
         WaitsForNetwork = true;
         Assert.True(RunUntil(() => Froggy.Friends.GCAdapter.State == GameCenterAdapter.eState.connected));
         Assert.Equal("Gina Frog", Froggy.Friends.GCAdapter.Me.DisplayName);
+
+        // Facebook, signed in next under its own id with a higher best, keeps that best when the round beats only Game Center's.
+        bool stored = false;
+        new DBAdapter().SetScore(8803, "", ThemeIds.Earth, ChallangeModes.Endless, 99999, ok => stored = ok);
+        Assert.True(RunUntil(() => stored));
+        AsPlayer("8803;Gina Frog", () => Host("tap OptionsGui.btn_Login"));
+        Assert.True(RunUntil(() => Froggy.Friends.FBAdapter.State == FacebookAdapter.eState.connected));
 
         UnityEngine.Random.seed = 7;
         string seen = Host("tap OptionsGui.btn_Close", "tap MainMenu.btn_Start", "wait 1.5", "left", "wait 12", "look");
@@ -64,6 +79,21 @@ public class ThemeTests : Game, IDisposable
         Social.LoadScores(GameCenterAdapter.GetLeaderboardID(ThemeIds.Earth, ChallangeModes.Endless), s => scores = s);
         Assert.True(RunUntil(() => scores != null));
         Assert.Contains(scores, s => s.userID == "8801" && s.value == (int)Gamelogic.Instance.FroggyMaxHeight);
+        Assert.Equal(99999, Froggy.Friends.FBAdapter.Me[ThemeIds.Earth][ChallangeModes.Endless]);
         Assert.True(RunUntil(() => !WWWClient.Instance.RegisteredForUpdate)); // the session's server calls have answered
+    }
+
+    // Game Center's player may be signed in before the game asks: logging in from the options still connects as that player.
+    [Fact]
+    public void GameCenterLoginWithThePlayerAlreadySignedInConnects()
+    {
+        Host("tap WelcomePopup.btn_Ok", "tap MainMenu.btn_Options");
+        WaitsForNetwork = true;
+        AsPlayer("8811;Gina Frog", () => Social.localUser.Authenticate(null));
+        Assert.True(RunUntil(() => Social.localUser.authenticated));
+
+        Host("tap OptionsGui.btn_GC");
+        Assert.True(RunUntil(() => Froggy.Friends.GCAdapter.State == GameCenterAdapter.eState.connected));
+        Assert.Equal("Gina Frog", Froggy.Friends.GCAdapter.Me.DisplayName);
     }
 }
