@@ -85,7 +85,9 @@ public sealed class FacebookAdapter
 		FacebookAndroid.setSessionLoginBehavior(FacebookSessionLoginBehavior.SSO_ONLY);
 
 		// The timer is started only when a native login is launched; after 8 seconds still
-		// connecting, it logs out.
+		// connecting, it logs out. An earlier attempt's timer is stopped, so it cannot log out
+		// this one.
+		if (t != null) { UpdateManager.Unregister(t); }
 		if(! (validSession = FacebookAndroid.isSessionValid()))
 		{
 			FacebookAndroid.login();

@@ -148,18 +148,20 @@ public class WeeklyTournament : MonoBehaviour
          
          Debug.Log ("score, wts.points: " + score + " " + wts.points);
          Debug.Log ("wts.ywoy: " + wts.ywoy);
-         // Only a new best for this week is sent. The local copy is raised before the request
-         // returns, so a lower score is never sent afterwards.
+         // Only a new best for this week is sent. The local copy is raised once the server has
+         // taken it, so a failed upload is sent again with the next score above the server's.
          if (score > wts.points) {
-            wts.points = score;
             Debug.Log ("fbid, gcid, score : " + fbid + " " + gcid + " " + score);
-            WeeklyTournamentCommunications.SendPoints (fbid, gcid, wts.ywoy, score, onSendScore);
+            WeeklyTournamentStatus status = wts;
+            WeeklyTournamentCommunications.SendPoints (fbid, gcid, wts.ywoy, score, succeeded => onSendScore(succeeded, status, score));
          }
       }
 	}
 	
-	void onSendScore(bool succeeded)
+	void onSendScore(bool succeeded, WeeklyTournamentStatus status, int score)
 	{
+		if (succeeded && score > status.points)
+			status.points = score;
 	}
    
 	public event Action<WeeklyTournamentFriendsStatus, int[], eRewardType> OnLastWeeklyTournamentEvaluated;
@@ -287,7 +289,7 @@ public class WeeklyTournament : MonoBehaviour
       if(wts != null)
       {
          // Once the week has ended, start a status refresh and report the cached status as stale.
-         if(DateTime.Now > TournamentEndTime)
+         if(DateTime.UtcNow > TournamentEndTime)
          {
             GetTournamentStatus ();
             return false;

@@ -95,6 +95,14 @@ public class SocialTests : Game
             AsPlayer("7201;Ada Frog;7202", () => Froggy.Friends.LoginToFacebook());
             Assert.True(Until(() => Connected() && WeeklyTournament.Instance.Evaluated != null));
 
+            // A best that does not reach the server goes with the next round that scores it.
+            Server.Stop();
+            try
+            {
+                WeeklyTournament.Instance.SetScore(900);
+                Assert.True(Until(() => !WWWClient.Instance.RegisteredForUpdate));
+            }
+            finally { Server.Start(Server.Port); }
             WeeklyTournament.Instance.SetScore(900);
             WeeklyTournamentFriendsStatus standing = null;
             Action<WeeklyTournamentFriendsStatus> got = s => { if (s != null && s.count == 2) standing = s; };
@@ -212,8 +220,14 @@ public class SocialTests : Game
             Assert.True(Until(() => friends.FBAdapter.State == FacebookAdapter.eState.disconnected));
             Assert.Null(friends.FBAdapter.Me);
 
+            // Tried again just before the failed try's 8 seconds are up: its watchdog does not log out the new one.
+            for (int frame = 0; frame < 237; frame++)
+                EngineHost.Step(1f / 30f);
+            bool dropped = false;
+            friends.FBAdapter.onStateChanged += state => dropped |= state == FacebookAdapter.eState.disconnected;
             AsPlayer("7401;Ada Frog;", () => friends.LoginToFacebook());
             Assert.True(Until(() => friends.FBAdapter.State == FacebookAdapter.eState.connected));
+            Assert.False(dropped);
             Assert.Equal(7401, friends.FBAdapter.Me.FbId);
             Assert.Equal("Ada", friends.FBAdapter.Me.FirstName);
         }
