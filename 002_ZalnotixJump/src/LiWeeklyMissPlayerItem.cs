@@ -26,7 +26,8 @@ public class LiWeeklyMissPlayerItem : MonoBehaviour
 
     void OnDestroy()
     {
-        friend.AvatarArrived -= OnAvatarArrived;
+        if (friend != null)
+            friend.AvatarArrived -= OnAvatarArrived;
     }
 
     public void SetPic(Texture2D pic)

@@ -20,7 +20,8 @@ public class LiWeeklyTPlayerItem : MonoBehaviour
 
     void OnDestroy()
     {
-        friend.AvatarArrived -= OnAvatarArrived;
+        if (friend != null)
+            friend.AvatarArrived -= OnAvatarArrived;
     }
 
     void OnEnable()

@@ -198,8 +198,8 @@ public class WeeklyMissionClient : MonoBehaviour
         wms.now = DateTime.Now;
 
         // The mission ends at the start of week ywoy+1 counted from zeroDate; e.g. ywoy 2800 gives
-        // zeroDate plus 19607 days. Local time is compared against it in CheckStatusValidity,
-        // while ywoy itself is taken from UTC.
+        // zeroDate plus 19607 days. Like ywoy itself, it is UTC, and CheckStatusValidity compares
+        // UTC time against it.
         MissionEndTime = zeroDate.AddDays(7 * (wms.ywoy + 1));
         Debug.Log("dbg - MissionEndTime: "+ MissionEndTime);
         Debug.Log("dbg - ActivateWeeklyMission: mId: "+wms.mId+" progress: "+wms.progress);
@@ -352,6 +352,7 @@ public class WeeklyMissionClient : MonoBehaviour
                     {
                         wms.lastEval = wms.ywoy;
                         Evaluated = true;
+                        PlayerPrefs.SetInt("lwm_lastEval", wms.lastEval);
 
                         setMissionProgress(status, this.wms.lmId);
 
@@ -629,7 +630,7 @@ public class WeeklyMissionClient : MonoBehaviour
         {
             // Past the week's end the mission is reloaded. Offline, the reload is synchronous, so
             // the new status is usable right away.
-            if (DateTime.Now > MissionEndTime)
+            if (DateTime.UtcNow > MissionEndTime)
             {   // refresh mission data
                 Debug.Log("dbg - validity check old");
                 if (isOnline)

@@ -172,15 +172,18 @@ public class WeeklyMissionGui : MainMenuPanelCommon, IUpdateable
         {
             this.lbl_Hint.Text = "MISSION_INVITE".Localize();
         }
-        // When CurrentMission is false, or there is no evaluation flag, or it is already set, the
-        // status refresh stays on the current mission. Only a status that has not been evaluated,
-        // arriving while the current mission is shown, moves to last week's results.
-        if (!this.CurrentMission || !WeeklyMissionClient.Instance.Evaluated.HasValue || WeeklyMissionClient.Instance.Evaluated.Value)
+        // When there is no evaluation flag, or it is already set, the status refresh shows the
+        // current mission. A status that has not been evaluated, arriving while the current
+        // mission is shown, moves to last week's results, and leaves them on screen while shown.
+        if (!WeeklyMissionClient.Instance.Evaluated.HasValue || WeeklyMissionClient.Instance.Evaluated.Value)
         {
             this.ShowCurrentWeeklyMissionResults();
             return;
         }
-        this.ShowLastWeeklyMissionResults();
+        if (this.CurrentMission)
+        {
+            this.ShowLastWeeklyMissionResults();
+        }
     }
 
     public void OnAvatarArrived(IFriend arg1, Texture2D arg2)

@@ -308,9 +308,12 @@ public class WeeklyTournamentGui : MainMenuPanelCommon, IUpdateable{
 				{
 								// CurrentTournament is false after last week's results were
 								// requested. That keeps a status arrival from requesting them
-								// again while they are on screen.
-								if(CurrentTournament && WeeklyTournament.Instance.Evaluated != null && WeeklyTournament.Instance.Evaluated.Value == false)
-												ShowLastWeeklyTournamentResults();
+								// again, or leaving them, while they are on screen.
+								if(WeeklyTournament.Instance.Evaluated != null && WeeklyTournament.Instance.Evaluated.Value == false)
+								{
+												if(CurrentTournament)
+																ShowLastWeeklyTournamentResults();
+								}
 								else
 												ShowCurrentWeeklyTournamentResults();
 				}
@@ -406,16 +409,22 @@ public class WeeklyTournamentGui : MainMenuPanelCommon, IUpdateable{
 								Debug.Log("handleForFirst3 " + stat.pos + " " + friend.DisplayName);
 								if(stat.pos == 0)
 								{
+												if(f1st != null)
+																f1st.AvatarArrived -= On1stAvatarArrived;
 												f1st = friend;
 												SetForFirst3(f1st, stat, lbl_Name1st, lbl_Score1st, On1stAvatarArrived, pS_Pic1st);
 								}
 								else if(stat.pos == 1)
 								{
+												if(f2nd != null)
+																f2nd.AvatarArrived -= On2ndAvatarArrived;
 												f2nd = friend;
 												SetForFirst3(f2nd, stat, lbl_Name2nd, lbl_Score2nd, On2ndAvatarArrived, pS_Pic2nd);
 								}
 								else if(stat.pos == 2)
 								{
+												if(f3rd != null)
+																f3rd.AvatarArrived -= On3rdAvatarArrived;
 												f3rd = friend;
 												SetForFirst3(f3rd, stat, lbl_Name3rd, lbl_Score3rd, On3rdAvatarArrived, pS_Pic3rd);
 								}
