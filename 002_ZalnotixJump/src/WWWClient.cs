@@ -149,6 +149,8 @@ public sealed class WWWClient : IUpdateable
 							Debug.LogWarning("Using cached version due to exception:" + req.WWW.exception);
 						req.WWW.exception = null;
 					}
+					if (req.WWW.response == null)
+						req.WWW.response = new HTTP.Response();
                     
 					req.WWW.response.status = 304;
                     req.WWW.response.bytes = File.ReadAllBytes(req.CachedFileName);

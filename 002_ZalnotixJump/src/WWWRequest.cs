@@ -46,7 +46,7 @@ public sealed class WWWRequest
         if (Form == null)
             Form = new WWWForm();
 
-        var date = DateTime.Now;
+        var date = DateTime.UtcNow;
         WWW.AddHeader("DATE", date.ToString("r"));
         Form.AddField("hash", (date.Minute.ToString() + msgToHash + date.Second.ToString()).HMACHash());
         WWW.SetHeader("Content-Type", "application/x-www-form-urlencoded");
