@@ -96,6 +96,7 @@ public class SocialTests : Game
             Assert.True(Until(() => Connected() && WeeklyTournament.Instance.Evaluated != null));
 
             // A best that does not reach the server goes with the next round that scores it.
+            Assert.True(Until(() => !WWWClient.Instance.RegisteredForUpdate)); // the login's server calls have answered
             Server.Stop();
             try
             {
