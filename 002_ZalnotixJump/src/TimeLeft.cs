@@ -26,9 +26,9 @@ public class TimeLeft : MonoBehaviour, IUpdateable {
 		{
 			TimeSpan span;
 			
-			if (DateTime.Now < endTime)
+			if (DateTime.UtcNow < endTime)
 			{
-				span = (endTime - DateTime.Now);
+				span = (endTime - DateTime.UtcNow);
 				// One minute is added so partial minutes round up; 30 seconds left shows 00:00:01
 				// rather than all zeros.
 				span = span.Add(TimeSpan.FromMinutes(1));

@@ -52,6 +52,15 @@ public abstract class Game : IDisposable
 
     protected static bool WaitsForNetwork;
 
+    // ZALNOTIX_PLAYER only around the calls that sign in.
+    protected static void AsPlayer(string player, Action calls)
+    {
+        string old = Environment.GetEnvironmentVariable(SignInSetting.Variable);
+        Environment.SetEnvironmentVariable(SignInSetting.Variable, player);
+        try { calls(); }
+        finally { Environment.SetEnvironmentVariable(SignInSetting.Variable, old); }
+    }
+
     // The game as the README's start command runs it: booted through the console host (once per test), then the
     // host's typed commands; returns what they print.
     protected static string Host(params string[] commands)

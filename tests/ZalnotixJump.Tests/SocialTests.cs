@@ -9,15 +9,6 @@ public class SocialTests : Game
 {
     public SocialTests() { WaitsForNetwork = true; }
 
-    // ZALNOTIX_PLAYER only around the calls that sign in.
-    static void AsPlayer(string player, Action calls)
-    {
-        string old = Environment.GetEnvironmentVariable(SignInSetting.Variable);
-        Environment.SetEnvironmentVariable(SignInSetting.Variable, player);
-        try { calls(); }
-        finally { Environment.SetEnvironmentVariable(SignInSetting.Variable, old); }
-    }
-
     // A friend known to the server, as that friend's own game registers it.
     static void Register(long fbid, string name)
     {

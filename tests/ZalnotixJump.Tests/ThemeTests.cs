@@ -25,15 +25,6 @@ public class ThemeTests : Game, IDisposable
         Dispose();
     }
 
-    // ZALNOTIX_PLAYER only around the calls that sign in.
-    static void AsPlayer(string player, Action calls)
-    {
-        string old = Environment.GetEnvironmentVariable(SignInSetting.Variable);
-        Environment.SetEnvironmentVariable(SignInSetting.Variable, player);
-        try { calls(); }
-        finally { Environment.SetEnvironmentVariable(SignInSetting.Variable, old); }
-    }
-
     static bool InMenu()
     {
         return Application.loadedLevelName == "ingame" && MenuManager.GetMenu<MainMenu>(Screens.MainMenu) != null;
