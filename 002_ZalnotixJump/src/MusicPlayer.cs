@@ -215,6 +215,8 @@ public sealed class MusicPlayer : MonoBehaviour, IBundleContract, IUpdateable
 		if( prev != null && prev.BundleName != CurrentTrack.BundleName )
 			ObjectStore.BundleLoader.Unload( prev.BundleName );
 
+		// Marked before any load, so BundleLoaded also knows which track waits for its pack.
+		CurrentTrack.Load = LoadType.Play; 
 		AssetBundle bundle = ObjectStore.BundleLoader.GetCachedBundle( CurrentTrack.BundleName );
 		
 		if( bundle == null )
@@ -225,7 +227,6 @@ public sealed class MusicPlayer : MonoBehaviour, IBundleContract, IUpdateable
 		}
 		else
 		{
-			CurrentTrack.Load = LoadType.Play; 
 			ObjectStore.ResourceLoader.StartGetResource( bundle, resourceName, typeof( AudioClip ), Instance );
 		}
 	}
@@ -248,16 +249,17 @@ public sealed class MusicPlayer : MonoBehaviour, IBundleContract, IUpdateable
 	
 	public static void UnloadMusicPack( string packName )
 	{
+		PlayListEntry pl;
+		while( ( pl = PlayList.Find( obj => obj.BundleName == packName ) ) != null )
+		{
+			PlayList.Remove( pl );
+		}
+		RefinePlayList();
+		// The next track is chosen once the pack's tracks are gone from the list.
 		if( CurrentTrack != null && CurrentTrack.BundleName == packName )
 		{
 			PlayNext();
 		}
-		PlayListEntry pl;
-		while( ( pl = CurrentPlayList.Find( obj => obj.BundleName == packName ) ) != null )
-		{
-			CurrentPlayList.Remove( pl );
-		}
-		RefinePlayList();
 		ObjectStore.BundleLoader.Unload( packName );
 	}
 	
@@ -344,7 +346,7 @@ public sealed class MusicPlayer : MonoBehaviour, IBundleContract, IUpdateable
 			if( bundle == null )
 			{
             Instance.BundleIsLoading = true;
-      		ObjectStore.BundleLoader.StartGetBundle( CurrentTrack.BundleName, Instance );
+      		ObjectStore.BundleLoader.StartGetBundle( nextTrack.BundleName, Instance );
 			}
 			else
 			{
@@ -364,12 +366,12 @@ public sealed class MusicPlayer : MonoBehaviour, IBundleContract, IUpdateable
 	{
 		BundleIsLoading = false;
 		
-		// The Tracklist text asset lists one name per line; names missing from the bundle are
-		// skipped.
+		// The Tracklist text asset lists one name per line; names missing from the bundle, or
+		// already listed from an earlier load of it, are skipped.
 		string[] list = ( bundle.Load( "Tracklist", typeof(TextAsset) ) as TextAsset ).text.Split( new string[]{ "\r", "\n", Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries );
 		for( int i = 0; i < list.Length; ++i )
 		{
-			if( bundle.Contains( list[ i ] ) )
+			if( bundle.Contains( list[ i ] ) && !PlayList.Exists( obj => obj.Name == list[ i ] && obj.BundleName == bundleName ) )
 			{
 				PlayList.Add( new PlayListEntry(){ Name = list[ i ], BundleName = bundleName } );
 			}
@@ -377,10 +379,15 @@ public sealed class MusicPlayer : MonoBehaviour, IBundleContract, IUpdateable
 		
 		RefinePlayList();
 		
-		// Playback starts automatically when the first pack arrives.
+		// Playback starts automatically when the first pack arrives; a track that waited for this
+		// pack is loaded now.
 		if( CurrentTrack == null )
 		{
 			PlayNext();
+		}
+		else if( CurrentTrack.Load == LoadType.Play && CurrentTrack.BundleName == bundleName )
+		{
+			ObjectStore.ResourceLoader.StartGetResource( bundle, CurrentTrack.Name, typeof( AudioClip ), this );
 		}
 	}
 
@@ -389,9 +396,9 @@ public sealed class MusicPlayer : MonoBehaviour, IBundleContract, IUpdateable
 		// Once any load takes 2 seconds or more, preloading stays on for the rest of the session.
 		NeedPreloading = NeedPreloading||loadTime >= LoadTimeThresholdLimit;
 		
-		// Only a clip requested by Play is played now; any other load counts only if it is the
+		// Only the clip requested by Play is played now; any other load counts only if it is the
 		// pending preload.
-		if( CurrentTrack.Load == LoadType.Play)
+		if( CurrentTrack.Load == LoadType.Play && CurrentTrack.Name == resourceName )
 		{
 			Play( resource as AudioClip );
 			CurrentTrack.Load = LoadType.None;

@@ -45,4 +45,37 @@ public class CoreTests : Game
         EngineHost.RunFor(0.3f, 0.1f);
         Assert.True(ran);
     }
+
+    [Fact]
+    public void MusicPacksPlayTheAskedTrackOnceEachAndDropAnUnloadedPack()
+    {
+        // The scene's music player with the audio source its script requires (the engine stand-in adds none itself).
+        var player = new GameObject("MusicPlayer");
+        var source = player.AddComponent<AudioSource>();
+        player.AddComponent<MusicPlayer>();
+        MusicPlayer.Volume = 1f;
+        System.Func<string, bool> plays = name => RunUntil(() => source.clip != null && source.clip.name == name, 1f);
+
+        MusicPlayer.LoadMusicPack("MusicsDefault");
+        MusicPlayer.LoadMusicPack("MusicsWormhole");
+        Assert.True(RunUntil(() => source.clip != null, 1f));
+        MusicPlayer.LoadMusicPack("MusicsWormhole"); // asked again: its track stays listed once
+        EngineHost.RunFor(0.1f);
+        MusicPlayer.Play("wormhole_theme");
+        Assert.True(plays("wormhole_theme"));
+        MusicPlayer.PlayNext(); // back to the first track, whose pack was unloaded for the wormhole track
+        Assert.True(plays("menu_theme"));
+
+        MusicPlayer.UnloadMusicPack("MusicsDefault");
+        Assert.True(plays("wormhole_theme"));
+
+        // A slow clip load turns preloading on: the next track's pack is loaded while this one plays.
+        MusicPlayer.LoadMusicPack("MusicsDefault");
+        EngineHost.RunFor(0.1f);
+        MusicPlayer.Play("ingame_theme");
+        EngineHost.Step(2f);
+        EngineHost.RunFor(0.1f);
+        Assert.Equal("ingame_theme", source.clip.name);
+        Assert.NotNull(ObjectStore.BundleLoader.GetCachedBundle("MusicsWormhole"));
+    }
 }
