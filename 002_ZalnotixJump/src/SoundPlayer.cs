@@ -601,10 +601,10 @@ public sealed class SoundPlayer : MonoBehaviour, IBundleContract, IUpdateable
 	
         AudioSource freeSource = Instance.FindOrAddFreeAudioSource();
 
-        if (freeSource.clip != null && AutoUnloadClips)
+        if (freeSource.clip != null && AutoUnloadClips && freeSource.clip != clip && GetFirstAudioSource(freeSource.clip.name) == null)
         {
             // With auto unload, the clip last held by the reused source is freed before being
-            // replaced.
+            // replaced, unless it is the clip to play or still plays on another source.
             Resources.UnloadAsset(freeSource.clip);
         }
 
@@ -689,13 +689,20 @@ public sealed class SoundPlayer : MonoBehaviour, IBundleContract, IUpdateable
 	    {
 			PlayListEntry entry = PlayList[found];
 			PlayList.RemoveAt(found);
-			// A clip that took half a second or longer to load is dropped silently, since it would
+			// A clip that took half a second or longer to load is not played, since it would
 			// sound too late.
 			if (loadTime < 0.5f)
 		{
 				Play(resource as AudioClip, entry.Loop, GetCustomPitch(resourceName));
     }
 	}
+		// Play caches what it plays; a pre-cached clip, or one that came too late to play, is
+		// cached here.
+		AudioClip clip = resource as AudioClip;
+		if (clip && !AutoUnloadClips && !FindInCache(resourceName))
+		{
+			Cache.Add(resourceName, clip);
+		}
 	}
 
 	/// <summary>

@@ -156,13 +156,13 @@ public class StreamedMusicPlayer : MonoBehaviour, IUpdateable
 
 	public void Stop(float fadeTime, bool rememberMusicType = false)
 	{
-		// A nonzero fadeTime fades out through Update and stops the source at the end, as
-		// fadeInTime is cleared.
+		// A nonzero fadeTime fades out through Update and stops the source at the end; fadeInTime
+		// is cleared either way, so no pending fade-in starts the music again.
 		fadeOutTime = fadeTime;
+		fadeInTime = 0f;
 		if (fadeTime != 0)
 		{
 			actFadeOutTime = 0f;
-			fadeInTime = 0f;
 		}
 		else Source.Stop();
 
@@ -217,7 +217,8 @@ public class StreamedMusicPlayer : MonoBehaviour, IUpdateable
         }
         else
         {
-            if (ActMusic != eMusicType.none)
+            // A fade-out still running after a stop is ended here too, as Update freezes at zero.
+            if (ActMusic != eMusicType.none || fadeOutTime != 0)
             {
                 Source.Stop();
 		delay = fadeInTime = fadeOutTime = 0f;

@@ -78,4 +78,21 @@ public class CoreTests : Game
         Assert.Equal("ingame_theme", source.clip.name);
         Assert.NotNull(ObjectStore.BundleLoader.GetCachedBundle("MusicsWormhole"));
     }
+
+    [Fact]
+    public void PreCachedSoundPlaysAtOnceAndMusicStoppedInItsDelayStaysStopped()
+    {
+        Host();
+        SoundPlayer.PreCacheSound("heart"); // as the results screen does
+        EngineHost.RunFor(0.1f);
+        SoundPlayer.Play("heart");
+        Assert.NotNull(SoundPlayer.GetFirstAudioSource("heart"));
+
+        MusicPlayer.Volume = 1f; // an earlier test may have switched the music off
+        var music = StreamedMusicPlayer.Instance;
+        music.Play(StreamedMusicPlayer.eMusicType.ingame, 1f, 0.5f);
+        music.Stop(0f, true);
+        EngineHost.RunFor(2f);
+        Assert.False(music.Source.isPlaying);
+    }
 }
