@@ -26,12 +26,19 @@ public class VMCustomSoundProvider : MonoBehaviour, IUpdateable, ICustomSoundPla
         {
         if (w != null)
             {
-            if (w.isDone)
+            if (w.isDone && !string.IsNullOrEmpty(w.error))
                 {
-                // Copies the samples into a new clip named after the sound it replaces; the copy
-                // reads one channel's worth of sample count.
+                // A recording that failed to load is skipped, so the stock sound stays and the
+                // next file loads.
+                w = null;
+                loadNext();
+                }
+            else if (w.isDone)
+                {
+                // Copies the samples of every channel into a new clip named after the sound it
+                // replaces.
                 AudioClip clip = AudioClip.Create(currentlyLoading, w.audioClip.samples, w.audioClip.channels, w.audioClip.frequency, false, false);
-                float[] data = new float[w.audioClip.samples];
+                float[] data = new float[w.audioClip.samples * w.audioClip.channels];
                 w.audioClip.GetData(data, 0);
                 clip.SetData(data, 0);
                 if (!clips.ContainsKey(currentlyLoading))
