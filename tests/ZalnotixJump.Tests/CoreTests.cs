@@ -83,6 +83,7 @@ public class CoreTests : Game
     public void PreCachedSoundPlaysAtOnceAndMusicStoppedInItsDelayStaysStopped()
     {
         Host();
+        SoundPlayer.CheckInstance(); // the game makes its sound player once a process: anew after an earlier test
         SoundPlayer.PreCacheSound("heart"); // as the results screen does
         EngineHost.RunFor(0.1f);
         SoundPlayer.Play("heart");
