@@ -140,11 +140,11 @@ public class Clothing : Item
             return;
         }
 
-        // Reached only if attached with destroyed bones, so a stale attachment is never rebuilt
-        // here.
+        // Reached only if attached with destroyed bones: the stale attachment is removed, then
+        // rebuilt below.
         if (IsAttached)
         {
-            return;
+            RemoveFromFroggy();
         }
 
         if (isListNull)
