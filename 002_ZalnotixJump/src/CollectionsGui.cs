@@ -77,9 +77,9 @@ public class CollectionsGui : MainMenuPanelCommon
             btn_Reset.gameObject.SetActive(false);
         }
 
-        // Fewer than 8 tiles means the collection is still being gathered, so reset is hidden and
+        // Fewer than 8 items means the collection is still being gathered, so reset is hidden and
         // the tiles stay fixed.
-        if(lPuzzleElements.Count < 8)
+        if(lItems.Count < 8)
         {
             lbl_Desc.Text = "COLLECTIONS_GATHER".Localize();
             btn_Reset.gameObject.SetActive(false);
@@ -286,6 +286,16 @@ public class CollectionsGui : MainMenuPanelCommon
             lPuzzleElements[k].transform.localPosition = lPuzzleElements[n].transform.localPosition;
             lPuzzleElements[n].transform.localPosition = tmpPos;
         }
+
+        // A 3x3 sliding puzzle can be solved only when its tiles, the empty slot left out, hold an
+        // even number of pairs out of order; any other order is shuffled again.
+        int inversions = 0;
+        for (int i = 0; i < lPuzzleElements.Count; i++)
+            for (int j = i + 1; j < lPuzzleElements.Count; j++)
+                if (lPuzzleElements[i] != emptyPElement && lPuzzleElements[j] != emptyPElement && lPuzzleElements[i].Id > lPuzzleElements[j].Id)
+                    inversions++;
+        if (inversions % 2 == 1)
+            Shuffle();
     }
 
     /// <summary>

@@ -81,6 +81,17 @@ public class HelperTests : Game
             Assert.Contains("lbl_Desc: Solve the puzzle", seen);
             var gui = Object.FindObjectsOfType(typeof(CollectionsGui))[0];
             var tiles = (System.Collections.Generic.List<PuzzleElement>)typeof(CollectionsGui).GetField("lPuzzleElements", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gui);
+            // Each shuffle, the first and the reset button's, can be slid back: an even number of tile pairs out of order.
+            for (int shuffle = 0; shuffle < 20; shuffle++)
+            {
+                int[] ids = tiles.FindAll(t => !t.IsEmpty).ConvertAll(t => t.Id).ToArray();
+                int inversions = 0;
+                for (int i = 0; i < ids.Length; i++)
+                    for (int j = i + 1; j < ids.Length; j++)
+                        if (ids[i] > ids[j]) inversions++;
+                Assert.Equal(0, inversions % 2);
+                Host("tap CollectionsGui.btn_Reset");
+            }
             int gap = tiles.FindIndex(t => t.IsEmpty), next = gap % 3 == 0 ? gap + 1 : gap - 1;
             PuzzleElement tile = tiles[next];
             Vector3 from = tile.transform.localPosition;
