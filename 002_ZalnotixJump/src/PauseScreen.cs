@@ -415,9 +415,9 @@ public class PauseScreen : MonoBehaviour
 				SoundPlayer.Play(SoundPlayer.eGUISound.tap);
 				StreamedMusicPlayer.Instance.Stop(0);
 
-				// Only a balance above one ticket restarts directly. One ticket or fewer leads to
-				// the purchase offer.
-				if (Froggy.ChallangeTickets > 1)
+				// Any ticket pays for the restart directly. With none left the purchase offer is
+				// shown.
+				if (Froggy.ChallangeTickets > 0)
 				{
 					Restart();
 				}

@@ -278,6 +278,10 @@ public class RoundTests : Game
         Assert.Equal(tickets - 1, (int)Froggy.ChallangeTickets);
         Assert.Equal(ChallangeModes.Career, Froggy.CurrentTheme.CurrentMode);
 
+        Froggy.ChallangeTickets = 1; // the last ticket pays for a restart too
+        Assert.DoesNotContain("screen PauseScreen", Host("tap IngameHud.btn_Pause", "tap PauseScreen.btn_Restart", "wait 1.7", "look"));
+        Assert.Equal(0, (int)Froggy.ChallangeTickets);
+
         seen = Host("tap IngameHud.btn_Pause", "tap PauseScreen.btn_Map", "wait 2", "look");
         Assert.Contains("state Start", seen);
         Assert.Contains("screen StarMapGui", seen);
