@@ -369,9 +369,9 @@ public class IngameHud : MonoBehaviour, IUpdateable
 	{
 		if (record > 0f)
 		{
-			// Uses the bar's height, not width, to scale the record; a record of 0 or less leaves
+			// Scaled by the bar's width, as the progress knob is; a record of 0 or less leaves
 			// the marker where it was.
-			pS_BestMarker.transform.localPosition = new Vector3(this.pB_Progress.height * record, 0f, -0.01f);
+			pS_BestMarker.transform.localPosition = new Vector3(this.pB_Progress.width * record, 0f, -0.01f);
 		}
 	}
 	public void SetProgress(float progress)
