@@ -9,7 +9,7 @@ public class InputEater : MonoBehaviour {
 	
 	void Awake()
 	{
-		btn_InputEaterBgr.renderer.material.color = new Color( 0, 0, 0, 85 );
+		btn_InputEaterBgr.renderer.material.color = new Color( 0, 0, 0, 0.85f );
 	}
 	
 	void OnDestroy()
@@ -30,7 +30,7 @@ public class InputEater : MonoBehaviour {
 	
 	public void FadeIn( float goalAlpha, float time )
 	{
-		StopCoroutine( "FadeOut" );
+		StopAllCoroutines();
 		StartCoroutine( HandleFade( goalAlpha, time ) );
 	}
 	
@@ -60,8 +60,8 @@ public class InputEater : MonoBehaviour {
 			m.color = new Color( m.color.r, m.color.g, m.color.b, actAlpha );
 			
 			// Mathf.Lerp clamps its fraction to 0..1, so once timePassed reaches time the alpha
-			// equals goalAlpha exactly and the loop ends.
-			if( actAlpha == goalAlpha ) break;
+			// is at goalAlpha and the loop ends.
+			if( timePassed >= time ) break;
 			
 			yield return 0;
 			
