@@ -420,6 +420,7 @@ public class MainMenu : MonoBehaviour
         // subscribe.
         if (PublisherInfo.PlayHavenOpened)
             UpsightManager.badgeCountRequestSucceededEvent -= OnBadgeUpdated;
+        GPGManager.authenticationSucceededEvent -= AuthenticationSucceeded;
         if (Gamelogic.Instance == null)
             return;
 
@@ -963,13 +964,12 @@ public class MainMenu : MonoBehaviour
             Hiding();
             SwitchToPanel(side, activeState,()=>
                 {
-                    StartCoroutine(AnimIn(side));
+                    StartCoroutine("AnimIn", side);
                 });
         }
         else if (activeState == newState || newState == eState.off)
         {
-            // StopCoroutine by name does not stop routines started with an IEnumerator, as AnimIn
-            // is above, so a bounce still running is not stopped here.
+            // AnimIn is started by name above, so a bounce still running is stopped here.
             StopCoroutine("AnimIn");
             StartCoroutine(AnimOut(side));
             activeState = eState.off;
@@ -1842,6 +1842,8 @@ public class MainMenu : MonoBehaviour
                 gemRushFill.OnClose = () =>
                 {
                     EnableControls(true);
+                    // The fill bar stays off until GemRushAnimOut has slid it back.
+                    btn_FillBar.SetControlState(UIButton.CONTROL_STATE.DISABLED);
                     StartCoroutine(GemRushAnimOut());
                 };
             }
