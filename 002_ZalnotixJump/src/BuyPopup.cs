@@ -55,7 +55,11 @@ public class BuyPopup : PopupCommon
 		}
 		// Releases the background input eater requested in SetData.
 		InputEaterHandler.Instance.ParentDies(pS_ItemPic.transform.parent);
-		GuiManagerExtra.OnBackPressed = lastBackAction;
+		// Only while this popup's handler is still set; after Close it may be another popup's.
+		if (GuiManagerExtra.OnBackPressed == Close)
+		{
+			GuiManagerExtra.OnBackPressed = lastBackAction;
+		}
 	}
 
 	public void SetData(InAppProduct product, string info)
