@@ -502,7 +502,7 @@ public class SlotMachineGui : MonoBehaviour
 		{
 			float pos = 0f;
 			float step = 1f / (float)this.sL_Slot.Count;
-			float speedMultiplier = 0.2f;
+			float speedMultiplier = 0.02f;
 			this.btn_LeverKnob.SetControlState(UIButton.CONTROL_STATE.NORMAL);
 			this.sL_Slot.ScrollPosition = step / 2f;
 			while (true)
@@ -567,7 +567,7 @@ public class SlotMachineGui : MonoBehaviour
 			}
 			// Starts the wait after a win, which closes the screen in free mode when rollsLeft has
 			// reached 0, or winds the reel back up.
-			base.StartCoroutine(this.SpinUp());
+			base.StartCoroutine("SpinUp");
 			// Cleared so further snap events do not grant the prize again.
 			this.wonItem = null;
 		}
