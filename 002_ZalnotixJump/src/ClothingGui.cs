@@ -80,8 +80,8 @@ public class ClothingGui : MainMenuPanelCommon {
 		GameObject item;
 		LiCloth lc;
 		int count = 0;
-		// Stays -1 when the worn set is not among the store sets.
-		int current = -1;
+		// Stays 0, the first item used below, when the worn set is not among the store sets.
+		int current = 0;
 		
 		foreach (ClothingSet cs in clothSets) 
 		{
