@@ -56,7 +56,7 @@ public class BuyPopup : PopupCommon
 		// Releases the background input eater requested in SetData.
 		InputEaterHandler.Instance.ParentDies(pS_ItemPic.transform.parent);
 		// Only while this popup's handler is still set; after Close it may be another popup's.
-		if (GuiManagerExtra.OnBackPressed == Close)
+		if (GuiManagerExtra.OnBackPressed == (Action)Close)
 		{
 			GuiManagerExtra.OnBackPressed = lastBackAction;
 		}
