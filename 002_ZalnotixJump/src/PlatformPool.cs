@@ -18,17 +18,17 @@ public static class PlatformPool
             Pool.Add((byte)prefab.ControllerType, list = new List<PlatformBase>(Mathf.ClosestPowerOfTwo(PlatformControllerFactory.WarmupTable[(byte)prefab.ControllerType])));
         }
 
-        PlatformBase obj = null;
+        PlatformBase platform = null;
 
-        while (list.Count > 0 && !obj)
+        while (list.Count > 0 && !platform)
         {
-            obj = list[0];
+            platform = list[0];
             list.RemoveAt(0);
         }
 
-        if (obj == null)
+        if (platform == null)
         {
-            obj = Object.Instantiate(prefab) as PlatformBase;
+            platform = Object.Instantiate(prefab) as PlatformBase;
 
             byte id = (byte)prefab.ControllerType;
 
@@ -43,14 +43,14 @@ public static class PlatformPool
         }
         else
         {
-            obj.Recicled = false;
-            obj.Collider.enabled = true;
-            obj.Start();
-            obj.Controller.PoppedOutFromStore(obj);
-            obj.transform.localScale = Vector3.one;
+            platform.Recicled = false;
+            platform.Collider.enabled = true;
+            platform.Start();
+            platform.Controller.PoppedOutFromStore(platform);
+            platform.transform.localScale = Vector3.one;
         }
 
-        return obj;
+        return platform;
     }
 
     public static void Push(PlatformBase pf)
@@ -90,15 +90,13 @@ public static class PlatformPool
     {
         int count = 0;
 
-        byte len = 14;
-
         string dump = string.Empty;
 
-        for(int i = 0;i < len;i++)
+        for(int i = 0;i < (int)PlatformControllers.Max;i++)
         {
             if (Stats.TryGetValue((byte)i, out count))
             {
-                dump += string.Format("{0}: {1}\n", ((PlatformControllers)(byte)i), count);
+                dump += string.Format("{0}: {1}\n", (PlatformControllers)i, count);
             }
         }
         
