@@ -14,9 +14,9 @@ public static class ItemSpawnManager
     /// Rows are indexed by item type as a byte and columns by pattern section. Only the first 9
     /// columns are filled, and sections above 8 always give a chance of 0.
     /// </summary>
-    private static readonly float[,]   itemSpawnChances     = new float[15, 45];
+    private static readonly float[,]   itemSpawnChances     = new float[(int)IngameItemTypes.Max, (int)ePatternGroup.Max];
 
-    private static bool                     isIsSeesion         = false;
+    private static bool                     isInSession         = false;
 
     public static ProtectedFloat            LevelStartTime      = float.MaxValue;
     
@@ -53,8 +53,8 @@ public static class ItemSpawnManager
         {
             if (gemRushBarChargeValue < 0)
             {
-                double scaleValue = (DateTime.UtcNow - LastPlay).TotalSeconds;
-                var recoverValue = scaleValue > GemRushBarCoolDownTime ? 1f : Mathf.Clamp01((float)(scaleValue / GemRushBarCoolDownTime));
+                double secondsAway = (DateTime.UtcNow - LastPlay).TotalSeconds;
+                var recoverValue = secondsAway > GemRushBarCoolDownTime ? 1f : Mathf.Clamp01((float)(secondsAway / GemRushBarCoolDownTime));
                 gemRushBarChargeValue = Mathf.Clamp(SecurePlayerPrefs.GetFloat("GemRushBarChargeValue", 0f) - recoverValue * GemRushBarMaxValue, 0, GemRushBarMaxValue);
 
                 LastPlay = DateTime.UtcNow;
@@ -150,7 +150,7 @@ public static class ItemSpawnManager
                 ingameTime = SecurePlayerPrefs.GetFloat("IngameTime", 0f);
 
             // During a session, the time since the level started is added to the saved total.
-            return ingameTime + (isIsSeesion ? (Time.time - LevelStartTime) : 0);
+            return ingameTime + (isInSession ? (Time.time - LevelStartTime) : 0);
         }
         set
         {
@@ -257,8 +257,8 @@ public static class ItemSpawnManager
 
     public static void  SetItemSpawnChances(IngameItemTypes itemType, float[] chances)
     {
-        for (int num = 0; num < chances.Length; num++)
-            itemSpawnChances[(byte)itemType, num] = chances[num];
+        for (int i = 0; i < chances.Length; i++)
+            itemSpawnChances[(byte)itemType, i] = chances[i];
     }
 
     public static bool ItemSpawnNeeded(IngameItemTypes itemType, ePatternGroup section, Vector3 position)
@@ -268,7 +268,7 @@ public static class ItemSpawnManager
         if (Vector3.Distance(lastItemPos, position) < 600)
             return false;
 
-        if (isIsSeesion && LevelStartTime + 2.5f < Time.time)
+        if (isInSession && LevelStartTime + 2.5f < Time.time)
         {
             // In debug item mode the roll range is 10 instead of 100, which makes every chance ten
             // times more likely.
@@ -396,7 +396,7 @@ public static class ItemSpawnManager
     {
         LevelStartTime = Time.time;
         lastItemPos = Vector3.zero;
-        isIsSeesion = true;
+        isInSession = true;
     }
 
     /// <summary>
@@ -407,10 +407,10 @@ public static class ItemSpawnManager
     {
         Save();
 
-        if (isIsSeesion)
+        if (isInSession)
             IngameTime = IngameTime;
 
-        isIsSeesion = false;
+        isInSession = false;
         LevelStartTime = float.MaxValue;
     }
 
@@ -420,7 +420,7 @@ public static class ItemSpawnManager
         SecurePlayerPrefs.SetFloat("GemRushBarChargeValue", GemRushBarChargeValue);
         SecurePlayerPrefs.SetString("LastPlay", LastPlay.ToString());
 
-        if (isIsSeesion)
+        if (isInSession)
             SaveIngameTimers();
     }
 
