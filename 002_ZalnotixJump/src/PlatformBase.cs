@@ -76,7 +76,7 @@ public class PlatformBase : MonoBehaviour, IUpdateable, ILateUpdateable, IWatche
 	public Vector3 MoveDir { get; set; }
 	public float MoveSpeed { get; set; }
 	float HalfSize { get; set; }
-	float minX { get; set; }
+	float maxX { get; set; }
 	Vector3 lastPos { get; set; }
 	
     void Awake()
@@ -86,11 +86,11 @@ public class PlatformBase : MonoBehaviour, IUpdateable, ILateUpdateable, IWatche
 		Controller = PlatformControllerFactory.Factory(ControllerType, this);
 		Controller.Initialize(this);
 
-        GameObject sprmsh = null;
+        GameObject spriteMesh = null;
 
         try
         {
-            sprmsh = LinkedObject.GetFirstBoneWithSprite().Sprite.SpriteMesh;
+            spriteMesh = LinkedObject.GetFirstBoneWithSprite().Sprite.SpriteMesh;
         }
         catch
         {
@@ -98,12 +98,12 @@ public class PlatformBase : MonoBehaviour, IUpdateable, ILateUpdateable, IWatche
             throw;
         }
 
-		VisibilityWatcher vis_watcher = sprmsh.GetComponent<VisibilityWatcher>();
+		VisibilityWatcher watcher = spriteMesh.GetComponent<VisibilityWatcher>();
 		
-		if (!vis_watcher)
-			vis_watcher = sprmsh.AddComponent<VisibilityWatcher>();
+		if (!watcher)
+			watcher = spriteMesh.AddComponent<VisibilityWatcher>();
 			
-		vis_watcher.Target = this;
+		watcher.Target = this;
     }
 	
 	public void Start()
@@ -115,7 +115,7 @@ public class PlatformBase : MonoBehaviour, IUpdateable, ILateUpdateable, IWatche
 			if (startDir == 0)
 				MoveDir = (Random.Range(0, 100) % 2 != 0 ? Vector3.right : Vector3.left) * MoveSpeed;
 			else
-				MoveDir = Vector3.right * (float)startDir * MoveSpeed;
+				MoveDir = Vector3.right * startDir * MoveSpeed;
 
             if (Froggy.CurrentTheme.CurrentMode == ChallangeModes.Endless)
             {
@@ -124,7 +124,7 @@ public class PlatformBase : MonoBehaviour, IUpdateable, ILateUpdateable, IWatche
             }
 			
 			HalfSize = LinkedObject.GetFirstBoneWithSprite().Sprite.LinkedSprite.Size.x * 0.5f;
-			minX = Gamelogic.Instance.HalfTrackWidth - HalfSize;
+			maxX = Gamelogic.Instance.HalfTrackWidth - HalfSize;
 			lastPos = Trans.position;
 		}
 		
@@ -150,52 +150,52 @@ public class PlatformBase : MonoBehaviour, IUpdateable, ILateUpdateable, IWatche
 		if (Application.isPlaying)
 			return;
 		
-		string MapValue = "debris_main.png";
+		string icon = "debris_main.png";
 		
 		switch (ControllerType)
 		{
 		case PlatformControllers.Achievement:
-			MapValue = "platform_acievementbg.png";
+			icon = "platform_acievementbg.png";
 			break;
 		case PlatformControllers.Breaking:
-			MapValue = "platform_breaking01.png";
+			icon = "platform_breaking01.png";
 			break;
 		case PlatformControllers.Debris:
-			MapValue = "debris_main.png";
+			icon = "debris_main.png";
 			break;
 		case PlatformControllers.Jumper:
-			MapValue = "platform_jumpgomb04.png";
+			icon = "platform_jumpgomb04.png";
 			break;
 		case PlatformControllers.PowerJumper:
-			MapValue = "platform_powerjumperbg.png";
+			icon = "platform_powerjumperbg.png";
 			break;
 		case PlatformControllers.Lowering:
-			MapValue = "platform_lowering01.png";
+			icon = "platform_lowering01.png";
 			break;
 		case PlatformControllers.Normal:
-			MapValue = "platform_normalfu01.png";
+			icon = "platform_normalfu01.png";
 			break;
 		case PlatformControllers.OneTouch:
-			MapValue = "platform_onetouch01.png";
+			icon = "platform_onetouch01.png";
 			break;
 		case PlatformControllers.Spike:
-			MapValue = "platform_spikeymain.png";
+			icon = "platform_spikeymain.png";
 			break;
 		case PlatformControllers.Wormhole:
-			MapValue = "platform_teleport5.png";
+			icon = "platform_teleport5.png";
 			break;
         case PlatformControllers.WormholeExit:
-            MapValue = "platform_teleport5.png";
+            icon = "platform_teleport5.png";
             break;
         case PlatformControllers.Blink:
-                    MapValue = "platform_blink_wood3.png";
+                    icon = "platform_blink_wood3.png";
                     break;
 		default:
-			MapValue = "platform_normalfu01.png";
+			icon = "platform_normalfu01.png";
 			break;
 		}
 		
-		Gizmos.DrawIcon(transform.position, MapValue, true);
+		Gizmos.DrawIcon(transform.position, icon, true);
 		
 		Gizmos.color = (IsMoveable ? Color.red : Color.white);
 		Gizmos.color = (isCheckpoint ? Color.green : Gizmos.color);
@@ -502,7 +502,7 @@ public class PlatformBase : MonoBehaviour, IUpdateable, ILateUpdateable, IWatche
 			if (startDir == 0)
 				MoveDir = (Random.Range(0, 100) % 2 != 0 ? Vector3.right : Vector3.left) * MoveSpeed;
 			else
-				MoveDir = Vector3.right * (float)startDir * MoveSpeed;
+				MoveDir = Vector3.right * startDir * MoveSpeed;
 
             if (Froggy.CurrentTheme.CurrentMode == ChallangeModes.Endless)
             {
@@ -511,7 +511,7 @@ public class PlatformBase : MonoBehaviour, IUpdateable, ILateUpdateable, IWatche
             }
 			
 			HalfSize = LinkedObject.GetFirstBoneWithSprite().Sprite.LinkedSprite.Size.x * 0.5f;
-			minX = Gamelogic.Instance.HalfTrackWidth - HalfSize;
+			maxX = Gamelogic.Instance.HalfTrackWidth - HalfSize;
 			lastPos = Trans.position;
 		}
 	}
@@ -559,7 +559,7 @@ public class PlatformBase : MonoBehaviour, IUpdateable, ILateUpdateable, IWatche
 				{
 					Vector3 newPos = lastPos + MoveDir * dTime;
 					
-					if (newPos.x <= -minX || newPos.x >= minX)
+					if (newPos.x <= -maxX || newPos.x >= maxX)
 					{
 						MoveDir *= -1;
 					}
@@ -582,9 +582,7 @@ public class PlatformBase : MonoBehaviour, IUpdateable, ILateUpdateable, IWatche
 				if (FroggyItems.HasFeature(Items.Features.GemIndicator))
 				{
 
-					Vector3 pos = Trans.position;
-
-					IngameHud.SetGemPos(new Vector3(pos.x *
+					IngameHud.SetGemPos(new Vector3(Trans.position.x *
 						Gamelogic.Instance.orthographicGUISize / Gamelogic.Instance.orthographicSize,
 						     Trans.position.y, Trans.position.z));
                 }
@@ -616,7 +614,7 @@ public class PlatformBase : MonoBehaviour, IUpdateable, ILateUpdateable, IWatche
 			{
 				Vector3 newPos = lastPos + MoveDir * dTime;
 				
-				if (newPos.x <= -minX || newPos.x >= minX)
+				if (newPos.x <= -maxX || newPos.x >= maxX)
 				{
 					MoveDir *= -1;
 				}
