@@ -959,8 +959,8 @@ public static class Froggy {
 
     public static float GetJumpHeight( JumpModes mode, float offset ) {
         // Height = base jump height times the mode modifier, plus 1 percent per SportyFroggy point
-        // in theme mode 0, plus offset. Example: base 100, Big (2.0), Sporty 10 gives 220.
-        return Gamelogic.JumpHeight * JumpModifiers[( int )mode] * ( ( int )CurrentTheme.CurrentMode == 0 ? 1f + 0.01f * FroggyItems.GetValue( Items.Features.SportyFroggy ) : 1f ) + offset;
+        // in endless mode, plus offset. Example: base 100, Big (2.0), Sporty 10 gives 220.
+        return Gamelogic.JumpHeight * JumpModifiers[( int )mode] * ( CurrentTheme.CurrentMode == ChallangeModes.Endless ? 1f + 0.01f * FroggyItems.GetValue( Items.Features.SportyFroggy ) : 1f ) + offset;
     }
 
     public static void Jump( JumpModes mode, float offset, bool playSound = true, string soundToPlay = "" ) {
@@ -1005,7 +1005,7 @@ public static class Froggy {
     /// <summary>
     /// One prototype per blur type is looked up by name and cached here.
     /// </summary>
-    public static MotionBlur[] Protos = new MotionBlur[ 3 ];
+    public static MotionBlur[] Protos = new MotionBlur[ ( int )MotionBlurTypes.Max ];
 
     public static void SetClothingBlur( MotionBlurTypes type ) {
         // Blur is only used at high atlas quality.
@@ -1067,30 +1067,30 @@ public static class Froggy {
                 if( bone == null || bone.Sprite == null || !bone.Sprite.IsMesh || !bone.U3DObject.activeSelf )
                     continue;
 
-                GameObject gobj = bone.Sprite.BlurNode;
-                MotionBlur mc = null;
-                if( gobj ) {
-                    mc = gobj.GetComponent<MotionBlur>();
+                GameObject blurNode = bone.Sprite.BlurNode;
+                MotionBlur blur = null;
+                if( blurNode ) {
+                    blur = blurNode.GetComponent<MotionBlur>();
                 } else {
-                    if( !gobj ) {
-                        gobj = new GameObject( "Blur" );
-                        gobj.transform.parent = bone.Sprite.SpriteMesh.transform;
-                        gobj.transform.localPosition = Vector3.zero;
-                        gobj.transform.localScale = Vector3.one;
-                        gobj.transform.localRotation = Quaternion.identity;
-                        bone.Sprite.BlurNode = gobj;
+                    if( !blurNode ) {
+                        blurNode = new GameObject( "Blur" );
+                        blurNode.transform.parent = bone.Sprite.SpriteMesh.transform;
+                        blurNode.transform.localPosition = Vector3.zero;
+                        blurNode.transform.localScale = Vector3.one;
+                        blurNode.transform.localRotation = Quaternion.identity;
+                        bone.Sprite.BlurNode = blurNode;
                     }
-                    mc = gobj.AddComponent<MotionBlur>();
+                    blur = blurNode.AddComponent<MotionBlur>();
                 }
-                mc.movementMode = proto.movementMode;
-                mc.persistenceDuration = proto.persistenceDuration;
+                blur.movementMode = proto.movementMode;
+                blur.persistenceDuration = proto.persistenceDuration;
                 // Blur quality is capped at 3.
-                mc.quality = Mathf.Min( proto.quality, 3 );
-                mc.opacity = proto.opacity;
-                mc.fadeType = proto.fadeType;
-                mc.localVelocity = proto.localVelocity;
-                mc.offset = proto.offset;
-                gobj.SetActive( true );
+                blur.quality = Mathf.Min( proto.quality, 3 );
+                blur.opacity = proto.opacity;
+                blur.fadeType = proto.fadeType;
+                blur.localVelocity = proto.localVelocity;
+                blur.offset = proto.offset;
+                blurNode.SetActive( true );
 
             }
         }
@@ -1102,10 +1102,10 @@ public static class Froggy {
         
 
         // Blur nodes are deactivated, not destroyed, so SetBlurOnBones can reuse them.
-        MotionBlur[] mcs = obj.SkeletonImpl.Root.U3DObject.GetComponentsInChildren<MotionBlur>();
-        if( mcs != null ) {
-            for( int i = 0; i < mcs.Length; i++ ) {
-                mcs[ i ].gameObject.SetActive( false );
+        MotionBlur[] blurs = obj.SkeletonImpl.Root.U3DObject.GetComponentsInChildren<MotionBlur>();
+        if( blurs != null ) {
+            for( int i = 0; i < blurs.Length; i++ ) {
+                blurs[ i ].gameObject.SetActive( false );
             }
         }
     }
