@@ -2,7 +2,7 @@ using UnityEngine;
 
 public sealed class RocketIngameItem : IngameItemBase
 {
-    public RocketIngameItem(global::U3DIngameItem u3dItem) : base(u3dItem, 1080)
+    public RocketIngameItem(U3DIngameItem u3dItem) : base(u3dItem, 1080)
     {
 
     }

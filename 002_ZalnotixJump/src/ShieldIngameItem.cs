@@ -2,15 +2,15 @@ using UnityEngine;
 
 public sealed class ShieldIngameItem : IngameItemBase
 {
-    public ShieldIngameItem(global::U3DIngameItem u3dItem) : base(u3dItem, 1107)
+    public ShieldIngameItem(U3DIngameItem u3dItem) : base(u3dItem, 1107)
     {
 
     }
 
     public override void PickedUp()
     {
-        // The shield pickup also counts toward the FlyWithRocket mission, using the Shield
-        // power-up type.
+        // The shield pickup counts toward the CollectPowerup missions as the Shield power-up
+        // type.
         if (Froggy.AddShield())
         {
             MissionSystem.IncrementProgress(MissionTypes.CollectPowerup, PowerupTypes.Shield, 1);
