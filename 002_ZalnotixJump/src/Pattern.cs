@@ -86,7 +86,7 @@ public class Pattern
         pData.hasItemSlot = node.GetAttribute("itemSlot", false);
         // A missing itemType falls back to Max, and a name that is not in the enum makes
         // Enum.Parse throw.
-        pData.itemType = (IngameItemTypes)(byte)Enum.Parse(typeof(IngameItemTypes), node.GetAttribute("itemType", IngameItemTypes.Max.ToString()));
+        pData.itemType = (IngameItemTypes)Enum.Parse(typeof(IngameItemTypes), node.GetAttribute("itemType", IngameItemTypes.Max.ToString()));
         pData.blinkTime = (float)node.GetAttribute("blinkTime", 0d);
 
         //Security check
@@ -122,11 +122,11 @@ public class Pattern
                 pattern.maxy = node.GetAttribute( "maxy", 0 );
 				// Missing goals default to ReachTheTop, CollectAllCoins and TimeLimit, and an
 				// unknown goal name makes Enum.Parse throw.
-				pattern.firstGoal = (eGoals)(byte)Enum.Parse( typeof( eGoals ), node.GetAttribute( "goal1", eGoals.ReachTheTop.ToString() ) );
+				pattern.firstGoal = (eGoals)Enum.Parse( typeof( eGoals ), node.GetAttribute( "goal1", eGoals.ReachTheTop.ToString() ) );
 				pattern.firstGoalParam = node.GetAttribute("goal1P", 0);
-				pattern.secondGoal = (eGoals)(byte)Enum.Parse( typeof( eGoals ), node.GetAttribute( "goal2", eGoals.CollectAllCoins.ToString() ) );
+				pattern.secondGoal = (eGoals)Enum.Parse( typeof( eGoals ), node.GetAttribute( "goal2", eGoals.CollectAllCoins.ToString() ) );
 				pattern.secondGoalParam = node.GetAttribute("goal2P", 0);
-				pattern.thirdGoal = (eGoals)(byte)Enum.Parse( typeof( eGoals ), node.GetAttribute( "goal3", eGoals.TimeLimit.ToString() ) );
+				pattern.thirdGoal = (eGoals)Enum.Parse( typeof( eGoals ), node.GetAttribute( "goal3", eGoals.TimeLimit.ToString() ) );
 				pattern.thirdGoalParam = node.GetAttribute("goal3P", 0);
 
                 for (int i = 0; i < node.ChildNodes.Count; ++i) {
