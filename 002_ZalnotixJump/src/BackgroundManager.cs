@@ -923,10 +923,10 @@ public class BackgroundManager : MonoBehaviour
     {
         BackgroundTile bgToRemove = null;
 
-        float currentCameraCenter = cameraTransform.position.y - ingameCamera.orthographicSize;
+        float cameraBottom = cameraTransform.position.y - ingameCamera.orthographicSize;
         // Always keeps at least one tile. A tile is removed once its top falls below the camera's
         // bottom edge.
-        while (bgLayer.Count > 1 && currentCameraCenter > bgRootColor.position.y + bgLayer[0].topY)
+        while (bgLayer.Count > 1 && cameraBottom > bgRootColor.position.y + bgLayer[0].topY)
         {
             bgToRemove = bgColorTiles[0];
             bgColorTiles.RemoveAt(0);
@@ -940,8 +940,8 @@ public class BackgroundManager : MonoBehaviour
         BackgroundTile bgToRemove = null;
         List<BackgroundTile> bgLayer = bgColorTiles;
 
-        float currentCameraCenter = cameraTransform.position.y - ingameCamera.orthographicSize;
-        while (bgLayer.Count > 1 && currentCameraCenter > bgRootColor.position.y + bgLayer[0].topY)
+        float cameraBottom = cameraTransform.position.y - ingameCamera.orthographicSize;
+        while (bgLayer.Count > 1 && cameraBottom > bgRootColor.position.y + bgLayer[0].topY)
         {
             bgToRemove = bgLayer[0];
             bgLayer.RemoveAt(0);
@@ -960,10 +960,10 @@ public class BackgroundManager : MonoBehaviour
         BackgroundTile bgToRemove = null;
         List<BackgroundTile> bgLayer = bgColorTiles;
 
-        float currentCameraCenter = cameraTransform.position.y + ingameCamera.orthographicSize;
+        float cameraTop = cameraTransform.position.y + ingameCamera.orthographicSize;
         // Mirror of the normal check for falling: tiles are dropped once they lie wholly above the
         // camera's top edge.
-        while (bgLayer.Count > 1 && currentCameraCenter < bgRootColor.position.y + bgLayer[0].topY)
+        while (bgLayer.Count > 1 && cameraTop < bgRootColor.position.y + bgLayer[0].topY)
         {
             bgToRemove = bgLayer[0];
             bgLayer.RemoveAt(0);
@@ -980,8 +980,8 @@ public class BackgroundManager : MonoBehaviour
         BackgroundTile bgToRemove = null;
         List<BackgroundTile> bgLayer = bgPatternTiles;
 
-        float currentCameraCenter = cameraTransform.position.y - ingameCamera.orthographicSize;
-        while (bgLayer.Count > 1 && currentCameraCenter > bgRootPattern.position.y + bgLayer[0].topY)
+        float cameraBottom = cameraTransform.position.y - ingameCamera.orthographicSize;
+        while (bgLayer.Count > 1 && cameraBottom > bgRootPattern.position.y + bgLayer[0].topY)
         {
             bgToRemove = bgLayer[0];
             bgLayer.RemoveAt(0);
@@ -1312,9 +1312,9 @@ public class BackgroundManager : MonoBehaviour
         {
             // A random free tile is taken out of its pool. It stays out until it is recycled or
             // cleared.
-            int id = UnityEngine.Random.Range(0, bgTileList.Count);
-            bgTileObject = bgTileList[id];
-            bgTileList.RemoveAt(id);
+            int index = UnityEngine.Random.Range(0, bgTileList.Count);
+            bgTileObject = bgTileList[index];
+            bgTileList.RemoveAt(index);
         }
         else
         {
