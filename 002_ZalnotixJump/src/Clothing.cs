@@ -134,8 +134,8 @@ public class Clothing : Item
     {
         // Must run before the IsAttached checks: destroyed bone objects mark an attachment as
         // stale.
-        var isListNull = NullList();
-        if (IsAttached && !isListNull)
+        var hasDestroyedBones = HasDestroyedBones();
+        if (IsAttached && !hasDestroyedBones)
         {
             return;
         }
@@ -147,7 +147,7 @@ public class Clothing : Item
             RemoveFromFroggy();
         }
 
-        if (isListNull)
+        if (hasDestroyedBones)
         {
             if (AttachedBones != null)
             {
@@ -349,16 +349,16 @@ public class Clothing : Item
     /// Определяет, есть ли в списке Bone, у которых U3DObject == null
     /// </summary>
     /// <returns><c>true</c>, если такие кости есть, <c>false</c> иначе.</returns>
-    private bool NullList()
+    private bool HasDestroyedBones()
     {
         if (AttachedBones == null)
         {
             return false;
         }
 
-        foreach (var u in AttachedBones)
+        foreach (var bone in AttachedBones)
         {
-            if (!u.U3DObject)
+            if (!bone.U3DObject)
             {
                 return true;
             }

@@ -16,7 +16,7 @@ public class ClothingSet : Item
     /// </summary>
     public ClothingSet()
     {
-        Mapping = new int[7];
+        Mapping = new int[(int)ClothType.Max];
     }
 
     #endregion Constructors
@@ -87,11 +87,11 @@ public class ClothingSet : Item
     {
         for (int i = 0; i < Mapping.Length; i++)
         {
-            var c = Mapping[i] != 0 ? ItemStore.Cloths[Mapping[i]] : null;
-            if (c != null)
+            var cloth = Mapping[i] != 0 ? ItemStore.Cloths[Mapping[i]] : null;
+            if (cloth != null)
             {
                 // Passes true for every cloth in the set.
-                FroggyItems.WearCloth(c, true, setClothsOnFroggy);
+                FroggyItems.WearCloth(cloth, true, setClothsOnFroggy);
             }
         }
     }
@@ -117,10 +117,10 @@ public class ClothingSet : Item
     /// <returns><c>true</c>, if attached cloth was haved, <c>false</c> otherwise.</returns>
     public bool HasAttachedCloth()
     {
-        for (int i = 0, mapping = 0, clothingCount = Mapping.Length; i < clothingCount; i++)
+        for (int i = 0, clothId = 0, clothingCount = Mapping.Length; i < clothingCount; i++)
         {
-            mapping = Mapping[i];
-            if (mapping != 0 && ItemStore.Cloths[mapping] != null && ItemStore.Cloths[mapping].IsAttached)
+            clothId = Mapping[i];
+            if (clothId != 0 && ItemStore.Cloths[clothId] != null && ItemStore.Cloths[clothId].IsAttached)
             {
                 return true;
             }
