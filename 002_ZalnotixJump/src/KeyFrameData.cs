@@ -19,14 +19,14 @@ public struct KeyFrameData {
 		Frame = node.GetAttribute_b("F", 0);
 		Vector3 pos = node.GetAttribute("P", Vector3.zero);
 		// X is mirrored when loading, and SaveToXml mirrors it back.
-		Position = new Vector3(pos.x * -1f, pos.y * 1f, pos.z);
+		Position = new Vector3(pos.x * -1f, pos.y, pos.z);
 		Rotation = node.GetAttribute("R", 0d);
 		Ease = node.GetAttribute("E", 1d);
 		Scale = node.GetAttribute("S", Vector2.one);
 	}
 
 	public void SaveToXml(XmlNode node) {
-		node.AddAttribute("F", (int)Frame, 0);
+		node.AddAttribute("F", Frame, 0);
 		node.AddAttribute("P", new Vector3(Position.x * -1f, Position.y, Position.z), Vector3.zero);
 		node.AddAttribute("R", Rotation, 0d);
 		node.AddAttribute("E", Ease, 1d);

@@ -112,16 +112,16 @@ namespace ZalnotixJump {
 
         public void SaveToXmlOptimized(XmlNode node) {
             node.AddAttribute("N", this.Name);
-            node.AddAttribute("F", (Int32)this.Frames, 30);
-            node.AddAttribute("Fps", (Int32)this.Fps, 15);
+            node.AddAttribute("F", this.Frames, 30);
+            node.AddAttribute("Fps", this.Fps, 15);
             node.AddAttribute("L", this.Loop, true);
-            node.AddAttribute("MinL", (Int32)this.MinLoop, 0);
-            node.AddAttribute("MaxL", (Int32)this.MaxLoop, 0);
-            node.AddAttribute("SLS", (Int32)this.SubLoopStartFrame, 0);
-            node.AddAttribute("SLE", (Int32)this.SubLoopEndFrame, 0);
-            node.AddAttribute("SLC", (Int32)this.SubLoopCount, 1);
+            node.AddAttribute("MinL", this.MinLoop, 0);
+            node.AddAttribute("MaxL", this.MaxLoop, 0);
+            node.AddAttribute("SLS", this.SubLoopStartFrame, 0);
+            node.AddAttribute("SLE", this.SubLoopEndFrame, 0);
+            node.AddAttribute("SLC", this.SubLoopCount, 1);
             node.AddAttribute("SN", this.SoundName, String.Empty);
-            node.AddAttribute("MP", (Int32)this.MarkerPos, -1);
+            node.AddAttribute("MP", this.MarkerPos, -1);
             // IIC is written only for a non-empty array, matching the load side, where null and
             // empty both read back as null.
             if (this.ItemIds != null && this.ItemIds.Length > 0) {

@@ -104,7 +104,7 @@ namespace ZalnotixJump {
             node.AddAttribute("I", this.Id, 1);
             node.AddAttribute("N", this.Name);
             node.AddAttribute("P", this.Position, Vector3.zero);
-            node.AddAttribute("R", (Double)this.Rotation, 0d);
+            node.AddAttribute("R", this.Rotation, 0d);
             if (this.bones != null && this.bones.Length > 0) {
                 XmlNode parent = node.AddElement("B");
                 for (Byte index = 0; index < this.bones.Length; index++) {
@@ -127,10 +127,10 @@ namespace ZalnotixJump {
             }
             if (this.StateSpriteLink != null && this.StateSpriteLink.Count > 0) {
                 XmlNode linksNode = node.AddElement("L");
-                foreach (KeyValuePair<Int32, Int32> pair2 in this.StateSpriteLink) {
+                foreach (KeyValuePair<Int32, Int32> link in this.StateSpriteLink) {
                     XmlNode linkNode = linksNode.AddElement("L");
-                    linkNode.AddAttribute("K", pair2.Key);
-                    linkNode.AddAttribute("V", pair2.Value);
+                    linkNode.AddAttribute("K", link.Key);
+                    linkNode.AddAttribute("V", link.Value);
                 }
             }
         }

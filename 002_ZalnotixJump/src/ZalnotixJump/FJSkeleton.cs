@@ -61,11 +61,11 @@ namespace ZalnotixJump {
             var animsNode = node["A"];
             if (animsNode != null) {
                 this.Animations = new Dictionary<String, FJAnimation>(animsNode.ChildNodes.Count);
-                foreach (XmlNode anim in animsNode.ChildNodes) {
-                    FJAnimation action = new FJAnimation();
-                    action.LoadOptimizedXml(anim);
+                foreach (XmlNode animNode in animsNode.ChildNodes) {
+                    FJAnimation animation = new FJAnimation();
+                    animation.LoadOptimizedXml(animNode);
                     // Add throws when two animations share a name.
-                    this.Animations.Add(action.Name, action);
+                    this.Animations.Add(animation.Name, animation);
                 }
             }
         }

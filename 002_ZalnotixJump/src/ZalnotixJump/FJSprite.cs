@@ -96,8 +96,8 @@ namespace ZalnotixJump {
 
             node.AddAttribute("AI", this.AtlasId, 0);
             node.AddAttribute("P", this.Pivot, Vector2.zero);
-            node.AddAttribute("D", (Int32)this.Delay, 0);
-            node.AddAttribute("Fps", (Int32)this.Fps, 15);
+            node.AddAttribute("D", this.Delay, 0);
+            node.AddAttribute("Fps", this.Fps, 15);
             node.AddAttribute("L", this.Loop, false);
             node.AddAttribute("R", this.RandomVariation, false);
             node.AddAttribute("S", this.Size, Vector2.zero);
