@@ -164,7 +164,7 @@ public sealed class FJBoneImpl
 	{
 		IsAnimating = true;
 		SetupStartKeyFrames();
-		return (Int16)StartKF.Frame;
+		return StartKF.Frame;
 	}
 
 	public void StopAnimation()
@@ -402,7 +402,7 @@ public sealed class FJBoneImpl
 		FJBoneImpl[] result = new FJBoneImpl[bones.Count + 1];
 		for (int i = 0; i < bones.Count; i++)
 		{
-			result[i] = ParentSkeleton.Bones[(byte)bones[i].Id];
+			result[i] = ParentSkeleton.Bones[bones[i].Id];
 		}
 		result[result.Length - 1] = this; // last is the current bone;
 		return result;

@@ -298,7 +298,7 @@ public sealed class FJSkeletonImpl {
 					AnimateActors(CurrentAnimation.Frames, currentTime, dTime);
 					CurrentFrameIdx = -1; // verzögerung Initframe
 				} else {
-					CurrentFrameIdx = ++CurrentFrameIdx;
+					CurrentFrameIdx++;
 					isAnimationRunning = AnimateActors(CurrentFrameIdx, currentTime, dTime);
 				}
 
