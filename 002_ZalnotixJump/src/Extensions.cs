@@ -395,10 +395,10 @@ public static class Extensions
 			ps.SetMaterial(atlas.Material);
 			ps.SetUVs(obj.Thumbnail.UV);
 		};
-		FJAtlas a = ObjectStore.Atlases[obj.Thumbnail.AtlasId];
-		if (a.IsLoaded)
-			onLoaded(a);
+		FJAtlas thumbnailAtlas = ObjectStore.Atlases[obj.Thumbnail.AtlasId];
+		if (thumbnailAtlas.IsLoaded)
+			onLoaded(thumbnailAtlas);
 		else
-			a.OnLoaded += onLoaded;
+			thumbnailAtlas.OnLoaded += onLoaded;
 	}
 }

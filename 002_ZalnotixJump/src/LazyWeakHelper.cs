@@ -32,8 +32,8 @@ public sealed class LazyWeakHelper<T> where T : class
 		}
 	}
 
-	public static implicit operator T(LazyWeakHelper<T> prot)
+	public static implicit operator T(LazyWeakHelper<T> helper)
 	{
-		return prot.Value;
+		return helper.Value;
 	}
 }

@@ -252,19 +252,19 @@ public class MotionBlur : MonoBehaviour {
 			rNewGhost.transform.localScale = Vector3.one;
 
 			Renderer rNewGhostRenderer = rNewGhost.AddComponent<MeshRenderer>();
-			Material rShader = null;
+			Material rGhostMaterial = null;
 			// A new material is made only when the source has a main texture that is not cached
-			// yet. With no main texture, rShader stays null and the ghost has no material.
+			// yet. With no main texture, rGhostMaterial stays null and the ghost has no material.
 			if ( m_rRenderer.sharedMaterial.mainTexture && !Materials.TryGetValue( m_rRenderer.sharedMaterial.mainTexture.name,
-				         out rShader))
+				         out rGhostMaterial))
 			{
-				rShader = new Material(Shader.Find("Custom/RGB+R_colored"));
-				rShader.mainTexture = m_rRenderer.sharedMaterial.mainTexture;
-				rShader.SetTexture("_AlphaTex", m_rRenderer.sharedMaterial.GetTexture("_AlphaTex"));
-				rShader.color = new Color(1,1,1,0.1f);
-				Materials.Add(m_rRenderer.sharedMaterial.mainTexture.name, rShader);
+				rGhostMaterial = new Material(Shader.Find("Custom/RGB+R_colored"));
+				rGhostMaterial.mainTexture = m_rRenderer.sharedMaterial.mainTexture;
+				rGhostMaterial.SetTexture("_AlphaTex", m_rRenderer.sharedMaterial.GetTexture("_AlphaTex"));
+				rGhostMaterial.color = new Color(1,1,1,0.1f);
+				Materials.Add(m_rRenderer.sharedMaterial.mainTexture.name, rGhostMaterial);
 			}
-			rNewGhostRenderer.sharedMaterial = rShader;
+			rNewGhostRenderer.sharedMaterial = rGhostMaterial;
 			rNewGhostRenderer.enabled = true;
 
 			MeshFilter rNewGhostMeshFilter = rNewGhost.AddComponent<MeshFilter>();
