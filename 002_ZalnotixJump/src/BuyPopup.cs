@@ -47,10 +47,10 @@ public class BuyPopup : PopupCommon
 		// destroyed popup.
 		if (linkedObjectID > 0)
 		{
-			FJObject fJObject = ObjectStore.Objects[linkedObjectID];
-			if (fJObject.Thumbnail != null)
+			FJObject linkedObject = ObjectStore.Objects[linkedObjectID];
+			if (linkedObject.Thumbnail != null)
 			{
-				ObjectStore.Atlases[fJObject.Thumbnail.AtlasId].OnLoaded -= OnLoaded;
+				ObjectStore.Atlases[linkedObject.Thumbnail.AtlasId].OnLoaded -= OnLoaded;
 			}
 		}
 		// Releases the background input eater requested in SetData.
@@ -77,9 +77,9 @@ public class BuyPopup : PopupCommon
 		SetPic(product.IconId);
 		// The fade-in runs only when no eater was already up, so chaining popups does not re-flash
 		// the dimmed background.
-		bool flag = InputEaterHandler.Instance.Actual != null;
+		bool alreadyHasEater = InputEaterHandler.Instance.Actual != null;
 		InputEater inputEater = InputEaterHandler.Instance.RequestInputEaterBgr(pS_ItemPic.transform.parent);
-		if (!flag)
+		if (!alreadyHasEater)
 		{
 			inputEater.SetColor(new Color(0f, 0f, 0f, 0f));
 			inputEater.FadeIn(0.85f, 0.15f);
@@ -103,16 +103,16 @@ public class BuyPopup : PopupCommon
 		this.linkedObjectID = linkedObjectID;
 		if (linkedObjectID > 0)
 		{
-			FJObject fJObject = ObjectStore.Objects[linkedObjectID];
-			if (fJObject.Thumbnail != null && null != ObjectStore.Atlases[fJObject.Thumbnail.AtlasId].Material)
+			FJObject linkedObject = ObjectStore.Objects[linkedObjectID];
+			if (linkedObject.Thumbnail != null && null != ObjectStore.Atlases[linkedObject.Thumbnail.AtlasId].Material)
 			{
-				if (ObjectStore.Atlases[fJObject.Thumbnail.AtlasId].IsLoaded)
+				if (ObjectStore.Atlases[linkedObject.Thumbnail.AtlasId].IsLoaded)
 				{
-					OnLoaded(ObjectStore.Atlases[fJObject.Thumbnail.AtlasId]);
+					OnLoaded(ObjectStore.Atlases[linkedObject.Thumbnail.AtlasId]);
 				}
 				else
 				{
-					ObjectStore.Atlases[fJObject.Thumbnail.AtlasId].OnLoaded += OnLoaded;
+					ObjectStore.Atlases[linkedObject.Thumbnail.AtlasId].OnLoaded += OnLoaded;
 				}
 			}
 		}
@@ -122,9 +122,9 @@ public class BuyPopup : PopupCommon
 	{
 		// One-shot handler: it detaches itself whether called directly or by the atlas event.
 		atlas.OnLoaded -= OnLoaded;
-		FJObject fJObject = ObjectStore.Objects[linkedObjectID];
+		FJObject linkedObject = ObjectStore.Objects[linkedObjectID];
 		pS_ItemPic.SetMaterial(atlas.Material);
-		pS_ItemPic.SetUVs(fJObject.Thumbnail.UV);
+		pS_ItemPic.SetUVs(linkedObject.Thumbnail.UV);
 	}
 
 	private void OnBtn_GetItInput(ref POINTER_INFO ptr)
