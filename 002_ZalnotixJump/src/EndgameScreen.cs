@@ -329,37 +329,37 @@ public class EndgameScreen : MonoBehaviour
 		temp.y = -205f;
 		aGems.transform.localPosition = temp;		
 
-		int number = (int)Gamelogic.Instance.CurrentMapGoals.firstGoalParam;
-		string text = Career.GetGoalString(Gamelogic.Instance.CurrentMapGoals.firstGoal);
+		int goalParam = Gamelogic.Instance.CurrentMapGoals.firstGoalParam;
+		string goalString = Career.GetGoalString(Gamelogic.Instance.CurrentMapGoals.firstGoal);
 
-		if (number > 0)
+		if (goalParam > 0)
 		{
-			lbl_Desc1.Text = text.LocalizeFormatted(number.ToString());
+			lbl_Desc1.Text = goalString.LocalizeFormatted(goalParam.ToString());
 		}
 		else
-			lbl_Desc1.Text = text.Localize();
+			lbl_Desc1.Text = goalString.Localize();
 
-		number = (int)Gamelogic.Instance.CurrentMapGoals.secondGoalParam;
-		text = Career.GetGoalString(Gamelogic.Instance.CurrentMapGoals.secondGoal);
+		goalParam = Gamelogic.Instance.CurrentMapGoals.secondGoalParam;
+		goalString = Career.GetGoalString(Gamelogic.Instance.CurrentMapGoals.secondGoal);
 
-		if (number > 0)
+		if (goalParam > 0)
 		{
 			// The second goal text also takes the collected coin count as its first argument,
 			// ahead of the goal number.
-			lbl_Desc2.Text = text.LocalizeFormatted(Gamelogic.Instance.collectedCoinCount, number.ToString());
+			lbl_Desc2.Text = goalString.LocalizeFormatted(Gamelogic.Instance.collectedCoinCount, goalParam.ToString());
 		}
 		else
-			lbl_Desc2.Text = text.Localize();
+			lbl_Desc2.Text = goalString.Localize();
 
-		number = (int)Gamelogic.Instance.CurrentMapGoals.thirdGoalParam;
-		text = Career.GetGoalString(Gamelogic.Instance.CurrentMapGoals.thirdGoal);
+		goalParam = Gamelogic.Instance.CurrentMapGoals.thirdGoalParam;
+		goalString = Career.GetGoalString(Gamelogic.Instance.CurrentMapGoals.thirdGoal);
 
-		if (number > 0)
+		if (goalParam > 0)
 		{
-			lbl_Desc3.Text = text.LocalizeFormatted(number.ToString());
+			lbl_Desc3.Text = goalString.LocalizeFormatted(goalParam.ToString());
 		}
 		else
-			lbl_Desc3.Text = text.Localize();
+			lbl_Desc3.Text = goalString.Localize();
 
 		// Stars earned earlier are set lit at once. Stars earned in this run are collected here
 		// and lit one by one later with particles.
@@ -1074,15 +1074,15 @@ public class EndgameScreen : MonoBehaviour
 
 			if (GfxSettings.IOSVersion < 7)
 			{
-				GameObject gg = Instantiate(pCF) as GameObject;
-				gg.transform.parent = transform.parent;
-				gg.transform.localPosition = new Vector3(0, 0, 20);
+				GameObject challengePopup = Instantiate(pCF) as GameObject;
+				challengePopup.transform.parent = transform.parent;
+				challengePopup.transform.localPosition = new Vector3(0, 0, 20);
 				
 
 				// The screen is moved 10000 units left to hide it while the friend challenge popup
 				// is open.
 				transform.localPosition += Vector3.left * 10000f;
-				ChallengeGui cg = gg.GetComponent<ChallengeGui>();
+				ChallengeGui cg = challengePopup.GetComponent<ChallengeGui>();
 				// When the challenge popup closes, the -10000 shift that pushed this screen off
 				// screen is undone.
 				cg.OnClose = delegate { transform.localPosition += Vector3.left * -10000f; GuiManagerExtra.OnBackPressed = HandleNext; };
@@ -1238,7 +1238,7 @@ public class EndgameScreen : MonoBehaviour
 			yc = GuiManagerExtra.ortoCam.orthographicSize;
 			// The horizontal half-extent is the orthographic size times the aspect ratio: size 320
 			// at 1136x640 gives about 568. Without a camera, all anchors fall back to 0.
-			xc = GuiManagerExtra.ortoCam.orthographicSize * ((float)UnityEngine.Screen.width / (float)UnityEngine.Screen.height);
+			xc = GuiManagerExtra.ortoCam.orthographicSize * ((float)UnityEngine.Screen.width / UnityEngine.Screen.height);
 		}
 		
 		aBM.gameObject.transform.localPosition = new Vector3(0, -yc, aBM.transform.localPosition.z);
