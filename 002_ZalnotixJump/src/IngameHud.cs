@@ -498,11 +498,11 @@ public class IngameHud : MonoBehaviour, IUpdateable
 			//more than before
 			for (int a = lScore.Count; a < str.Length; a++)
 			{
-				GameObject obj = Instantiate( pScoreChar ) as GameObject;
-				obj.transform.parent = aScore;
-				SpriteText spr = obj.GetComponent<SpriteText>();
+				GameObject digitObj = Instantiate( pScoreChar ) as GameObject;
+				digitObj.transform.parent = aScore;
+				SpriteText spr = digitObj.GetComponent<SpriteText>();
 				spr.dynamicLength = true;
-				obj.transform.localPosition = new Vector3(-1 * a * spr.maxWidth,0,0);
+				digitObj.transform.localPosition = new Vector3(-1 * a * spr.maxWidth,0,0);
 				lScore.Add( spr );
 			}
 		}
@@ -832,7 +832,7 @@ public class IngameHud : MonoBehaviour, IUpdateable
 			hRatio = GuiManagerExtra.ortoCam.orthographicSize;
 			// Half width is half height times aspect, e.g. size 480 on 1920 by 1080 gives about
 			// 853.
-			wRatio = GuiManagerExtra.ortoCam.orthographicSize * ((float)Screen.width / (float)Screen.height);
+			wRatio = GuiManagerExtra.ortoCam.orthographicSize * ((float)Screen.width / Screen.height);
 		}
 
 		this.aBL.gameObject.transform.localPosition = new Vector3(-wRatio, -hRatio, this.aBL.transform.localPosition.z);
