@@ -38,7 +38,7 @@ public class Loading : MonoBehaviour {
             camHeight = GuiManagerExtra.ortoCam.orthographicSize;
             // Half-width from the orthographic half-height times aspect; size 5 on 1920x1080 gives
             // about 8.89.
-            camWidth = GuiManagerExtra.ortoCam.orthographicSize * (float)Screen.width / (float)Screen.height;
+            camWidth = GuiManagerExtra.ortoCam.orthographicSize * Screen.width / Screen.height;
         }
         // Puts the anchor at the bottom-right corner of the orthographic view.
         aBR.gameObject.transform.localPosition = new Vector3(camWidth, -camHeight, aBR.transform.localPosition.z);
