@@ -95,12 +95,12 @@ public class MenuManager : MonoBehaviour
 				}
 			}
 			else {
-				GameObject go2;
-				if (((menuMask & (Screens)key) != Screens.Empty) && dMenuPrefabs.TryGetValue(key, out go2)) {
-					var go_ = Instantiate(go2) as GameObject;
-					go_.transform.parent = gameObject.transform;
-					go_.transform.localPosition = BASEPOS;
-					dMenus.Add(key, go_);
+				GameObject prefab;
+				if (((menuMask & (Screens)key) != Screens.Empty) && dMenuPrefabs.TryGetValue(key, out prefab)) {
+					var menu = Instantiate(prefab) as GameObject;
+					menu.transform.parent = gameObject.transform;
+					menu.transform.localPosition = BASEPOS;
+					dMenus.Add(key, menu);
 				}
 			}
 		}
