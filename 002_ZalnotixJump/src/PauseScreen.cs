@@ -118,14 +118,14 @@ public class PauseScreen : MonoBehaviour
 		lbl_Desc3.Color = TutorialPopup.DESC_COLOR;
 
 		// A parameter of zero or less means the goal text has no number to insert.
-		int goalParam = (int)Gamelogic.Instance.CurrentMapGoals.firstGoalParam;
+		int goalParam = Gamelogic.Instance.CurrentMapGoals.firstGoalParam;
 		string goalString = Career.GetGoalString(Gamelogic.Instance.CurrentMapGoals.firstGoal);
 		if (goalParam > 0)
 			lbl_Desc1.Text = LocalizeExtensions.LocalizeFormatted(goalString, new string[] { goalParam.ToString() });
 		else
 			lbl_Desc1.Text = LocalizeExtensions.Localize(goalString);
 
-		goalParam = (int)Gamelogic.Instance.CurrentMapGoals.secondGoalParam;
+		goalParam = Gamelogic.Instance.CurrentMapGoals.secondGoalParam;
 		goalString = Career.GetGoalString(Gamelogic.Instance.CurrentMapGoals.secondGoal);
 		
 		// The second goal is formatted with the collected coin count first and the goal number
@@ -136,7 +136,7 @@ public class PauseScreen : MonoBehaviour
 			lbl_Desc2.Text = LocalizeExtensions.Localize(goalString);
 
 
-		goalParam = (int)Gamelogic.Instance.CurrentMapGoals.thirdGoalParam;
+		goalParam = Gamelogic.Instance.CurrentMapGoals.thirdGoalParam;
 		goalString = Career.GetGoalString(Gamelogic.Instance.CurrentMapGoals.thirdGoal);
 		if (goalParam > 0)
 			lbl_Desc3.Text = LocalizeExtensions.LocalizeFormatted(goalString, new string[] { goalParam.ToString() });
@@ -175,7 +175,7 @@ public class PauseScreen : MonoBehaviour
 	private IEnumerator Countdown()
 	{
 		int toHudElapsed = 0;
-		int prevToHudElapsed = (int)1;
+		int prevToHudElapsed = 1;
 		SoundPlayer.Play(new string[] {"countdown_3"});
 		while (true)
 		{
@@ -501,13 +501,13 @@ public class PauseScreen : MonoBehaviour
 	/// </summary>
 	private void positionThis()
 	{
-		float actCZ = 0;
+		float topY = 0;
 		if (GuiManagerExtra.ortoCam != null)
 		{
-			actCZ = GuiManagerExtra.ortoCam.orthographicSize;
+			topY = GuiManagerExtra.ortoCam.orthographicSize;
 		}
 		
-		aTM.gameObject.transform.localPosition = new Vector3(0, actCZ, aTM.transform.localPosition.z);
+		aTM.gameObject.transform.localPosition = new Vector3(0, topY, aTM.transform.localPosition.z);
 	}
 
 	public UIButton btn_Menu = null;
