@@ -95,11 +95,11 @@ public class PopupManager
 	public void ThrowBuyPopup(InAppProduct product, string desc, Action OnOk, Action OnClose = null, Action OnX = null)
 	{
 		ClosePopup();
-		GameObject gameObject = UnityEngine.Object.Instantiate(pBuyPopup) as GameObject;
-		gameObject.transform.parent = GuiManagerExtra.ortoCam.transform;
+		GameObject popup = UnityEngine.Object.Instantiate(pBuyPopup) as GameObject;
+		popup.transform.parent = GuiManagerExtra.ortoCam.transform;
 		// The popup sits 3 units in front of the orthographic GUI camera.
-		gameObject.transform.localPosition = new Vector3(0f, 0f, 3f);
-		actualPopup = gameObject.GetComponent<PopupCommon>();
+		popup.transform.localPosition = new Vector3(0f, 0f, 3f);
+		actualPopup = popup.GetComponent<PopupCommon>();
 		if (OnClose == null)
 		{
 			// ClosePopup recognises itself as OnClose and skips the call, so this default never
@@ -209,10 +209,10 @@ public class PopupManager
 	public void ThrowInfoPopup(string info, bool isSuccess, Action OnOk, string okCaption = null)
 	{
 		ClosePopup();
-		GameObject gameObject = UnityEngine.Object.Instantiate(pInfoPopup) as GameObject;
-		gameObject.transform.parent = GuiManagerExtra.ortoCam.transform;
-		gameObject.transform.localPosition = new Vector3(0f, 0f, 3f);
-		actualPopup = gameObject.GetComponent<PopupCommon>();
+		GameObject popup = UnityEngine.Object.Instantiate(pInfoPopup) as GameObject;
+		popup.transform.parent = GuiManagerExtra.ortoCam.transform;
+		popup.transform.localPosition = new Vector3(0f, 0f, 3f);
+		actualPopup = popup.GetComponent<PopupCommon>();
 		actualPopup.OnOk = OnOk;
 		(actualPopup as InfoPopup).SetInfo(info, isSuccess);
 		(actualPopup as InfoPopup).SetBtnLbl((okCaption != null) ? okCaption : "OK");
@@ -221,19 +221,19 @@ public class PopupManager
 	public GameObject ThrowTutorialPopup(TutorialManager.eTutorials which, Transform parent, Vector3 pos, Action OnOk, string title, string desc, Transform arrowParent, Vector3 arrowLPos, Vector3 arrowLScale, float zRot)
 	{
 		ClosePopup();
-		GameObject gameObject = UnityEngine.Object.Instantiate(pTutorialPopup) as GameObject;
+		GameObject popup = UnityEngine.Object.Instantiate(pTutorialPopup) as GameObject;
 		if (parent == null)
 		{
-			gameObject.transform.parent = GuiManagerExtra.ortoCam.transform;
+			popup.transform.parent = GuiManagerExtra.ortoCam.transform;
 		}
 		else
 		{
-			gameObject.transform.parent = parent;
+			popup.transform.parent = parent;
 		}
-		gameObject.transform.localPosition = pos;
-		actualPopup = gameObject.GetComponent<TutorialPopup>();
+		popup.transform.localPosition = pos;
+		actualPopup = popup.GetComponent<TutorialPopup>();
 		actualPopup.OnOk = OnOk;
-		(actualPopup as TutorialPopup).SetData(which, title, desc, (OnOk != null) ? true : false);
+		(actualPopup as TutorialPopup).SetData(which, title, desc, OnOk != null);
 		// The weekly title is centred; all others are shifted 70 units right.
 		if (which == TutorialManager.eTutorials.weekly)
 		{
@@ -260,20 +260,20 @@ public class PopupManager
 	public void ThrowWaitPopup(float lifetime)
 	{
 		ClosePopup();
-		GameObject gameObject = UnityEngine.Object.Instantiate(pWaitPopup) as GameObject;
-		gameObject.transform.parent = GuiManagerExtra.ortoCam.transform;
-		gameObject.transform.localPosition = new Vector3(0f, 0f, 3f);
-		actualPopup = gameObject.GetComponent<PopupCommon>();
+		GameObject popup = UnityEngine.Object.Instantiate(pWaitPopup) as GameObject;
+		popup.transform.parent = GuiManagerExtra.ortoCam.transform;
+		popup.transform.localPosition = new Vector3(0f, 0f, 3f);
+		actualPopup = popup.GetComponent<PopupCommon>();
 		(actualPopup as WaitPopup).Set(lifetime);
 	}
 
 	public void ThrowExitPopup(Action OnOk, Action OnCancel)
 	{
 		ClosePopup();
-		GameObject gameObject = UnityEngine.Object.Instantiate(pExitPopup) as GameObject;
-		gameObject.transform.parent = GuiManagerExtra.ortoCam.transform;
-		gameObject.transform.localPosition = new Vector3(0f, 0f, 3f);
-		actualPopup = gameObject.GetComponent<PopupCommon>();
+		GameObject popup = UnityEngine.Object.Instantiate(pExitPopup) as GameObject;
+		popup.transform.parent = GuiManagerExtra.ortoCam.transform;
+		popup.transform.localPosition = new Vector3(0f, 0f, 3f);
+		actualPopup = popup.GetComponent<PopupCommon>();
 		actualPopup.OnOk = OnOk;
 		// Any later Throw* or ClosePopup call runs this cancel action.
 		actualPopup.OnClose = OnCancel;
