@@ -55,18 +55,18 @@ public class TutorialPopup : PopupCommon
 		{
 		case TutorialManager.eTutorials.gemrush:
 		{
-			Vector3 localPosition4 = pS_TutFrog.transform.localPosition;
-			localPosition4.x = -159f;
-			localPosition4.y = -16f;
-			pS_TutFrog.transform.localPosition = localPosition4;
+			Vector3 localPosition = pS_TutFrog.transform.localPosition;
+			localPosition.x = -159f;
+			localPosition.y = -16f;
+			pS_TutFrog.transform.localPosition = localPosition;
 			pS_TutFrog.SetSize(153f, 172f);
 			break;
 		}
 		case TutorialManager.eTutorials.jurney:
 		{
-			Vector3 localEulerAngles2 = pS_TutFrog.transform.localEulerAngles;
-			localEulerAngles2.z = 23f;
-			pS_TutFrog.transform.localEulerAngles = localEulerAngles2;
+			Vector3 localEulerAngles = pS_TutFrog.transform.localEulerAngles;
+			localEulerAngles.z = 23f;
+			pS_TutFrog.transform.localEulerAngles = localEulerAngles;
 			pS_TutFrog.SetSize(251f, 150f);
 			break;
 		}
@@ -76,26 +76,26 @@ public class TutorialPopup : PopupCommon
 			localScale.x = 1.1f;
 			localScale.y = 1.1f;
 			pS_TutFrog.transform.localScale = localScale;
-			Vector3 localPosition3 = pS_TutFrog.transform.localPosition;
-			localPosition3.x = -177f;
-			localPosition3.y = -43f;
-			pS_TutFrog.transform.localPosition = localPosition3;
+			Vector3 localPosition = pS_TutFrog.transform.localPosition;
+			localPosition.x = -177f;
+			localPosition.y = -43f;
+			pS_TutFrog.transform.localPosition = localPosition;
 			pS_TutFrog.SetSize(232f, 112f);
 			break;
 		}
 		case TutorialManager.eTutorials.shop:
 		{
-			Vector3 localScale2 = pS_TutFrog.transform.localScale;
-			localScale2.x = 1.1f;
-			localScale2.y = 1.1f;
-			pS_TutFrog.transform.localScale = localScale2;
-			Vector3 localEulerAngles3 = pS_TutFrog.transform.localEulerAngles;
-			localEulerAngles3.z = 13f;
-			pS_TutFrog.transform.localEulerAngles = localEulerAngles3;
-			Vector3 localPosition5 = pS_TutFrog.transform.localPosition;
-			localPosition5.x = -181f;
-			localPosition5.y = -28f;
-			pS_TutFrog.transform.localPosition = localPosition5;
+			Vector3 localScale = pS_TutFrog.transform.localScale;
+			localScale.x = 1.1f;
+			localScale.y = 1.1f;
+			pS_TutFrog.transform.localScale = localScale;
+			Vector3 localEulerAngles = pS_TutFrog.transform.localEulerAngles;
+			localEulerAngles.z = 13f;
+			pS_TutFrog.transform.localEulerAngles = localEulerAngles;
+			Vector3 localPosition = pS_TutFrog.transform.localPosition;
+			localPosition.x = -181f;
+			localPosition.y = -28f;
+			pS_TutFrog.transform.localPosition = localPosition;
 			pS_TutFrog.SetSize(205f, 166f);
 			break;
 		}
@@ -104,10 +104,10 @@ public class TutorialPopup : PopupCommon
 			Vector3 localEulerAngles = pS_TutFrog.transform.localEulerAngles;
 			localEulerAngles.z = 7.3f;
 			pS_TutFrog.transform.localEulerAngles = localEulerAngles;
-			Vector3 localPosition2 = pS_TutFrog.transform.localPosition;
-			localPosition2.x = -177f;
-			localPosition2.y = -37f;
-			pS_TutFrog.transform.localPosition = localPosition2;
+			Vector3 localPosition = pS_TutFrog.transform.localPosition;
+			localPosition.x = -177f;
+			localPosition.y = -37f;
+			pS_TutFrog.transform.localPosition = localPosition;
 			pS_TutFrog.SetSize(255f, 140f);
 			break;
 		}
@@ -125,14 +125,14 @@ public class TutorialPopup : PopupCommon
 
 	public GameObject SetArrow(Transform parent, Vector3 localPos, Vector3 localScale, float zRot)
 	{
-		GameObject gameObject = Object.Instantiate(PpS_Arrow) as GameObject;
+		GameObject newArrow = Object.Instantiate(PpS_Arrow) as GameObject;
 		// Parented to the caller's transform, but kept here so OnDestroy can remove it.
-		gameObject.transform.parent = parent;
-		gameObject.transform.localPosition = localPos;
-		gameObject.transform.localScale = localScale;
-		gameObject.transform.localEulerAngles = new Vector3(0f, 0f, zRot);
-		arrow = gameObject;
-		return gameObject;
+		newArrow.transform.parent = parent;
+		newArrow.transform.localPosition = localPos;
+		newArrow.transform.localScale = localScale;
+		newArrow.transform.localEulerAngles = new Vector3(0f, 0f, zRot);
+		arrow = newArrow;
+		return newArrow;
 	}
 
 	private void OnBtn_OkInput(ref POINTER_INFO ptr)
