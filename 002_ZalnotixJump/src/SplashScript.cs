@@ -51,15 +51,15 @@ public class SplashScript : MonoBehaviour, IUpdateable {
 
     void Awake() 
     {
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         UpdateManager.Mute(true);
 
-        float inputW = Screen.height / 2f;
-        float inputH = Mathf.InverseLerp(9f / 16, 0.75f, Mathf.Min(Screen.width, Screen.height)
+        float orthoSize = Screen.height / 2f;
+        float aspectBlend = Mathf.InverseLerp(9f / 16, 0.75f, Mathf.Min(Screen.width, Screen.height)
                                      / Mathf.Max(Screen.width, (float)Screen.height));
-        float startingSize = Mathf.Lerp(640, 768, inputH);
-        inputW /= Screen.width / startingSize;
-        camera.orthographicSize = inputW;
+        float startingSize = Mathf.Lerp(640, 768, aspectBlend);
+        orthoSize /= Screen.width / startingSize;
+        camera.orthographicSize = orthoSize;
 
         if (firstStart)
         {
