@@ -1477,8 +1477,7 @@ public class MainMenu : MonoBehaviour
         if(CBBinding.isImpressionVisible())
             return;
 
-        POINTER_INFO.INPUT_EVENT evt = ptr.evt;
-        if (evt != POINTER_INFO.INPUT_EVENT.TAP)
+        if (ptr.evt != POINTER_INFO.INPUT_EVENT.TAP)
             return;
 
         SoundPlayer.Play(SoundPlayer.eGUISound.tap);
@@ -1522,8 +1521,7 @@ public class MainMenu : MonoBehaviour
         if(CBBinding.isImpressionVisible())
             return;
 
-        POINTER_INFO.INPUT_EVENT evt = ptr.evt;
-        if (evt != POINTER_INFO.INPUT_EVENT.TAP)
+        if (ptr.evt != POINTER_INFO.INPUT_EVENT.TAP)
             return;
 
         SoundPlayer.Play(SoundPlayer.eGUISound.popup);
@@ -1549,8 +1547,7 @@ public class MainMenu : MonoBehaviour
         if(CBBinding.isImpressionVisible())
             return;
 
-        POINTER_INFO.INPUT_EVENT evt = ptr.evt;
-        if (evt != POINTER_INFO.INPUT_EVENT.TAP)
+        if (ptr.evt != POINTER_INFO.INPUT_EVENT.TAP)
             return;
 
         EnableControls(false);
@@ -1559,8 +1556,7 @@ public class MainMenu : MonoBehaviour
 
     private void OnBtn_CloseLeftInput(ref POINTER_INFO ptr)
     {
-        POINTER_INFO.INPUT_EVENT evt = ptr.evt;
-        if (evt != POINTER_INFO.INPUT_EVENT.TAP)
+        if (ptr.evt != POINTER_INFO.INPUT_EVENT.TAP)
             return;
 
         if (leftState == eState.off)
@@ -1581,8 +1577,7 @@ public class MainMenu : MonoBehaviour
 
     private void OnBtn_CloseRightInput(ref POINTER_INFO ptr)
     {
-        POINTER_INFO.INPUT_EVENT evt = ptr.evt;
-        if (evt != POINTER_INFO.INPUT_EVENT.TAP)
+        if (ptr.evt != POINTER_INFO.INPUT_EVENT.TAP)
             return;
 
         if (rightState == eState.off)
@@ -1611,28 +1606,27 @@ public class MainMenu : MonoBehaviour
         if(CBBinding.isImpressionVisible())
             return;
 
-        POINTER_INFO.INPUT_EVENT evt = ptr.evt;
-        if (evt != POINTER_INFO.INPUT_EVENT.TAP)
+        if (ptr.evt != POINTER_INFO.INPUT_EVENT.TAP)
             return;
 
         EnableControls(false);
 
         SoundPlayer.Play(SoundPlayer.eGUISound.slide);
 
-        GameObject _tmp = Instantiate(pSlotMachine)
+        GameObject slotMachine = Instantiate(pSlotMachine)
                               as GameObject;
 
-        _tmp.transform.parent = aM.transform;
-        _tmp.transform.localPosition = Vector3.zero - (Vector3.forward * 5);
-        _tmp.GetComponent<SlotMachineGui>().SetMode(true);
-        _tmp.GetComponent<SlotMachineGui>().AnimIn(true);
+        slotMachine.transform.parent = aM.transform;
+        slotMachine.transform.localPosition = Vector3.zero - (Vector3.forward * 5);
+        slotMachine.GetComponent<SlotMachineGui>().SetMode(true);
+        slotMachine.GetComponent<SlotMachineGui>().AnimIn(true);
 
         btn_SlotMachine.controlIsEnabled = false;
         GuiManagerExtra.OnBackPressed = GuiManagerExtra.DoNothing;
-        _tmp.GetComponent<SlotMachineGui>().OnClose = () =>
+        slotMachine.GetComponent<SlotMachineGui>().OnClose = () =>
         {
             btn_SlotMachine.controlIsEnabled = true;
-            _tmp.GetComponent<SlotMachineGui>().OnClose = null;
+            slotMachine.GetComponent<SlotMachineGui>().OnClose = null;
             dwg.Setup();
             TutorialManager.Instance.CheckForStep();
             EnableControls(true);
@@ -1646,8 +1640,7 @@ public class MainMenu : MonoBehaviour
         if(CBBinding.isImpressionVisible())
             return;
 
-        POINTER_INFO.INPUT_EVENT evt = ptr.evt;
-        if (evt != POINTER_INFO.INPUT_EVENT.TAP)
+        if (ptr.evt != POINTER_INFO.INPUT_EVENT.TAP)
             return;
 
         SoundPlayer.Play(SoundPlayer.eGUISound.popup);
@@ -1665,8 +1658,7 @@ public class MainMenu : MonoBehaviour
         if(CBBinding.isImpressionVisible())
             return;
 
-        POINTER_INFO.INPUT_EVENT evt = ptr.evt;
-        if (evt != POINTER_INFO.INPUT_EVENT.TAP)
+        if (ptr.evt != POINTER_INFO.INPUT_EVENT.TAP)
             return;
 
         EnableControls(false);
@@ -1684,8 +1676,7 @@ public class MainMenu : MonoBehaviour
         if(CBBinding.isImpressionVisible())
             return;
 
-        POINTER_INFO.INPUT_EVENT evt = ptr.evt;
-        if (evt != POINTER_INFO.INPUT_EVENT.TAP)
+        if (ptr.evt != POINTER_INFO.INPUT_EVENT.TAP)
             return;
 
         SoundPlayer.Play(SoundPlayer.eGUISound.popup);
@@ -1761,8 +1752,7 @@ public class MainMenu : MonoBehaviour
         if(CBBinding.isImpressionVisible())
             return;
 
-        POINTER_INFO.INPUT_EVENT evt = ptr.evt;
-        if (evt != POINTER_INFO.INPUT_EVENT.TAP)
+        if (ptr.evt != POINTER_INFO.INPUT_EVENT.TAP)
             return;
 
         // Back is swallowed before either branch; the panel's AnimIn binds the real back handler.
@@ -1789,8 +1779,7 @@ public class MainMenu : MonoBehaviour
         if(CBBinding.isImpressionVisible())
             return;
 
-        POINTER_INFO.INPUT_EVENT evt = ptr.evt;
-        if (evt != POINTER_INFO.INPUT_EVENT.TAP)
+        if (ptr.evt != POINTER_INFO.INPUT_EVENT.TAP)
             return;
 
         GuiManagerExtra.OnBackPressed = GuiManagerExtra.DoNothing;
@@ -1816,8 +1805,7 @@ public class MainMenu : MonoBehaviour
         if(CBBinding.isImpressionVisible())
             return;
 
-        POINTER_INFO.INPUT_EVENT evt = ptr.evt;
-        if (evt != POINTER_INFO.INPUT_EVENT.TAP)
+        if (ptr.evt != POINTER_INFO.INPUT_EVENT.TAP)
             return;
 
         SoundPlayer.Play(SoundPlayer.eGUISound.slide);
@@ -1833,12 +1821,12 @@ public class MainMenu : MonoBehaviour
             // The fill panel is created once and then reused, reactivated on each open.
             if (gemRushFill == null)
             {
-                GameObject _tmp = Instantiate(pGemRushFill) as GameObject;
+                GameObject fillPanel = Instantiate(pGemRushFill) as GameObject;
 
-                _tmp.transform.parent = aGemRushFill;
-                _tmp.transform.localPosition = Vector3.zero;
+                fillPanel.transform.parent = aGemRushFill;
+                fillPanel.transform.localPosition = Vector3.zero;
 
-                gemRushFill = _tmp.GetComponent<GemRushFill>();
+                gemRushFill = fillPanel.GetComponent<GemRushFill>();
                 gemRushFill.OnClose = () =>
                 {
                     EnableControls(true);
@@ -1866,8 +1854,7 @@ public class MainMenu : MonoBehaviour
 
     void OnBtn_ErrorReportInput(ref POINTER_INFO ptr)
     {
-        POINTER_INFO.INPUT_EVENT evt = ptr.evt;
-        if(evt != POINTER_INFO.INPUT_EVENT.TAP)
+        if(ptr.evt != POINTER_INFO.INPUT_EVENT.TAP)
             return;
 
         UpdateManager.SendErrorReport();
