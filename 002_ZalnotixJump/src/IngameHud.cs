@@ -826,26 +826,26 @@ public class IngameHud : MonoBehaviour, IUpdateable
 	{
 		// Anchors sit at the edges and centre of the ortho view; without the GUI camera all nine
 		// collapse to the origin.
-		float wRatio = 0f, hRatio = 0f;
+		float halfWidth = 0f, halfHeight = 0f;
 		if (GuiManagerExtra.ortoCam != null)
 		{
-			hRatio = GuiManagerExtra.ortoCam.orthographicSize;
+			halfHeight = GuiManagerExtra.ortoCam.orthographicSize;
 			// Half width is half height times aspect, e.g. size 480 on 1920 by 1080 gives about
 			// 853.
-			wRatio = GuiManagerExtra.ortoCam.orthographicSize * ((float)Screen.width / Screen.height);
+			halfWidth = GuiManagerExtra.ortoCam.orthographicSize * ((float)Screen.width / Screen.height);
 		}
 
-		this.aBL.gameObject.transform.localPosition = new Vector3(-wRatio, -hRatio, this.aBL.transform.localPosition.z);
-		this.aBM.gameObject.transform.localPosition = new Vector3( 0f,	   -hRatio, this.aBM.transform.localPosition.z);
-		this.aBR.gameObject.transform.localPosition = new Vector3( wRatio, -hRatio, this.aBR.transform.localPosition.z);
+		this.aBL.gameObject.transform.localPosition = new Vector3(-halfWidth, -halfHeight, this.aBL.transform.localPosition.z);
+		this.aBM.gameObject.transform.localPosition = new Vector3( 0f,	   -halfHeight, this.aBM.transform.localPosition.z);
+		this.aBR.gameObject.transform.localPosition = new Vector3( halfWidth, -halfHeight, this.aBR.transform.localPosition.z);
 
-		this.aML.gameObject.transform.localPosition = new Vector3(-wRatio, 0f, this.aML.transform.localPosition.z);
+		this.aML.gameObject.transform.localPosition = new Vector3(-halfWidth, 0f, this.aML.transform.localPosition.z);
 		this.aM.gameObject.transform.localPosition = new Vector3( 0f,	   0f, this.aM.transform.localPosition.z);
-		this.aMR.gameObject.transform.localPosition = new Vector3( wRatio, 0f, this.aMR.transform.localPosition.z);
+		this.aMR.gameObject.transform.localPosition = new Vector3( halfWidth, 0f, this.aMR.transform.localPosition.z);
 
-		this.aTL.gameObject.transform.localPosition = new Vector3(-wRatio, hRatio, this.aTL.transform.localPosition.z);
-		this.aTM.gameObject.transform.localPosition = new Vector3( 0f,	   hRatio, this.aTM.transform.localPosition.z);
-		this.aTR.gameObject.transform.localPosition = new Vector3( wRatio, hRatio, this.aTR.transform.localPosition.z);
+		this.aTL.gameObject.transform.localPosition = new Vector3(-halfWidth, halfHeight, this.aTL.transform.localPosition.z);
+		this.aTM.gameObject.transform.localPosition = new Vector3( 0f,	   halfHeight, this.aTM.transform.localPosition.z);
+		this.aTR.gameObject.transform.localPosition = new Vector3( halfWidth, halfHeight, this.aTR.transform.localPosition.z);
 	}
 
 	public static Tuple<float,float> GetIndicatorMinMax(float mul, bool useVelocity)
