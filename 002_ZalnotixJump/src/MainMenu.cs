@@ -387,14 +387,14 @@ public class MainMenu : MonoBehaviour
         // clears itself on close.
         if (Gamelogic.StartCount == 1)
         {
-            GameObject tmpGui = Instantiate(Resources.Load("HowToPlay")) as GameObject;
-            tmpGui.transform.localPosition = new Vector3(0, Gamelogic.Instance.orthographicSize, -990);
-            tmpGui.GetComponent<HowToPlay>().OnBack = () =>
+            GameObject howToPlay = Instantiate(Resources.Load("HowToPlay")) as GameObject;
+            howToPlay.transform.localPosition = new Vector3(0, Gamelogic.Instance.orthographicSize, -990);
+            howToPlay.GetComponent<HowToPlay>().OnBack = () =>
             {
                 GuiManagerExtra.OnBackPressed = null;
-                tmpGui = null;
+                howToPlay = null;
             };
-            GuiManagerExtra.OnBackPressed = tmpGui.GetComponent<HowToPlay>().Back;
+            GuiManagerExtra.OnBackPressed = howToPlay.GetComponent<HowToPlay>().Back;
         }
 
         // The welcome gift waits until it is taken (WelcomePopup sets DidGotGems).
@@ -1198,22 +1198,22 @@ public class MainMenu : MonoBehaviour
 
         SetLeftBadge(buyablePowerupsCount + boyableFroggyUpgrades + buyableClothingSetsCount);
 
-        int _nwm,
-            _twt;
+        int weeklyMissionBadge,
+            weeklyTournamentBadge;
 
-        _nwm = WeeklyMissionClient.Instance.Evaluated == false ? 1 : 0;
-        _twt = WeeklyTournament.Instance.Evaluated == false ? 1 : 0;
-        int _col = Froggy.CurrentTheme.IsCollectionCompleted() ? 1 : 0;
+        weeklyMissionBadge = WeeklyMissionClient.Instance.Evaluated == false ? 1 : 0;
+        weeklyTournamentBadge = WeeklyTournament.Instance.Evaluated == false ? 1 : 0;
+        int collectionsBadge = Froggy.CurrentTheme.IsCollectionCompleted() ? 1 : 0;
 
         #endregion
 
         #region Data Setting
 
-        SetWMBadge(_nwm);
-        SetWTBadge(_twt);
-        SetCollectionsBadge(_col);
+        SetWMBadge(weeklyMissionBadge);
+        SetWTBadge(weeklyTournamentBadge);
+        SetCollectionsBadge(collectionsBadge);
 
-        SetRightBadge(MissionSystem.GetCompletedAchievementCount() + _nwm + _twt + _col);
+        SetRightBadge(MissionSystem.GetCompletedAchievementCount() + weeklyMissionBadge + weeklyTournamentBadge + collectionsBadge);
 
         #endregion
     }
