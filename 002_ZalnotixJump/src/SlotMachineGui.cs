@@ -152,24 +152,24 @@ public class SlotMachineGui : MonoBehaviour
 		{
 			GuiManagerExtra.OnBackPressed = new Action(this.AnimOut);
 		}
-		List<MysteryBoxReward> list = MysteryBox.GenerateSuperRewardList();
-		if (list != null && list.Count != 0)
+		List<MysteryBoxReward> rewards = MysteryBox.GenerateSuperRewardList();
+		if (rewards != null && rewards.Count != 0)
 		{
-			LiItemListElement component = null;
+			LiItemListElement row = null;
 			// Rewards are split across two columns, the left holding the first half, e.g. 7
 			// rewards give 4 rows, left 0-3, right 4-6.
-			int num = Mathf.CeilToInt((float)list.Count / 2f);
-			for (int i = 0; i < num; i++)
+			int rowCount = Mathf.CeilToInt(rewards.Count / 2f);
+			for (int i = 0; i < rowCount; i++)
 			{
-				GameObject obj = UnityEngine.Object.Instantiate(this.pLiListItemElement) as GameObject;
-				this.sL_ItemList.AddItem(obj);
-				component = obj.GetComponent<LiItemListElement>();
-				if (i < list.Count)
+				GameObject go = UnityEngine.Object.Instantiate(this.pLiListItemElement) as GameObject;
+				this.sL_ItemList.AddItem(go);
+				row = go.GetComponent<LiItemListElement>();
+				if (i < rewards.Count)
 				{
-					component.SetL(list[i].LinkedObjectId, (list[i].Data == null) ? ("x" + list[i].Amount) : list[i].Data.ToString().Localize());
-					if (i + num < list.Count)
+					row.SetL(rewards[i].LinkedObjectId, (rewards[i].Data == null) ? ("x" + rewards[i].Amount) : rewards[i].Data.ToString().Localize());
+					if (i + rowCount < rewards.Count)
 					{
-						component.SetR(list[i + num].LinkedObjectId, (list[i + num].Data == null) ? ("x" + list[i + num].Amount) : list[i + num].Data.ToString().Localize());
+						row.SetR(rewards[i + rowCount].LinkedObjectId, (rewards[i + rowCount].Data == null) ? ("x" + rewards[i + rowCount].Amount) : rewards[i + rowCount].Data.ToString().Localize());
 					}
 				}
 			}
@@ -302,8 +302,8 @@ public class SlotMachineGui : MonoBehaviour
 
 	private void AddSlot()
 	{
-		GameObject obj = UnityEngine.Object.Instantiate(this.pLiMSlot) as GameObject;
-		this.sL_Slot.AddItem(obj);
+		GameObject go = UnityEngine.Object.Instantiate(this.pLiMSlot) as GameObject;
+		this.sL_Slot.AddItem(go);
 	}
 
 	private void SetupList()
@@ -338,40 +338,40 @@ public class SlotMachineGui : MonoBehaviour
 		// already in the list.
 		this.lRewards.Shuffle<MysteryBoxReward>();
 		int count = this.sL_Slot.Count;
-		foreach (MysteryBoxReward current in this.lRewards)
+		foreach (MysteryBoxReward reward in this.lRewards)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(this.pLiMSlot) as GameObject;
-			LiSMachineSlot component = gameObject.GetComponent<LiSMachineSlot>();
-			component.Set(current, count);
-			this.sL_Slot.AddItem(gameObject);
+			GameObject go = UnityEngine.Object.Instantiate(this.pLiMSlot) as GameObject;
+			LiSMachineSlot slot = go.GetComponent<LiSMachineSlot>();
+			slot.Set(reward, count);
+			this.sL_Slot.AddItem(go);
 			count++;
 		}
 	}
 
 	private void PlayWonAnims()
 	{
-		int num = UnityEngine.Random.Range(2, 5);
-		for (int i = 0; i < num; i++)
+		int clipCount = UnityEngine.Random.Range(2, 5);
+		for (int i = 0; i < clipCount; i++)
 		{
-			string text = (UnityEngine.Random.Range(0, 2) != 0) ? this.lightAnimRoll : this.lightAnimBlink;
-			float num2 = 1f;
-			float num3 = 0f;
-			if (text == this.lightAnimRoll)
+			string clip = (UnityEngine.Random.Range(0, 2) != 0) ? this.lightAnimRoll : this.lightAnimBlink;
+			float speed = 1f;
+			float startTime = 0f;
+			if (clip == this.lightAnimRoll)
 			{
-				num2 = UnityEngine.Random.Range(1.2f, 2f);
+				speed = UnityEngine.Random.Range(1.2f, 2f);
 				// A roll clip started from its last frame plays at negative speed, so it runs
 				// backwards.
-				num3 = ((UnityEngine.Random.Range(0, 2) != 0) ? (this.aLights.animation[this.lightAnimRoll].length - 0.001f) : 0f);
-				if (num3 > 0f)
+				startTime = ((UnityEngine.Random.Range(0, 2) != 0) ? (this.aLights.animation[this.lightAnimRoll].length - 0.001f) : 0f);
+				if (startTime > 0f)
 				{
-					num2 *= -1f;
+					speed *= -1f;
 				}
 			}
 			// CompleteOthers chains two to four light clips one after another instead of cutting
 			// the current one off.
-			AnimationState animationState = this.aLights.animation.PlayQueued(text, QueueMode.CompleteOthers);
-			animationState.speed = num2;
-			animationState.time = num3;
+			AnimationState animationState = this.aLights.animation.PlayQueued(clip, QueueMode.CompleteOthers);
+			animationState.speed = speed;
+			animationState.time = startTime;
 		}
 		this.aFancyLetters.animation.Play();
 	}
@@ -383,17 +383,17 @@ public class SlotMachineGui : MonoBehaviour
 	private IUIListObject GetWonItem(float wonItemsChance)
 	{
 		IUIListObject result = null;
-		IUIListObject iUIListObject = null;
-		LiSMachineSlot liSMachineSlot = null;
-		float num = MysteryBox.MAX_CHANCE;
+		IUIListObject listItem = null;
+		LiSMachineSlot slot = null;
+		float lowestChance = MysteryBox.MAX_CHANCE;
 		for (int i = 0; i < this.sL_Slot.Count; i++)
 		{
-			iUIListObject = this.sL_Slot.GetItem(i);
-			liSMachineSlot = iUIListObject.gameObject.GetComponent<LiSMachineSlot>();
-			if (wonItemsChance < (float)liSMachineSlot.reward.Chance && (float)liSMachineSlot.reward.Chance <= num)
+			listItem = this.sL_Slot.GetItem(i);
+			slot = listItem.gameObject.GetComponent<LiSMachineSlot>();
+			if (wonItemsChance < slot.reward.Chance && slot.reward.Chance <= lowestChance)
 			{
-				result = iUIListObject;
-				num = (float)liSMachineSlot.reward.Chance;
+				result = listItem;
+				lowestChance = slot.reward.Chance;
 			}
 		}
 		return result;
@@ -408,9 +408,9 @@ public class SlotMachineGui : MonoBehaviour
 
 	private void HandleRoll()
 	{
-		float num = UnityEngine.Random.Range(0f, MysteryBox.MAX_CHANCE);
-		this.wonItem = this.GetWonItem(num);
-		Debug.Log("Generated chance: " + num);
+		float chance = UnityEngine.Random.Range(0f, MysteryBox.MAX_CHANCE);
+		this.wonItem = this.GetWonItem(chance);
+		Debug.Log("Generated chance: " + chance);
 		if (this.wonItem == null)
 		{
 			Debug.LogError("NULL A NYEREMENY?! RABLAS");
@@ -426,12 +426,12 @@ public class SlotMachineGui : MonoBehaviour
 					(this.rollsLeft - 1).ToString()
 				});
 			}
-			LiSMachineSlot component = this.wonItem.gameObject.GetComponent<LiSMachineSlot>();
-			if (component.reward.Type == MysteryBoxRewardType.Jackpot)
+			LiSMachineSlot slot = this.wonItem.gameObject.GetComponent<LiSMachineSlot>();
+			if (slot.reward.Type == MysteryBoxRewardType.Jackpot)
 			{
-				int num2 = SecurePlayerPrefs.GetInt("JACKPOT", 0) + 1;
-				SecurePlayerPrefs.SetInt("JACKPOT", num2);
-				PlayGameServices.submitScore(PublisherInfo.JACKPOT_ID, (long)num2);
+				int jackpotCount = SecurePlayerPrefs.GetInt("JACKPOT", 0) + 1;
+				SecurePlayerPrefs.SetInt("JACKPOT", jackpotCount);
+				PlayGameServices.submitScore(PublisherInfo.JACKPOT_ID, jackpotCount);
 				FroggyAnalitics.CustomEvent(FroggyAnalitics.CustomEvents.ce_jackpot_isle);
 				GA_Froggy.TrackEvent(GA_Froggy.Category.Slotmachine, GA_Froggy.Action.Jackpot, "Won", 1L);
 			}
@@ -440,15 +440,15 @@ public class SlotMachineGui : MonoBehaviour
 				FroggyAnalitics.CustomEvent(FroggyAnalitics.CustomEvents.ce_slotmachine);
 			}
 			GA_Froggy.TrackEvent(GA_Froggy.Category.Slotmachine, GA_Froggy.Action.Spin, (!this.isBigWin) ? "Free" : (SlotMachineGui.ROLLPRICE + " Gems"), 1L);
-			if (component.reward.Type == MysteryBoxRewardType.Gem || component.reward.Type == MysteryBoxRewardType.Jackpot)
+			if (slot.reward.Type == MysteryBoxRewardType.Gem || slot.reward.Type == MysteryBoxRewardType.Jackpot)
 			{
-				GA_Froggy.TrackEvent(GA_Froggy.Category.Slotmachine, GA_Froggy.Action.Gems, "Won", (long)component.reward.Amount.Value);
+				GA_Froggy.TrackEvent(GA_Froggy.Category.Slotmachine, GA_Froggy.Action.Gems, "Won", slot.reward.Amount.Value);
 			}
 			this.btn_LeverKnob.SetControlState(UIButton.CONTROL_STATE.DISABLED);
 			if (this.isBigWin)
 			{
 				// Gems are taken when the spin starts, before the prize is paid.
-				Froggy.Gems = (ProtectedInt)((int)Froggy.Gems - SlotMachineGui.ROLLPRICE);
+				Froggy.Gems = Froggy.Gems - SlotMachineGui.ROLLPRICE;
 			}
 			MissionSystem.IncrementProgress(MissionTypes.SuperMysteryBox, 1);
 			SecurePlayerPrefs.SetInt("SMRolls", SecurePlayerPrefs.GetInt("SMRolls", 0) + 1);
@@ -466,7 +466,7 @@ public class SlotMachineGui : MonoBehaviour
 	{
 		float pos = 0f;
 		// One step is the scroll share of a single item, and each tick moves a quarter step.
-		float step = 1f / (float)this.sL_Slot.Count;
+		float step = 1f / this.sL_Slot.Count;
 		bool playingSpinSound = false;
 		while (true)
 		{
@@ -476,13 +476,13 @@ public class SlotMachineGui : MonoBehaviour
 				SoundPlayer.Play("slot_spin", true);
 			}
 			pos = this.sL_Slot.ScrollPosition;
-			IUIListObject tmpLItem = this.sL_Slot.GetItem(0);
+			IUIListObject firstItem = this.sL_Slot.GetItem(0);
 			// An item scrolled out of view is moved to the end and the position pulled back one
 			// step, so the reel loops without end.
-			if (!tmpLItem.gameObject.activeSelf)
+			if (!firstItem.gameObject.activeSelf)
 			{
 				this.sL_Slot.RemoveItem(0, false);
-				this.sL_Slot.AddItem(tmpLItem.gameObject);
+				this.sL_Slot.AddItem(firstItem.gameObject);
 				pos -= step;
 			}
 			this.sL_Slot.ScrollPosition = pos + step * 0.25f;
@@ -501,18 +501,18 @@ public class SlotMachineGui : MonoBehaviour
 		else
 		{
 			float pos = 0f;
-			float step = 1f / (float)this.sL_Slot.Count;
+			float step = 1f / this.sL_Slot.Count;
 			float speedMultiplier = 0.02f;
 			this.btn_LeverKnob.SetControlState(UIButton.CONTROL_STATE.NORMAL);
 			this.sL_Slot.ScrollPosition = step / 2f;
 			while (true)
 			{
 				pos = this.sL_Slot.ScrollPosition;
-				IUIListObject tmpLItem = this.sL_Slot.GetItem(0);
-				if (!tmpLItem.gameObject.activeSelf)
+				IUIListObject firstItem = this.sL_Slot.GetItem(0);
+				if (!firstItem.gameObject.activeSelf)
 				{
 					this.sL_Slot.RemoveItem(0, false);
-					this.sL_Slot.AddItem(tmpLItem.gameObject);
+					this.sL_Slot.AddItem(firstItem.gameObject);
 					pos -= step;
 				}
 				this.sL_Slot.ScrollPosition = pos + step * speedMultiplier;
@@ -535,11 +535,11 @@ public class SlotMachineGui : MonoBehaviour
 		if (this.wonItem != null)
 		{
 			this.btn_Back.SetControlState(UIButton.CONTROL_STATE.NORMAL);
-			LiSMachineSlot component = this.wonItem.gameObject.GetComponent<LiSMachineSlot>();
+			LiSMachineSlot slot = this.wonItem.gameObject.GetComponent<LiSMachineSlot>();
 			// Pays the prize before its sound and effects play.
-			component.reward.Rewarder();
-			component.WonIt();
-			switch (component.reward.Type)
+			slot.reward.Rewarder();
+			slot.WonIt();
+			switch (slot.reward.Type)
 			{
 			case MysteryBoxRewardType.Coin:
 				SoundPlayer.Play(SoundPlayer.eGUISound.winCoins);
