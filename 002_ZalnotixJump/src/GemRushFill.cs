@@ -56,45 +56,45 @@ public class GemRushFill : MonoBehaviour
 	{
 		lbl_Title.Text = "GEMRUSHBAR".Localize();
 		lbl_Title.SetCharacterSize(Localizer.Current == Localizer.Locals.German ? 30 : 40);
-		// Despite the names, "hours" holds whole minutes and "minutes" leftover seconds; 150 gives
-		// "2 MINUTE 30 SECOND". A zero part is left out, so 0 gives an empty string.
-		int hours = Mathf.FloorToInt(ItemSpawnManager.GemInterval / 60f);
-		int minutes = (int)(ItemSpawnManager.GemInterval % 60);
+		// Whole minutes and leftover seconds; 150 gives "2 MINUTE 30 SECOND". A zero part is left
+		// out, so 0 gives an empty string.
+		int minutes = Mathf.FloorToInt(ItemSpawnManager.GemInterval / 60f);
+		int seconds = (int)(ItemSpawnManager.GemInterval % 60);
 		
-		string totalTime = (hours > 0 ? hours + "MINUTE".Localize() + " " : "")
-							+ (minutes > 0 ? minutes + "SECOND".Localize() : "");
+		string totalTime = (minutes > 0 ? minutes + "MINUTE".Localize() + " " : "")
+							+ (seconds > 0 ? seconds + "SECOND".Localize() : "");
 		
 		lbl_Desc.Text = "GEMRUSHTIME".LocalizeFormatted((Color.yellow) + totalTime + Color.white);
 		lbl_Desc.SetMaxLineCount(2, 30, 28);
 		
 		
-		hours = Mathf.FloorToInt(ItemSpawnManager.GemSpawnMaxTime / 60f);
-		minutes = (int)(ItemSpawnManager.GemSpawnMaxTime % 60);
+		minutes = Mathf.FloorToInt(ItemSpawnManager.GemSpawnMaxTime / 60f);
+		seconds = (int)(ItemSpawnManager.GemSpawnMaxTime % 60);
 		
-		lbl_MaxGemTime.Text = (hours > 0 ? hours + "MINUTE".Localize() + " " : "")
-							+ (minutes > 0 ? minutes + "SECOND".Localize() : "");
+		lbl_MaxGemTime.Text = (minutes > 0 ? minutes + "MINUTE".Localize() + " " : "")
+							+ (seconds > 0 ? seconds + "SECOND".Localize() : "");
 		
 		
-		hours = Mathf.FloorToInt(ItemSpawnManager.GemSpawnMinTime / 60f);
-		minutes = (int)(ItemSpawnManager.GemSpawnMinTime % 60);
+		minutes = Mathf.FloorToInt(ItemSpawnManager.GemSpawnMinTime / 60f);
+		seconds = (int)(ItemSpawnManager.GemSpawnMinTime % 60);
 		
-		lbl_MinGemTime.Text = (hours > 0 ? hours + "MINUTE".Localize() + " " : "")
-			+ (minutes > 0 ? minutes + "SECOND".Localize() : "");
+		lbl_MinGemTime.Text = (minutes > 0 ? minutes + "MINUTE".Localize() + " " : "")
+			+ (seconds > 0 ? seconds + "SECOND".Localize() : "");
 		
 		
 		lbl_SmallDist.Text = '\u0087' + "0";
 		lbl_BigDist.Text = '\u0087' + ItemSpawnManager.GemRushBarMaxValue.ToString();
 		
-		btn_InstantFill.Text = "INSTANTFILL".Localize() + " " + '\u0084' + 20000;
+		btn_InstantFill.Text = "INSTANTFILL".Localize() + " " + '\u0084' + ItemSpawnManager.GemRushBarFillPrice;
 		
 		// GemRushBarValue is used as a 0..1 fraction placing the yellow marker between the lower
 		// and upper lines.
-		float final = Mathf.Lerp(pS_LineLower.transform.localPosition.y,
+		float markerY = Mathf.Lerp(pS_LineLower.transform.localPosition.y,
 								 pS_LineUpper.transform.localPosition.y,
 								 ItemSpawnManager.GemRushBarValue);
 		
 		pS_YellowBgr.transform.localPosition = new Vector3(pS_YellowBgr.transform.localPosition.x,
-														   final,
+														   markerY,
 														   pS_YellowBgr.transform.localPosition.z);
 		
 		// Instant fill is offered only outside the tutorial and while the bar is below 90%.
@@ -106,13 +106,13 @@ public class GemRushFill : MonoBehaviour
 	{
 		btn_InstantFill.gameObject.SetActive(false);
 		
-		float time = 0.5f;
+		float duration = 0.5f;
 		
 		float actTime = 0;
 		
-		float firstColor = pB_GemRush.Value;
+		float startValue = pB_GemRush.Value;
 		
-		pB_ShadowGemRush.Value = firstColor;
+		pB_ShadowGemRush.Value = startValue;
 		
 		Vector3 actRoundStartPos = particle_GemShineAlso.transform.localPosition;
 		
@@ -128,15 +128,15 @@ public class GemRushFill : MonoBehaviour
 		SoundPlayer.Play("gembar_fill_03");
 		// The wait shrinks as the bar gets fuller: a bar at 0.3 waits 0.7 s before the shadow bar
 		// starts rising.
-		yield return new WaitForSeconds(1-firstColor);
+		yield return new WaitForSeconds(1-startValue);
 		
-		while (actTime < time)
+		while (actTime < duration)
 		{
 			actTime += Time.deltaTime;
 			
 			// The shadow bar rises to 0.94 over 0.5 s; the +0.06 used below maps that end point to
 			// a full 1.0 for the time and marker.
-			pB_ShadowGemRush.Value = Mathf.Lerp(firstColor, 0.94f, actTime/time);
+			pB_ShadowGemRush.Value = Mathf.Lerp(startValue, 0.94f, actTime/duration);
 			
 			particle_GemShineAlso.transform.localPosition = new Vector3(((SpriteRoot)pB_ShadowGemRush).width * pB_ShadowGemRush.Value,
 																		actRoundStartPos.y,
@@ -151,11 +151,11 @@ public class GemRushFill : MonoBehaviour
 			// fills.
 			var time_ = Mathf.Lerp(ItemSpawnManager.GemSpawnMaxTime, ItemSpawnManager.GemSpawnMinTime, pB_ShadowGemRush.Value + 0.06f);
 			
-			int hours = Mathf.FloorToInt(time_ / 60f);
-			int minutes = (int)(time_ % 60);
+			int minutes = Mathf.FloorToInt(time_ / 60f);
+			int seconds = (int)(time_ % 60);
 			
-			string totalTime = (hours > 0 ? hours + "MINUTE".Localize() + " " : "")
-								+ (minutes > 0 ? minutes + "SECOND".Localize() : "");
+			string totalTime = (minutes > 0 ? minutes + "MINUTE".Localize() + " " : "")
+								+ (seconds > 0 ? seconds + "SECOND".Localize() : "");
 			
 			lbl_Desc.Text = "GEMRUSHTIME".LocalizeFormatted((Color.yellow) + totalTime + Color.white);
 			
@@ -181,15 +181,15 @@ public class GemRushFill : MonoBehaviour
 
 		yield return new WaitForSeconds(1f);
 		
-		time = 0.5f;
+		duration = 0.5f;
 		actTime = 0;
 		
-		while (actTime < time)
+		while (actTime < duration)
 		{
 			actTime += Time.deltaTime;
 			
 			// The real bar follows the shadow bar to the same 0.94 after a one-second pause.
-			pB_GemRush.Value = Mathf.Lerp(firstColor, 0.94f, actTime/time);
+			pB_GemRush.Value = Mathf.Lerp(startValue, 0.94f, actTime/duration);
 
 			yield return 0;
 		}
@@ -214,27 +214,27 @@ public class GemRushFill : MonoBehaviour
 		
 		FroggyAnalitics.CustomEvent(FroggyAnalitics.CustomEvents.ClassicPurchase
 		                            , FroggyAnalitics.ParamType.PurchaseStatus
-		                            , ((long)20000).ToString());
+		                            , ItemSpawnManager.GemRushBarFillPrice.ToString());
 	}
 	
 	void GetRushElements()
 	{
 		if (MenuManager.Instance.MenuMask == Screens.MainMenu)
 		{
-			var selectMenu = MenuManager.GetMenu<MainMenu>(Screens.MainMenu);
+			var mainMenu = MenuManager.GetMenu<MainMenu>(Screens.MainMenu);
 			
-			particle_GemShine = selectMenu.particle_GemShine;
-			particle_GemShineAlso = selectMenu.particle_GemShineAlso;
-			particle_GRBFull = selectMenu.particle_GRBFull;
-			pB_GemRush = selectMenu.pB_GemRush;
+			particle_GemShine = mainMenu.particle_GemShine;
+			particle_GemShineAlso = mainMenu.particle_GemShineAlso;
+			particle_GRBFull = mainMenu.particle_GRBFull;
+			pB_GemRush = mainMenu.pB_GemRush;
 			
-			particle_GemFall = selectMenu.particle_GemFall;
+			particle_GemFall = mainMenu.particle_GemFall;
 			particle_GemFall.gameObject.SetActive(true);
 			
-			particle_GemShineFelso = selectMenu.particle_GemShineFelso;
+			particle_GemShineFelso = mainMenu.particle_GemShineFelso;
 			particle_GemShineFelso.gameObject.SetActive(true);
 			
-			pB_ShadowGemRush = selectMenu.pB_ShadowGemRush;
+			pB_ShadowGemRush = mainMenu.pB_ShadowGemRush;
 			pB_ShadowGemRush.gameObject.SetActive(true);
 		}
 		else
