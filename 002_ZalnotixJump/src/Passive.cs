@@ -85,18 +85,18 @@ public class Passive : Item, IFeatureProvider
         // Type defaults to the value 1 when PT is absent.
         Type = (PassiveTypes)node.GetAttribute("PT", 1);
         IsVisible = node.GetAttribute("V", true);
-        XmlNode node2 = node["F"];
-        if (node2 != null)
+        XmlNode featuresNode = node["F"];
+        if (featuresNode != null)
         {
             // Features stays null when there is no "F" element; FindFeature then returns null.
-            this.features = new Feature[node2.ChildNodes.Count];
+            this.features = new Feature[featuresNode.ChildNodes.Count];
             // The byte index wraps after 255, so more than 255 features would loop forever.
-            for (byte i = 0; i < node2.ChildNodes.Count; i++)
+            for (byte i = 0; i < featuresNode.ChildNodes.Count; i++)
             {
-                XmlNode node3 = node2.ChildNodes[(int)i];
+                XmlNode featureNode = featuresNode.ChildNodes[i];
                 // The placeholder value is overwritten by LoadFromXml on the next line.
-                this.Features[(int)i] = new Feature(Items.Features.Max, 0f);
-                this.Features[(int)i].LoadFromXml(node3);
+                this.Features[i] = new Feature(Items.Features.Max, 0f);
+                this.Features[i].LoadFromXml(featureNode);
             }
         }
     }

@@ -84,10 +84,10 @@ public class SumFeature
 
     private void SetDefault()
     {
-        ProtectedFloat p;
+        ProtectedFloat defaultValue;
         // Falls back to 0 for feature types that have no default.
-        if(!global::Items.FeatureDefaults.TryGetValue(Type, out p))
-            p = 0f;
-        this.Sum = p;
+        if(!global::Items.FeatureDefaults.TryGetValue(Type, out defaultValue))
+            defaultValue = 0f;
+        this.Sum = defaultValue;
     }
 }
