@@ -21,7 +21,7 @@ public static class MysteryBox
         list.Add(new MysteryBoxReward(70, MysteryBoxRewardType.Gem, ThemeIds.None, 3, () => Froggy.Gems += 3, linkedObjectId: 4506));
         // Set to 70 before tickets are added; it becomes 100 only when the ticket rewards below
         // are included.
-        MAX_CHANCE = (float)list[list.Count-1].Chance;
+        MAX_CHANCE = list[list.Count-1].Chance;
 
         // Challenge-ticket rewards are offered only when the stored MapStep is exactly 1.
         if (SecurePlayerPrefs.GetInt("MapStep",0) == 1)
@@ -65,7 +65,7 @@ public static class MysteryBox
         list.Add(new MysteryBoxReward(147, MysteryBoxRewardType.ChallangeTicket, ThemeIds.None, 3, () => Froggy.ChallangeTickets += 3, linkedObjectId: 4515));
         // Read before sorting, so MAX_CHANCE is 147 only because the last bound added is also the
         // largest.
-        MAX_CHANCE = (float)list[list.Count-1].Chance;
+        MAX_CHANCE = list[list.Count-1].Chance;
         list.Sort((MysteryBoxReward a, MysteryBoxReward b) => a.Chance.Value.CompareTo(b.Chance.Value));
         return list;
     }
@@ -84,8 +84,8 @@ public static class MysteryBox
         else
         {
             // Throws if the mission id is not registered in MissionSystem.
-            var missionProgress = MissionSystem.MissionsById[missionId];
-            if (missionProgress.IsCompleted)
+            var mission = MissionSystem.MissionsById[missionId];
+            if (mission.IsCompleted)
             {
                 FroggyItems.AddConsumable(id, count);
                 return true;
@@ -108,8 +108,8 @@ public static class MysteryBox
         }
         else
         {
-            var missionProgress = MissionSystem.MissionsById[missionId];
-            if (missionProgress.IsCompleted)
+            var mission = MissionSystem.MissionsById[missionId];
+            if (mission.IsCompleted)
             {
                 return true;
             }
