@@ -165,11 +165,11 @@ public class InAppProduct
     public float GetUnitPrice()
     {
         var unitPrice = 0.0f;
-        var f = 0.0f;
+        var price = 0.0f;
 
-        if (float.TryParse(PriceString, out f))
+        if (float.TryParse(PriceString, out price))
         {
-            unitPrice = f / Value;
+            unitPrice = price / Value;
         }
 
         return unitPrice;

@@ -61,10 +61,10 @@ public class LiUpFrogBase : MonoBehaviour
         SetLvl(lvl);
         SetName(item.LocalizedName.ToUpper());
         // Coins take precedence; the gem price is shown only when the coin price is zero or less.
-        if ((int)item.PriceCoins > 0)
-            SetPrice((int)item.PriceCoins, false);
+        if (item.PriceCoins > 0)
+            SetPrice(item.PriceCoins, false);
         else
-            SetPrice((int)item.PriceGems, true);
+            SetPrice(item.PriceGems, true);
 
         if (item.LinkedObjectId > 0)
         {
@@ -131,9 +131,8 @@ public class LiUpFrogBase : MonoBehaviour
 
     private void OnBtn_BgrInput (ref POINTER_INFO ptr)
     {
-        POINTER_INFO.INPUT_EVENT evt = ptr.evt;
         // Only taps fire the callback; other pointer events are ignored.
-        if (evt != POINTER_INFO.INPUT_EVENT.TAP) {
+        if (ptr.evt != POINTER_INFO.INPUT_EVENT.TAP) {
             return;
         }
 
