@@ -109,7 +109,7 @@ public class CollectionsGui : MainMenuPanelCommon
         int x = 0;
         int y = 0;
 
-        GameObject crd;
+        GameObject go;
         PuzzleElement element;
         int id = 0;
 
@@ -121,9 +121,9 @@ public class CollectionsGui : MainMenuPanelCommon
         
         foreach (FJObjectImpl item in lElements)
         {
-            crd = Instantiate(pPuzzleElement) as GameObject;
-            crd.transform.parent = aTopLeft.transform;
-            element = crd.GetComponent<PuzzleElement>();
+            go = Instantiate(pPuzzleElement) as GameObject;
+            go.transform.parent = aTopLeft.transform;
+            element = go.GetComponent<PuzzleElement>();
             element.transform.localPosition = new Vector3(width * x, height * y * -1, -0.1f);
             element.SetSize(width+1, height+1);
             element.Id = id;
@@ -148,9 +148,9 @@ public class CollectionsGui : MainMenuPanelCommon
             }
         }
 
-        crd = Instantiate(pPuzzleElement) as GameObject;
-        crd.transform.parent = aTopLeft.transform;
-        emptyPElement = crd.GetComponent<PuzzleElement>();
+        go = Instantiate(pPuzzleElement) as GameObject;
+        go.transform.parent = aTopLeft.transform;
+        emptyPElement = go.GetComponent<PuzzleElement>();
         emptyPElement.transform.localPosition = new Vector3(width * x, height * y * -1, -0.1f);
         emptyPElement.SetSize(width, height);
         emptyPElement.Id = id;
@@ -231,7 +231,7 @@ public class CollectionsGui : MainMenuPanelCommon
         int x = 0;
         int y = 0;
 
-        GameObject crd;
+        GameObject go;
         PuzzleElement element;
         int id = 0;
 
@@ -239,9 +239,9 @@ public class CollectionsGui : MainMenuPanelCommon
         
         foreach (FJObjectImpl item in lElements)
         {
-            crd = Instantiate(pPuzzleElement) as GameObject;
-            crd.transform.parent = aTopLeft.transform;
-            element = crd.GetComponent<PuzzleElement>();
+            go = Instantiate(pPuzzleElement) as GameObject;
+            go.transform.parent = aTopLeft.transform;
+            element = go.GetComponent<PuzzleElement>();
             element.transform.localPosition = new Vector3(width * x, height * y * -1, 0.0f);
             element.SetSize(width + 1, height + 1);
             element.SetShader(uberGrayscale);

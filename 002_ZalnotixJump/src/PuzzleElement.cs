@@ -118,10 +118,10 @@ public class PuzzleElement : MonoBehaviour
 	{
 		if (item != null && item.LinkedObjectId > 0)
 		{
-			FJObject fJObject = ObjectStore.Objects[item.LinkedObjectId];
-			if (fJObject.Thumbnail != null)
+			FJObject linkedObject = ObjectStore.Objects[item.LinkedObjectId];
+			if (linkedObject.Thumbnail != null)
 			{
-				ObjectStore.Atlases[fJObject.Thumbnail.AtlasId].OnLoaded -= OnLoaded;
+				ObjectStore.Atlases[linkedObject.Thumbnail.AtlasId].OnLoaded -= OnLoaded;
 			}
 		}
 	}
@@ -179,16 +179,16 @@ public class PuzzleElement : MonoBehaviour
 		item = item_;
 		if (item.LinkedObjectId > 0)
 		{
-			FJObject fJObject = ObjectStore.Objects[item.LinkedObjectId];
-			if (fJObject.Thumbnail != null && null != ObjectStore.Atlases[fJObject.Thumbnail.AtlasId].Material)
+			FJObject linkedObject = ObjectStore.Objects[item.LinkedObjectId];
+			if (linkedObject.Thumbnail != null && null != ObjectStore.Atlases[linkedObject.Thumbnail.AtlasId].Material)
 			{
-				if (ObjectStore.Atlases[fJObject.Thumbnail.AtlasId].IsLoaded)
+				if (ObjectStore.Atlases[linkedObject.Thumbnail.AtlasId].IsLoaded)
 				{
-					OnLoaded(ObjectStore.Atlases[fJObject.Thumbnail.AtlasId]);
+					OnLoaded(ObjectStore.Atlases[linkedObject.Thumbnail.AtlasId]);
 				}
 				else
 				{
-					ObjectStore.Atlases[fJObject.Thumbnail.AtlasId].OnLoaded += OnLoaded;
+					ObjectStore.Atlases[linkedObject.Thumbnail.AtlasId].OnLoaded += OnLoaded;
 				}
 			}
 		}
@@ -203,9 +203,9 @@ public class PuzzleElement : MonoBehaviour
 	private void OnLoaded(FJAtlas atlas)
 	{
 		atlas.OnLoaded -= OnLoaded;
-		FJObject fJObject = ObjectStore.Objects[item.LinkedObjectId];
+		FJObject linkedObject = ObjectStore.Objects[item.LinkedObjectId];
 		btn_Pic.SetMaterial(atlas.Material);
-		btn_Pic.SetUVs(fJObject.Thumbnail.UV);
+		btn_Pic.SetUVs(linkedObject.Thumbnail.UV);
 		// The shader is set after SetMaterial so it applies to the atlas material.
 		if (null != shad)
 		{
