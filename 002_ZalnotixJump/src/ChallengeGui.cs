@@ -52,10 +52,10 @@ public class ChallengeGui : MonoBehaviour {
 	private void Setup()
 	{
 		// Uses targetScore, so SetTargetScore must be called before Start to take effect.
-		List<GameCenterFriend> list = Froggy.Friends.GCAdapter.GetChallengeablePlayers(targetScore);
+		List<GameCenterFriend> players = Froggy.Friends.GCAdapter.GetChallengeablePlayers(targetScore);
 		
 		// With no one to challenge, the button stays hidden and a message is shown instead.
-		if(list == null || list.Count == 0)
+		if(players == null || players.Count == 0)
 		{
 			btn_Challenge.gameObject.SetActive(false);
 			SetMsg("CHALLENGE_NOMOREFRIENDS".Localize());
@@ -65,7 +65,7 @@ public class ChallengeGui : MonoBehaviour {
 		GameObject item;
 		LiChallengePlayerItem liPlItem;
 		
-		foreach (GameCenterFriend gcf in list) 
+		foreach (GameCenterFriend gcf in players) 
 		{
 			item = Instantiate(pLiChallengePlayerItem) as GameObject;
 			item.transform.localPosition = Vector3.zero;
