@@ -18,7 +18,7 @@ public sealed class FacebookAdapter
 
 	public event Action<FacebookAdapter.eState> onStateChanged;
 	private eState state;
-	public FBLoggingTimer t;
+	public FBLoggingTimer loginTimer;
 
 	/// <summary>
 	/// Every assignment raises onStateChanged, even when the value does not change; Login relies on
@@ -87,11 +87,11 @@ public sealed class FacebookAdapter
 		// The timer is started only when a native login is launched; after 8 seconds still
 		// connecting, it logs out. An earlier attempt's timer is stopped, so it cannot log out
 		// this one.
-		if (t != null) { UpdateManager.Unregister(t); }
+		if (loginTimer != null) { UpdateManager.Unregister(loginTimer); }
 		if(! (validSession = FacebookAndroid.isSessionValid()))
 		{
 			FacebookAndroid.login();
-			t			= new FBLoggingTimer(this);
+			loginTimer	= new FBLoggingTimer(this);
 		}
 		
 		Debug.Log("Valid Session? " + validSession);
@@ -279,29 +279,29 @@ public sealed class FacebookAdapter
 /// </summary>
 public class FBLoggingTimer : IUpdateable
 {
-	float t=0;
-	FacebookAdapter fa = null;
+	float elapsed=0;
+	FacebookAdapter owner = null;
 	
 	public FBLoggingTimer(FacebookAdapter adapter)
 	{
-		fa = adapter;
+		owner = adapter;
 		UpdateManager.Register(this);
 	}
 
 	public bool RegisteredForUpdate { get;set; }
 	public void Update(float currentTime, float dTime)
 	{
-		t+=dTime;
+		elapsed+=dTime;
 		
-		if(t > 8)
+		if(elapsed > 8)
 		{
-			if(fa != null && fa.State == FacebookAdapter.eState.connecting)
+			if(owner != null && owner.State == FacebookAdapter.eState.connecting)
 			{
 				Debug.Log("Facebook login timed out.");
-				fa.Logout();
+				owner.Logout();
 			}
 			UpdateManager.Unregister(this);
-			fa.t = null; 
+			owner.loginTimer = null; 
 		}
 	}
 }
