@@ -9,7 +9,7 @@ public class LocalNotifications : MonoBehaviour {
 
 	private const int commonNotifCount = 11;
 
-	private static LocalNotifications ln;
+	private static LocalNotifications instance;
 	private string myNotifID;
 
 
@@ -17,21 +17,21 @@ public class LocalNotifications : MonoBehaviour {
 	public static void Init() {
 
 		// Init does nothing on repeat calls, so only one object is ever created.
-		if(ln == null) {
+		if(instance == null) {
 			
-			var lN = new GameObject("LocalNotfications");
-			ln = lN.AddComponent<LocalNotifications>();
-			DontDestroyOnLoad(lN);
+			var go = new GameObject("LocalNotfications");
+			instance = go.AddComponent<LocalNotifications>();
+			DontDestroyOnLoad(go);
 		}
 	}
 
 	public static LocalNotifications Instance {
 		get {
-			if(ln == null) {
+			if(instance == null) {
 				Init();
 				
 			}
-			return ln;
+			return instance;
 		}
 	}
 
