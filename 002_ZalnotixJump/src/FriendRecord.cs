@@ -56,11 +56,11 @@ public class FriendRecord : MonoBehaviour
 		}
 	}
 
-	void OnAvatarArrived(IFriend arg1, Texture2D arg2)
+	void OnAvatarArrived(IFriend friend, Texture2D avatar)
 	{
-		SetPic(arg2);
+		SetPic(avatar);
 		// Unsubscribes after the first arrival so a later avatar event cannot reach this row.
-		arg1.AvatarArrived -= OnAvatarArrived;
+		friend.AvatarArrived -= OnAvatarArrived;
 	}
 
 	public void OnLayoutChanged()

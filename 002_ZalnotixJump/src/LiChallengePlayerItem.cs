@@ -43,10 +43,10 @@ public class LiChallengePlayerItem : MonoBehaviour
         pS_Pic.SetUVs(new Rect(0, 0, 1, 1));
     }
 
-    private void OnAvatarArrived(IFriend arg1, Texture2D arg2)
+    private void OnAvatarArrived(IFriend friend, Texture2D avatar)
     {
-        arg1.AvatarArrived -= OnAvatarArrived;
-        SetPic(arg2);
+        friend.AvatarArrived -= OnAvatarArrived;
+        SetPic(avatar);
     }
 
     private void OnBtn_SelectInput(ref POINTER_INFO ptr)

@@ -50,13 +50,13 @@ public class LiWeeklyMissPlayerItem : MonoBehaviour
         lbl_Name.Text = friend.DisplayName.ToUpper();
     }
 
-    public void OnAvatarArrived(IFriend arg1, Texture2D arg2)
+    public void OnAvatarArrived(IFriend friend, Texture2D avatar)
     {
-        if (arg2 == null || (arg2.width == 76 && arg2.height == 76))
+        if (avatar == null || (avatar.width == 76 && avatar.height == 76))
             SetPic(defaultPic);
-        else SetPic(arg2);
+        else SetPic(avatar);
 
         // Unsubscribes after the first arrival so the row reacts only once.
-        arg1.AvatarArrived -= OnAvatarArrived;
+        friend.AvatarArrived -= OnAvatarArrived;
     }
 }

@@ -54,9 +54,9 @@ public class LiWeeklyTPlayerItem : MonoBehaviour
         lbl_Pos.Text = (pos + 1).ToString();
     }
 
-    public void OnAvatarArrived(IFriend arg1, Texture2D arg2)
+    public void OnAvatarArrived(IFriend friend, Texture2D avatar)
     {
-        SetPic(arg2);
-        arg1.AvatarArrived -= OnAvatarArrived;
+        SetPic(avatar);
+        friend.AvatarArrived -= OnAvatarArrived;
     }
 }
