@@ -152,14 +152,14 @@ public class WeeklyTournamentGui : MainMenuPanelCommon, IUpdateable{
 				}
 				
 				
-				void waitingForData(bool w)
+				void waitingForData(bool wait)
 				{
 								// The indicator is shown or hidden only on a real change, so
 								// repeated calls with the same value do not stack or double-hide
 								// it.
-								if(w != waiting)
+								if(wait != waiting)
 								{
-												waiting = w;
+												waiting = wait;
 												if (waiting)
 																PopupManager.Instance.ShowLoadingIndicator(new Vector3(-20, 0, -15), transform);
 												else
@@ -171,11 +171,11 @@ public class WeeklyTournamentGui : MainMenuPanelCommon, IUpdateable{
 								}
 				}
 				
-				void FBAdapter_onStateChanged (FacebookAdapter.eState obj)
+				void FBAdapter_onStateChanged (FacebookAdapter.eState state)
 				{
-								if(obj == FacebookAdapter.eState.connecting)
+								if(state == FacebookAdapter.eState.connecting)
 												lbl_BigMsg.Text = "CONNECTING".Localize();
-								else if(obj == FacebookAdapter.eState.disconnected)
+								else if(state == FacebookAdapter.eState.disconnected)
 												lbl_BigMsg.Text = "NEED_FB_LOGIN".Localize();
 				}
 				
@@ -267,32 +267,32 @@ public class WeeklyTournamentGui : MainMenuPanelCommon, IUpdateable{
 								timeLeft.SetEndTime(WeeklyTournament.Instance.TournamentEndTime);
 				}
 				
-				private void Instance_OnCurrentWeeklyTournamentResultsArrived (WeeklyTournamentFriendsStatus obj)
+				private void Instance_OnCurrentWeeklyTournamentResultsArrived (WeeklyTournamentFriendsStatus status)
 				{
 								waitingForData(false);
 								Debug.Log("WeeklyTournamentGui - current results arrived");
 								// On a null payload the loading indicator is still cleared before
 								// returning, so the panel never stays stuck loading.
-								if(obj == null || obj.list == null)
+								if(status == null || status.list == null)
 												return;
-								FillUpGui(obj);
+								FillUpGui(status);
 				}
 				
-				private void Instance_OnLastWeeklyTournamentResultsArrived (WeeklyTournamentFriendsStatus arg1, int[] arg2, eRewardType arg3)
+				private void Instance_OnLastWeeklyTournamentResultsArrived (WeeklyTournamentFriendsStatus status, int[] rewards, eRewardType rewardType)
 				{
 								Debug.Log("weeklyTournamentGui - onLastWeeklyTournamentEvaluated");
 								waitingForData(false);
-								if(arg1 == null || arg1.list == null)
+								if(status == null || status.list == null)
 												return;
 								
 								aResultsStuff.SetActive(true);
 					
-								// Only positions 0 to 2 earn a reward. arg2 is indexed by
+								// Only positions 0 to 2 earn a reward. rewards is indexed by
 								// position, so it must hold at least three entries. The reward
 								// type is cast to a char and appended as a glyph after the amount,
 								// for example " 50" plus that glyph.
-								if(0 <= arg1.pos && arg1.pos < 3){
-												currentReward = " " + arg2[arg1.pos] + (char)arg3;
+								if(0 <= status.pos && status.pos < 3){
+												currentReward = " " + rewards[status.pos] + (char)rewardType;
 												btn_ClaimReward.Text = "CLAIMREWARD".Localize() + currentReward;
 												btn_Ok.gameObject.SetActive(false);
 								}else{
@@ -300,7 +300,7 @@ public class WeeklyTournamentGui : MainMenuPanelCommon, IUpdateable{
 												btn_ClaimReward.gameObject.SetActive(false);
 												currentReward = string.Empty;
 								}
-								FillUpGui(arg1);
+								FillUpGui(status);
 								timeLeft.transform.localScale = Vector3.zero;
 				}
 				
@@ -318,15 +318,15 @@ public class WeeklyTournamentGui : MainMenuPanelCommon, IUpdateable{
 												ShowCurrentWeeklyTournamentResults();
 				}
 				
-				void FillUpGui(WeeklyTournamentFriendsStatus arg1){
-								if(arg1 == null || arg1.list == null)
+				void FillUpGui(WeeklyTournamentFriendsStatus status){
+								if(status == null || status.list == null)
 												return;
 								
 								IFriend friend = null;
-								GameObject ob;
+								GameObject itemObject;
 								LiWeeklyTPlayerItem item = null;
-								Debug.Log("FillUpGUI arg1.list.count: " + arg1.list.Length);
-								foreach(WeeklyTournamentFriendStatus stat in arg1.list){
+								Debug.Log("FillUpGUI arg1.list.count: " + status.list.Length);
+								foreach(WeeklyTournamentFriendStatus stat in status.list){
 												// A zero fbid or an empty gid is never matched as
 												// the local player, so unlinked accounts are not
 												// mistaken for each other.
@@ -341,10 +341,10 @@ public class WeeklyTournamentGui : MainMenuPanelCommon, IUpdateable{
 												if(stat.pos < 3)
 																HandleForFirst3(stat, friend);
 												else{
-																ob = Instantiate(pLiPlayerItem) as GameObject;
-																item = ob.GetComponent<LiWeeklyTPlayerItem>();
+																itemObject = Instantiate(pLiPlayerItem) as GameObject;
+																item = itemObject.GetComponent<LiWeeklyTPlayerItem>();
 																item.SetData(friend, stat.pos, stat.points);
-																sL_Participants.AddItem(ob);
+																sL_Participants.AddItem(itemObject);
 																if(friend.Avatar == null){
 																				// The avatar download is asynchronous, and the list
 																				// item fills its picture when AvatarArrived fires.
@@ -365,40 +365,40 @@ public class WeeklyTournamentGui : MainMenuPanelCommon, IUpdateable{
 												lbl_Msg.Text = "WEEKLY_EVENMORETIP".LocalizeFormatted("GAMENAME".Localize());
 				}
 				
-				void On1stAvatarArrived (IFriend arg1, Texture2D arg2)
+				void On1stAvatarArrived (IFriend friend, Texture2D avatar)
 				{
 								// Unsubscribe first, so that each podium slot handles only one
 								// arrival per subscription.
-								arg1.AvatarArrived -= On1stAvatarArrived;
+								friend.AvatarArrived -= On1stAvatarArrived;
 								pS_Pic1st.gameObject.SetActive(true);
 								// A 76x76 avatar is replaced by defaultPic, as is a null one. Any
 								// other size is shown as delivered.
-								if(arg1.Avatar != null && (arg1.Avatar.width != 76 || arg1.Avatar.height != 76))
-												pS_Pic1st.SetTexture(arg1.Avatar);
+								if(friend.Avatar != null && (friend.Avatar.width != 76 || friend.Avatar.height != 76))
+												pS_Pic1st.SetTexture(friend.Avatar);
 								else
 												pS_Pic1st.SetTexture(defaultPic);
 								// Use the whole texture rather than a packed-atlas region.
 								pS_Pic1st.SetUVs(new Rect(0,0,1,1));
 				}
 				
-				void On2ndAvatarArrived (IFriend arg1, Texture2D arg2)
+				void On2ndAvatarArrived (IFriend friend, Texture2D avatar)
 				{
-								arg1.AvatarArrived -= On2ndAvatarArrived;
+								friend.AvatarArrived -= On2ndAvatarArrived;
 								pS_Pic2nd.gameObject.SetActive(true);
-								if(arg1.Avatar != null && (arg1.Avatar.width != 76 || arg1.Avatar.height != 76))
-												pS_Pic2nd.SetTexture(arg1.Avatar);
+								if(friend.Avatar != null && (friend.Avatar.width != 76 || friend.Avatar.height != 76))
+												pS_Pic2nd.SetTexture(friend.Avatar);
 								else
 												pS_Pic2nd.SetTexture(defaultPic);
 								
 								pS_Pic2nd.SetUVs(new Rect(0,0,1,1));
 				}
 				
-				void On3rdAvatarArrived (IFriend arg1, Texture2D arg2)
+				void On3rdAvatarArrived (IFriend friend, Texture2D avatar)
 				{
-								arg1.AvatarArrived -= On3rdAvatarArrived;
+								friend.AvatarArrived -= On3rdAvatarArrived;
 								pS_Pic3rd.gameObject.SetActive(true);
-								if(arg1.Avatar != null && (arg1.Avatar.width != 76 || arg1.Avatar.height != 76))
-												pS_Pic3rd.SetTexture(arg1.Avatar);
+								if(friend.Avatar != null && (friend.Avatar.width != 76 || friend.Avatar.height != 76))
+												pS_Pic3rd.SetTexture(friend.Avatar);
 								else
 												pS_Pic3rd.SetTexture(defaultPic);
 								
@@ -434,14 +434,14 @@ public class WeeklyTournamentGui : MainMenuPanelCommon, IUpdateable{
 				/// Shared podium setup for one slot. The callback passed in must be the slot's own
 				/// handler so that OnDestroy can remove it.
 				/// </summary>
-				void SetForFirst3(IFriend friend, WeeklyTournamentFriendStatus stat, SpriteText lbl_Name, SpriteText lbl_Score, Action<IFriend, Texture2D> AvatarArrived, PackedSprite pS_Pic){
+				void SetForFirst3(IFriend friend, WeeklyTournamentFriendStatus stat, SpriteText lbl_Name, SpriteText lbl_Score, Action<IFriend, Texture2D> onAvatarArrived, PackedSprite pS_Pic){
 								lbl_Name.Text = friend.DisplayName;
 								lbl_Score.Text = stat.points.ToString();
 								// The name label is limited to two lines. The other two arguments
 								// are passed through as given.
 								lbl_Name.SetMaxLineCount(2, 30, 42);
 								if(friend.Avatar == null){
-												friend.AvatarArrived += AvatarArrived;
+												friend.AvatarArrived += onAvatarArrived;
 												friend.StartDownloadAvatar();
 								}
 								else{
