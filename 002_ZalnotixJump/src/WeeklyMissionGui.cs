@@ -113,14 +113,14 @@ public class WeeklyMissionGui : MainMenuPanelCommon, IUpdateable
     }
 
     /// <summary>
-    /// Handles last week's result. arg2 is the earned reward amount, and a value of zero or less
-    /// means the mission failed. arg3 is appended as a single character next to the amount.
+    /// Handles last week's result. reward is the earned reward amount, and a value of zero or less
+    /// means the mission failed. rewardType is appended as a single character next to the amount.
     /// </summary>
-    private void Instance_OnLastWeeklyMissionResultsArrived(int lmid, WeeklyMissionFriendsStatus arg1, int arg2, eRewardType arg3)
+    private void Instance_OnLastWeeklyMissionResultsArrived(int lmid, WeeklyMissionFriendsStatus status, int reward, eRewardType rewardType)
     {
         this.FinishedOnlyPart.SetActive(true);
         Debug.Log("dbg - OnLastWeeklyMissionResultsArrived");
-        this.FillUpGui(arg1);
+        this.FillUpGui(status);
         this.waitingForData(false);
         this.btn_Ok.gameObject.SetActive(true);
         Mission mission = WeeklyMissionClient.Instance.GetMission(lmid);
@@ -129,7 +129,7 @@ public class WeeklyMissionGui : MainMenuPanelCommon, IUpdateable
         this.lbl_Hint.Text = string.Empty;
         // On failure, the only way forward is Ok, labelled as the next mission. On success, Ok is
         // hidden, so ClaimReward is the only way forward.
-        if (arg2 <= 0)
+        if (reward <= 0)
         {
             this.btn_Ok.Text = "NEXTMISSION".Localize();
             this.btn_Ok.transform.localPosition = new Vector3(-20f, this.btn_Ok.transform.localPosition.y, this.btn_Ok.transform.localPosition.z);
@@ -142,7 +142,7 @@ public class WeeklyMissionGui : MainMenuPanelCommon, IUpdateable
         {
             // Casting the eRewardType to char makes its numeric value print as a glyph, for
             // example "CLAIM 50" followed by that glyph.
-            this.btn_ClaimReward.Text = string.Concat(new object[] { "CLAIMREWARD".Localize(), " ", arg2, (char)arg3 });
+            this.btn_ClaimReward.Text = string.Concat(new object[] { "CLAIMREWARD".Localize(), " ", reward, (char)rewardType });
             this.btn_ClaimReward.transform.localPosition = new Vector3(0f, this.btn_ClaimReward.transform.localPosition.y, this.btn_ClaimReward.transform.localPosition.z);
             this.lbl_ResultsHeader.Color = Color.yellow;
             this.lbl_ResultsHeader.Text = "MISSION_SUCCESS".Localize();
@@ -157,10 +157,10 @@ public class WeeklyMissionGui : MainMenuPanelCommon, IUpdateable
         }
     }
 
-    private void Instance_OnCurrentWeeklyMissionResultsArrived(WeeklyMissionFriendsStatus obj)
+    private void Instance_OnCurrentWeeklyMissionResultsArrived(WeeklyMissionFriendsStatus status)
     {
         Debug.Log("dbg - OnCurrentWeeklyMissionResultsArrived");
-        this.FillUpGui(obj);
+        this.FillUpGui(status);
         this.waitingForData(false);
         this.lbl_Reward.Text = "REWARD".Localize();
         this.lbl_RewardNo.Text = WeeklyMissionClient.Instance.GetActReward().ToString() + (char)WeeklyMissionClient.Instance.GetActRewardType();
@@ -186,13 +186,13 @@ public class WeeklyMissionGui : MainMenuPanelCommon, IUpdateable
         }
     }
 
-    public void OnAvatarArrived(IFriend arg1, Texture2D arg2)
+    public void OnAvatarArrived(IFriend friend, Texture2D avatar)
     {
         Debug.Log("WeeklyMission - OnAvatarArrived - SetSelfPic(arg2)");
-        this.SetSelfPic(arg2);
+        this.SetSelfPic(avatar);
         // Unsubscribes after the first delivery so that later avatar updates don't overwrite the
         // picture.
-        arg1.AvatarArrived -= new Action<IFriend, Texture2D>(this.OnAvatarArrived);
+        friend.AvatarArrived -= new Action<IFriend, Texture2D>(this.OnAvatarArrived);
     }
 
     private void OnBtn_ClaimRewardInput(ref POINTER_INFO ptr)
@@ -292,9 +292,9 @@ public class WeeklyMissionGui : MainMenuPanelCommon, IUpdateable
         this.btn_CompleteMission.gameObject.SetActive(false);
     }
 
-    private void FBAdapter_onStateChanged(FacebookAdapter.eState obj)
+    private void FBAdapter_onStateChanged(FacebookAdapter.eState state)
     {
-        if (obj == FacebookAdapter.eState.connecting)
+        if (state == FacebookAdapter.eState.connecting)
         {
             this.lbl_BigMsg.Text = "CONNECTING".Localize();
             this.btn_FB.gameObject.SetActive(false);
@@ -302,7 +302,7 @@ public class WeeklyMissionGui : MainMenuPanelCommon, IUpdateable
             this.lbl_Hint.Text = string.Empty;
             return;
         }
-        if (obj == FacebookAdapter.eState.disconnected)
+        if (state == FacebookAdapter.eState.disconnected)
         {
             // While last week's result is shown, the social buttons stay hidden even after a
             // disconnect.
@@ -318,7 +318,7 @@ public class WeeklyMissionGui : MainMenuPanelCommon, IUpdateable
             this.lbl_BigMsg.Text = string.Empty;
             return;
         }
-        if (obj == FacebookAdapter.eState.connected)
+        if (state == FacebookAdapter.eState.connected)
         {
             this.btn_FB.gameObject.SetActive(true);
             this.btn_GC.gameObject.SetActive(true);
@@ -327,10 +327,10 @@ public class WeeklyMissionGui : MainMenuPanelCommon, IUpdateable
         }
     }
 
-    private void FillUpGui(WeeklyMissionFriendsStatus obj)
+    private void FillUpGui(WeeklyMissionFriendsStatus status)
     {
         Debug.Log("dbg - FillUpGUI");
-        if (obj != null)
+        if (status != null)
         {
             IFriend friend;
             GameObject item;
@@ -383,26 +383,24 @@ public class WeeklyMissionGui : MainMenuPanelCommon, IUpdateable
                     UpdateManager.StartNewCoroutine(Facebook.instance.fetchImageAtUrl(PlayGameServices.getLocalPlayerInfo().avatarUrl, (Texture2D pic) => this.SetSelfPic(pic)));
                 }
             }
-            UISlider progress = this.slider_Progress;
-            UISlider slider = this.slider_Progress;
             // Mission progress is clamped to at most 1 and mapped onto the usable part of the bar
             // track. For example, 0 gives 0.0962, 1 gives 0.9174 and 0.5 gives about 0.507. Both
             // Value and defaultValue are set so that a slider reset keeps the same fill.
-            float sliderValue = Mathf.Lerp(0.0962f, 0.9174f, (float)Math.Min(obj.missionProgress, 1));
-            slider.Value = sliderValue;
-            progress.defaultValue = sliderValue;
+            float sliderValue = Mathf.Lerp(0.0962f, 0.9174f, Math.Min(status.missionProgress, 1));
+            this.slider_Progress.Value = sliderValue;
+            this.slider_Progress.defaultValue = sliderValue;
             // When the client is offline there is no per-friend list. The whole progress counts as
             // the player's own, and the contribution is missionProgress as a truncated percent, so
             // 0.456 shows as 45%.
             if (!WeeklyMissionClient.Instance.isOnline)
             {
-                this.lbl_SelfScore.Text = obj.progress.ToString();
-                this.lbl_SelfContribution.Text = string.Concat((int)(obj.missionProgress * 100f), "%");
+                this.lbl_SelfScore.Text = status.progress.ToString();
+                this.lbl_SelfContribution.Text = string.Concat((int)(status.missionProgress * 100f), "%");
                 selfFound = true;
             }
-            else if (obj.list != null)
+            else if (status.list != null)
             {
-                foreach (WeeklyMissionFriendStatus friendStatus in obj.list)
+                foreach (WeeklyMissionFriendStatus friendStatus in status.list)
                 {
                     // An entry is treated as another friend unless its fbid is nonzero and equal
                     // to our fbid, or its gid is non-empty and equal to our gcid. A zero fbid or
@@ -410,7 +408,7 @@ public class WeeklyMissionGui : MainMenuPanelCommon, IUpdateable
                     if ((friendStatus.fbid == 0 || friendStatus.fbid != WeeklyMissionClient.Instance.fbid) && (friendStatus.gid == string.Empty || !(friendStatus.gid == WeeklyMissionClient.Instance.gcid)))
                     {
                         // Entries with no matching local friend are skipped, so the list can be
-                        // shorter than obj.list.
+                        // shorter than status.list.
                         friend = Froggy.Friends.GetFriend(friendStatus.fbid, friendStatus.gid);
                         if (friend == null)
                         {
@@ -573,7 +571,7 @@ public class WeeklyMissionGui : MainMenuPanelCommon, IUpdateable
     void IUpdateable.Update(float currentTime, float dTime)
     {
         this.elapsedSecs += dTime;
-        if ((double)this.elapsedSecs <= 3)
+        if (this.elapsedSecs <= 3)
         {
             return;
         }
@@ -586,13 +584,13 @@ public class WeeklyMissionGui : MainMenuPanelCommon, IUpdateable
     /// or hidden twice. While waiting, it hides the timer, the reward, the progress and the
     /// description.
     /// </summary>
-    private void waitingForData(bool w)
+    private void waitingForData(bool wait)
     {
-        if (this.waiting == w)
+        if (this.waiting == wait)
         {
             return;
         }
-        this.waiting = w;
+        this.waiting = wait;
         if (this.waiting)
         {
             PopupManager.Instance.ShowLoadingIndicator(new Vector3(-20f, 0f, -15f), base.transform);
