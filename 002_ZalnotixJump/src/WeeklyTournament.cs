@@ -181,26 +181,26 @@ public class WeeklyTournament : MonoBehaviour
                   wts.lastEval = wts.ywoy;
                   Evaluated = true;
 						int[] rewards;
-                  eRewardType rt;
-						// Six or more entries (count - 1 >= 5) pay gems from rewards2; fewer pay
-						// coins from rewards1.
+                  eRewardType rewardType;
+						// Six or more entries (count - 1 >= 5) pay gems from gemRewards; fewer pay
+						// coins from coinRewards.
 						if(status.count - 1 >= 5)
 						{
-							rewards = rewards2;
+							rewards = gemRewards;
 							// Only positions 0 to 2 are paid; -1 means no placing.
 							if( status.pos > -1 && status.pos < 3 )
                         Froggy.Gems += rewards[status.pos];
-                     rt = eRewardType.Gem;
+                     rewardType = eRewardType.Gem;
 						}
 						else
 						{
-							rewards = rewards1;
+							rewards = coinRewards;
 							if( status.pos > -1 && status.pos < 3 )
                         Froggy.Coins += rewards[status.pos];
-                     rt = eRewardType.Coin;
+                     rewardType = eRewardType.Coin;
 						}
 						if( OnLastWeeklyTournamentEvaluated != null )
-							OnLastWeeklyTournamentEvaluated(status,rewards,rt);
+							OnLastWeeklyTournamentEvaluated(status,rewards,rewardType);
                   if (status.pos > -1)
                      FroggyAnalitics.CustomEvent(FroggyAnalitics.CustomEvents.WeeklyPril);
 					}
@@ -212,8 +212,8 @@ public class WeeklyTournament : MonoBehaviour
 				});
 	}
 
-	private int[] rewards1 = new int[]{2000,1000,500};
-	private int[] rewards2 = new int[]{50,25,10};
+	private int[] coinRewards = new int[]{2000,1000,500};
+	private int[] gemRewards = new int[]{50,25,10};
   
 	public event Action<WeeklyTournamentFriendsStatus, int[], eRewardType> OnLastWeeklyTournamentResultsArrived;
 
@@ -233,21 +233,21 @@ public class WeeklyTournament : MonoBehaviour
 						if( success )
 						{
 							int[] rewards;
-                     eRewardType rt;
+                     eRewardType rewardType;
 							// Uses the same gem/coin split as EvaluteLastTournament, but only
 							// reports rewards without paying them.
 							if(wtfs.count - 1 >= 5)
 							{
-								rewards = rewards2;
-                        rt = eRewardType.Gem;
+								rewards = gemRewards;
+                        rewardType = eRewardType.Gem;
 							}
 							else
 							{
-                        rt = eRewardType.Coin;
-								rewards = rewards1;
+                        rewardType = eRewardType.Coin;
+								rewards = coinRewards;
 							}
 							if( OnLastWeeklyTournamentResultsArrived != null )
-								OnLastWeeklyTournamentResultsArrived(wtfs,rewards, rt );
+								OnLastWeeklyTournamentResultsArrived(wtfs,rewards, rewardType );
 						}
 						else
 						{
@@ -299,21 +299,21 @@ public class WeeklyTournament : MonoBehaviour
       return false;
    }
    
-   private WeeklyTournamentUpdatable wtu;
+   private WeeklyTournamentUpdatable updatable;
    
    /// <summary>
    /// Reuses one updatable so UpdateStop unregisters the same object that was registered.
    /// </summary>
    public void UpdateStart()
    {
-      if(wtu == null)
-         wtu = new WeeklyTournamentUpdatable();
-      UpdateManager.Register(wtu);
+      if(updatable == null)
+         updatable = new WeeklyTournamentUpdatable();
+      UpdateManager.Register(updatable);
    }
    
    public void UpdateStop()
    {
-      UpdateManager.Unregister(wtu);
+      UpdateManager.Unregister(updatable);
    }
 }
 
