@@ -59,7 +59,7 @@ public class WeeklyMissionClient : MonoBehaviour
         }
     }
 
-    private WeeklyMissionUpdatable wmu;
+    private WeeklyMissionUpdatable updatable;
     private bool lastIsOnline = false;
 
     public static WeeklyMissionClient Instance
@@ -223,16 +223,16 @@ public class WeeklyMissionClient : MonoBehaviour
         return -1;
     }
 
-    private void onFBStateChanged(FacebookAdapter.eState obj)
+    private void onFBStateChanged(FacebookAdapter.eState state)
     {
-        if (obj == FacebookAdapter.eState.connected)
+        if (state == FacebookAdapter.eState.connected)
         {
             if (Froggy.Friends != null && Froggy.Friends.FBAdapter != null && Froggy.Friends.FBAdapter.Me != null)
                 fbid = Froggy.Friends.FBAdapter.Me.FbId;
             Debug.Log("onfbstatechanged -> getmissionstatus");
             GetMissionStatus();
         }
-        else if (obj == FacebookAdapter.eState.disconnected)
+        else if (state == FacebookAdapter.eState.disconnected)
         {   
             fbid = 0;
         }
@@ -419,23 +419,23 @@ public class WeeklyMissionClient : MonoBehaviour
     /// Fills in each friend's share of the goal and sums everyone's progress into missionProgress;
     /// e.g. 10 + 25 against a goal of 40 gives 0.875. If list is null the total is 0.
     /// </summary>
-    private void setMissionProgress(WeeklyMissionFriendsStatus s, int missionID)
+    private void setMissionProgress(WeeklyMissionFriendsStatus status, int missionID)
     {
         Debug.Log("dbg - setMissionProgress mid: " + missionID);
-        Mission m = MissionSystem.MissionsById[missionID];
+        Mission mission = MissionSystem.MissionsById[missionID];
         
-        float tprogress = 0;
-        if (s.list != null)
+        float totalProgress = 0;
+        if (status.list != null)
         {
-            Debug.Log("dbg - setMissionProgress list.count= " + s.list.Length);
-            for (int i = 0; i < s.list.Length; i++)
+            Debug.Log("dbg - setMissionProgress list.count= " + status.list.Length);
+            for (int i = 0; i < status.list.Length; i++)
             {
-                Debug.Log("dbg - setMissionProgress list[i].progress= "+s.list[i].progress);
-                tprogress += s.list[i].progress;
-                s.list[i].proportion = (float)s.list[i].progress / (int)m.Goal;
+                Debug.Log("dbg - setMissionProgress list[i].progress= "+status.list[i].progress);
+                totalProgress += status.list[i].progress;
+                status.list[i].proportion = (float)status.list[i].progress / (int)mission.Goal;
             }
         }
-        s.missionProgress = tprogress / (int)m.Goal;
+        status.missionProgress = totalProgress / (int)mission.Goal;
     }
 
     /// <summary>
@@ -661,16 +661,16 @@ public class WeeklyMissionClient : MonoBehaviour
     /// </summary>
     public void UpdateStart()
     {
-        if (wmu == null)
+        if (updatable == null)
         {
-            wmu = new WeeklyMissionUpdatable();
+            updatable = new WeeklyMissionUpdatable();
         }
-        UpdateManager.Register(wmu);
+        UpdateManager.Register(updatable);
     }
 
     public void UpdateStop()
     {
-        UpdateManager.Unregister(wmu);
+        UpdateManager.Unregister(updatable);
     }
 }
 
