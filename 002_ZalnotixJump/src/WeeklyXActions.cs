@@ -80,9 +80,9 @@ public static class WeeklyTournamentCommunications
 		req.AddField( "count", count.ToString() );
 		if( callback != null )
 			req.PrivateCallback = (r)=> { CommunicationBaseHandlers.CallbackHandler<WeeklyTournamentFriendsStatus>(r,
-				(l)=>
+				(request)=>
 				{
-					return CustomLitJson.JsonMapper.ToObject<WeeklyTournamentFriendsStatus>( l.WWW.response.Text );
+					return CustomLitJson.JsonMapper.ToObject<WeeklyTournamentFriendsStatus>( request.WWW.response.Text );
 				});};
 
 		WWWClient.Send( req );
@@ -99,9 +99,9 @@ public static class WeeklyTournamentCommunications
 		req.AddField( "count", count.ToString() );
 		if( callback != null )
 			req.PrivateCallback = (r)=> { CommunicationBaseHandlers.CallbackHandler<WeeklyTournamentFriendsStatus>(r,
-				(l)=>
+				(request)=>
 				{
-					return CustomLitJson.JsonMapper.ToObject<WeeklyTournamentFriendsStatus>( l.WWW.response.Text );
+					return CustomLitJson.JsonMapper.ToObject<WeeklyTournamentFriendsStatus>( request.WWW.response.Text );
 				});};
 
 		WWWClient.Send( req );
