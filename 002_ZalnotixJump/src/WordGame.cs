@@ -155,17 +155,17 @@ public static class WordGame
 
             // Each distinct letter is kept once, in order of first appearance, as the pool for
             // random letters. For example, "apple" gives a, p, l, e.
-            var tmp = new List<char>();
+            var distinctChars = new List<char>();
 			for( int i = 0; i < CurrentWord.Length; i++ )
 			{
 				CurrentWordChars[i] = CurrentWord[i];
-                if (!tmp.Contains(CurrentWord[i]))
+                if (!distinctChars.Contains(CurrentWord[i]))
                 {
-                    tmp.Add(CurrentWord[i]);
+                    distinctChars.Add(CurrentWord[i]);
                 }
 			}
 
-            CurrentWordGameChars = tmp.ToArray();
+            CurrentWordGameChars = distinctChars.ToArray();
             SecurePlayerPrefs.SetString(DailyWordGameSavedatas.CurrentWordGameChars.ToString(), new string(CurrentWordGameChars));
 
 			// save whole thing
