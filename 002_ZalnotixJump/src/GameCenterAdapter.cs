@@ -155,9 +155,7 @@ public class GameCenterAdapter
 	/// </summary>
 	public static string GetLeaderboardID(ThemeIds theme, ChallangeModes mode)
 	{
-		string id = string.Empty;
-		
-		id = "com.elrira.froggyjump2.";
+		string id = "com.elrira.froggyjump2.";
 
 		switch (mode) 
 		{
