@@ -50,10 +50,10 @@ public class Career : MonoBehaviour
 	/// </summary>
 	public void HideInfo()
 	{
-		AnimTrigger aT = animated.GetComponent<AnimTrigger>();
+		AnimTrigger animTrigger = animated.GetComponent<AnimTrigger>();
 		animated.GetComponent<AnimTrigger>().OnAnimTrigger1 = ()=>
 		{
-			aT.OnAnimTrigger1 = null;
+			animTrigger.OnAnimTrigger1 = null;
 			transform.localPosition = new Vector3(0, 0, -10000);
 		};
 		if(InputEaterHandler.Instance.Actual != null)
@@ -93,7 +93,7 @@ public class Career : MonoBehaviour
 			pS_Star2.gameObject.SetActive(true);
 			pS_Star3.gameObject.SetActive(true);
 		
-			int goalParam = (int)goalData.firstGoalParam;
+			int goalParam = goalData.firstGoalParam;
 			string goalString = GetGoalString(goalData.firstGoal);
 			// A parameter of zero or less uses the plain text, so a zero count is never shown.
 			if(goalParam > 0)
@@ -101,7 +101,7 @@ public class Career : MonoBehaviour
 			else 
 				lbl_Desc1.Text = goalString.Localize();
 			
-			goalParam = (int)goalData.secondGoalParam;
+			goalParam = goalData.secondGoalParam;
 			// The second goal always shows the coin text, whatever goalData.secondGoal is.
 			goalString = "GOAL_COLLECTCOINSNOPARAM";
 			if(goalParam > 0)
@@ -109,7 +109,7 @@ public class Career : MonoBehaviour
 			else 
 				lbl_Desc2.Text = goalString.Localize();
 			
-			goalParam = (int)goalData.thirdGoalParam;
+			goalParam = goalData.thirdGoalParam;
 			goalString = GetGoalString(goalData.thirdGoal);
 			if(goalParam > 0)
 				lbl_Desc3.Text = goalString.LocalizeFormatted(goalParam.ToString());
@@ -131,14 +131,14 @@ public class Career : MonoBehaviour
 		GuiManagerExtra.OnBackPressed = OnClose;
 		
 		// Checked before the request so the fade-in runs only when no mask was already showing.
-		bool newIputMask = InputEaterHandler.Instance.Actual != null;
-		InputEater iE = InputEaterHandler.Instance.RequestInputEaterBgr(transform);
+		bool hadInputMask = InputEaterHandler.Instance.Actual != null;
+		InputEater inputEater = InputEaterHandler.Instance.RequestInputEaterBgr(transform);
 		
-		if(!newIputMask)
+		if(!hadInputMask)
 		{
 			// Starts fully transparent so the fade-in rises from nothing.
-			iE.SetColor(new Color(0, 0, 0, 0));
-			iE.FadeIn(0.85f, 0.15f);
+			inputEater.SetColor(new Color(0, 0, 0, 0));
+			inputEater.FadeIn(0.85f, 0.15f);
 		}
 		
 		animated.animation[animName].time = 0f;
@@ -231,7 +231,7 @@ public class Career : MonoBehaviour
 	/// </summary>
 	private void Launch()
 	{
-		AnimTrigger aT = animated.GetComponent<AnimTrigger>();
+		AnimTrigger animTrigger = animated.GetComponent<AnimTrigger>();
 		btn_Start.SetControlState(UIButton.CONTROL_STATE.NORMAL);
 		// Both buttons stay disabled only while the closing animation is started, then are
 		// restored.
@@ -270,7 +270,7 @@ public class Career : MonoBehaviour
 		Gamelogic.Instance.StartFroggy(false);
 		// Cleared at the end, so the hide handler fires only if the trigger comes during this
 		// call.
-		aT.OnAnimTrigger1 = null;
+		animTrigger.OnAnimTrigger1 = null;
 	}
 	
 	/// <summary>
