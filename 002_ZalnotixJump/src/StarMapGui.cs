@@ -37,14 +37,13 @@ public class StarMapGui : MonoBehaviour
 	{
 		this.btn_Back.SetInputDelegate(new EZInputDelegate(this.OnBtn_BackInput));
 		this.sL_StarMap.isOverscrollAllowed = false;
-		float num = 0f;
 		// The viewable area is set to the full camera view, computed from the orthographic size
 		// and aspect.
 		this.sL_StarMap.viewableArea = new Vector2(GuiManagerExtra.ortoCam.orthographicSize * GuiManagerExtra.ortoCam.aspect * 2f, GuiManagerExtra.ortoCam.orthographicSize * 2f);
-		this.sL_StarMap.transform.localPosition = new Vector3(0f, num / 2f, 0f);
-		GameObject obj = UnityEngine.Object.Instantiate(this.pStarMap) as GameObject;
-		this.sL_StarMap.AddItem(obj);
-		this.starMapItem = obj.GetComponent<LiStarMap>();
+		this.sL_StarMap.transform.localPosition = new Vector3(0f, 0f, 0f);
+		GameObject starMap = UnityEngine.Object.Instantiate(this.pStarMap) as GameObject;
+		this.sL_StarMap.AddItem(starMap);
+		this.starMapItem = starMap.GetComponent<LiStarMap>();
 		this.starMapItem.OnMoveList = new Action<float>(this.OnListMovemenetRequest);
 		this.starMapItem.OnMapSelected = new Action<int>(this.MapSelected);
 		this.topBar = TopBar.Instance;
@@ -90,14 +89,14 @@ public class StarMapGui : MonoBehaviour
 		// dimming background added below.
 		localPosition.z = -5f;
 		this.starMapItem.lPlanetAnchors[0].transform.localPosition = localPosition;
-		GameObject gameObject = UnityEngine.Object.Instantiate(this.pTutArrow) as GameObject;
-		gameObject.transform.parent = this.starMapItem.lPlanetAnchors[0];
-		gameObject.transform.localScale = new Vector3(-1f, 1f, 1f);
-		gameObject.transform.localPosition = new Vector3(-this.starMapItem.planetW / 4f, this.starMapItem.planetH / 4f, -1f);
+		GameObject arrow = UnityEngine.Object.Instantiate(this.pTutArrow) as GameObject;
+		arrow.transform.parent = this.starMapItem.lPlanetAnchors[0];
+		arrow.transform.localScale = new Vector3(-1f, 1f, 1f);
+		arrow.transform.localPosition = new Vector3(-this.starMapItem.planetW / 4f, this.starMapItem.planetH / 4f, -1f);
 		InputEater inputEater = InputEaterHandler.Instance.RequestInputEaterBgr(base.transform);
 		inputEater.transform.localPosition -= Vector3.forward * 5f;
 		inputEater.SetColor(new Color(0f, 0f, 0f, 0.85f));
-		return gameObject;
+		return arrow;
 	}
 
 	private void OnListMovemenetRequest(float to)
@@ -167,18 +166,18 @@ public class StarMapGui : MonoBehaviour
 
 	private void positionThis()
 	{
-		float d = 0f;
-		float d2 = 0f;
+		float halfWidth = 0f;
+		float halfHeight = 0f;
 		if (GuiManagerExtra.ortoCam != null)
 		{
-			d2 = GuiManagerExtra.ortoCam.orthographicSize;
-			d = GuiManagerExtra.ortoCam.orthographicSize * GuiManagerExtra.ortoCam.aspect;
+			halfHeight = GuiManagerExtra.ortoCam.orthographicSize;
+			halfWidth = GuiManagerExtra.ortoCam.orthographicSize * GuiManagerExtra.ortoCam.aspect;
 		}
 		// Anchors sit at the camera edges: half-width comes from size times aspect, half-height
 		// from size. Without a camera they all fall back to the origin.
-		this.aBL.gameObject.transform.localPosition = new Vector3(-d, -d2, this.aBL.transform.localPosition.z);
-		this.aBM.gameObject.transform.localPosition = new Vector3(0f, -d2, this.aBM.transform.localPosition.z);
+		this.aBL.gameObject.transform.localPosition = new Vector3(-halfWidth, -halfHeight, this.aBL.transform.localPosition.z);
+		this.aBM.gameObject.transform.localPosition = new Vector3(0f, -halfHeight, this.aBM.transform.localPosition.z);
 		this.aM.gameObject.transform.localPosition = new Vector3(0f, 0f, this.aM.transform.localPosition.z);
-		this.aTM.gameObject.transform.localPosition = new Vector3(0f, d2, this.aTM.transform.localPosition.z);
+		this.aTM.gameObject.transform.localPosition = new Vector3(0f, halfHeight, this.aTM.transform.localPosition.z);
 	}
 }
