@@ -22,14 +22,14 @@ public sealed class Theme
 		Challenges = new ChallangeMode[2];
 		// All platform arrays are indexed by the platform type byte read from each OM child, so a
 		// type of 14 or more throws while loading.
-		PlatformObjectMapping = new int[14]; // PlatformType.Max
-		PlatformJumpSoundMapping = new string[14]; // PlatformType.Max
-		PermaParticlesMapping = new UnityEngine.ParticleSystem[14]; // PlatformType.Max
-		PermaParticlePaths = new string[14]; // PlatformType.Max
-		JumpParticlesMapping = new UnityEngine.ParticleSystem[14]; // PlatformType.Max
-		JumpParticlePaths = new string[14]; // PlatformType.Max
-		DestroyParticlesMapping = new UnityEngine.ParticleSystem[14]; // PlatformType.Max
-		DestroyParticlePaths = new string[14]; // PlatformType.Max
+		PlatformObjectMapping = new int[(int)PlatformControllers.Max];
+		PlatformJumpSoundMapping = new string[(int)PlatformControllers.Max];
+		PermaParticlesMapping = new UnityEngine.ParticleSystem[(int)PlatformControllers.Max];
+		PermaParticlePaths = new string[(int)PlatformControllers.Max];
+		JumpParticlesMapping = new UnityEngine.ParticleSystem[(int)PlatformControllers.Max];
+		JumpParticlePaths = new string[(int)PlatformControllers.Max];
+		DestroyParticlesMapping = new UnityEngine.ParticleSystem[(int)PlatformControllers.Max];
+		DestroyParticlePaths = new string[(int)PlatformControllers.Max];
 		// Default of three rows; LoadFromXml replaces it only when the XML declares more than
 		// three types.
 		AnimDefs = new BackgroundAnimDef[3][];
@@ -257,18 +257,18 @@ public sealed class Theme
 		{
 			// Row count comes from attribute C, not the child count; fewer children than C makes
 			// ChildNodes[i] null and throws.
-			var col = collectionItemNode.GetAttribute("C", 0);
-			this.CollectionItemIds = new int[col][];
+			var collectionCount = collectionItemNode.GetAttribute("C", 0);
+			this.CollectionItemIds = new int[collectionCount][];
 			
-			for (int i = 0; i < col; ++i)
+			for (int i = 0; i < collectionCount; ++i)
 			{
-				var item = collectionItemNode.ChildNodes[i];
-				var row = item.GetAttribute("C", 0);
+				var collectionNode = collectionItemNode.ChildNodes[i];
+				var itemCount = collectionNode.GetAttribute("C", 0);
 				
-				CollectionItemIds[i] = new int[row];
-				for (int j = 0; j < row; ++j)
+				CollectionItemIds[i] = new int[itemCount];
+				for (int j = 0; j < itemCount; ++j)
 				{
-					CollectionItemIds[i][j] = item.GetAttribute("I" + j, 0);
+					CollectionItemIds[i][j] = collectionNode.GetAttribute("I" + j, 0);
 				}
 			}
 		}
@@ -302,15 +302,15 @@ public sealed class Theme
 		}
 
 		XmlElement DOFsNode = node["Ds"];
-		XmlNode other = DOFsNode;
+		XmlNode groupNode = DOFsNode;
 		// Each of the four groups has exactly five rows N0..N4; a missing row stays null.
-		if (DOFsNode != null) LoadRows(other, DOFs = new int[5][]);
-		other = (node["Ms"] as XmlElement);
-		if (other != null) LoadRows(other, Mains = new int[5][]);
-		other = (node["Ps"] as XmlElement);
-		if (other != null) LoadRows(other, Patterns = new int[5][]);
-		other = (node["Cs"] as XmlElement);
-		if (other != null) LoadRows(other, Colors = new int[5][]);
+		if (DOFsNode != null) LoadRows(groupNode, DOFs = new int[5][]);
+		groupNode = node["Ms"];
+		if (groupNode != null) LoadRows(groupNode, Mains = new int[5][]);
+		groupNode = node["Ps"];
+		if (groupNode != null) LoadRows(groupNode, Patterns = new int[5][]);
+		groupNode = node["Cs"];
+		if (groupNode != null) LoadRows(groupNode, Colors = new int[5][]);
 		
 		var preloadNode = node["PN"];
 		if (preloadNode != null)

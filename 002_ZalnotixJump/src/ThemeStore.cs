@@ -13,7 +13,7 @@ public static class ThemeStore
 	
 	static ThemeStore()
 	{
-		themes = new Theme[4];
+		themes = new Theme[(int)ThemeIds.Max];
 		Shared = new ThemeSharedSettings();
 	}
 	
