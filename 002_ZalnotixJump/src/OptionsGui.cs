@@ -271,7 +271,7 @@ public class OptionsGui : MonoBehaviour
 		case POINTER_INFO.INPUT_EVENT.TAP:
 			// Tapping the switch flips the slider between 0 and 1; the value-changed handler then
 			// updates the volume and labels.
-			slider_S.Value = (float)((slider_S.Value != 0f) ? ((byte)0) : ((byte)1));
+			slider_S.Value = (slider_S.Value != 0f) ? 0f : 1f;
 			SoundPlayer.Play(SoundPlayer.eGUISound.tap);
 			break;
 		}
@@ -283,7 +283,7 @@ public class OptionsGui : MonoBehaviour
 		{
 		case POINTER_INFO.INPUT_EVENT.TAP:
 			SoundPlayer.Play(SoundPlayer.eGUISound.tap);
-			slider_M.Value = (float)((slider_M.Value != 0f) ? ((byte)0) : ((byte)1));
+			slider_M.Value = (slider_M.Value != 0f) ? 0f : 1f;
 			break;
 		}
 	}
@@ -294,7 +294,7 @@ public class OptionsGui : MonoBehaviour
 		// The slider is treated as a two-state switch: any value above 0.5 means on and 0.5 or
 		// below means off. The volume check keeps a drag that stays on one side from repeating the
 		// same work on every change event.
-		if ((double)slider.Value > 0.5 && MusicPlayer.Volume < 1f)
+		if (slider.Value > 0.5 && MusicPlayer.Volume < 1f)
 		{
 			MusicPlayer.Volume = 1f;
 			pS_MONOFF.SetState(0);
@@ -303,7 +303,7 @@ public class OptionsGui : MonoBehaviour
 			lbl_MON.Text = "OPTIONS_ON".Localize();
 			lbl_MOFF.Text = string.Empty;
 		}
-		else if ((double)slider.Value <= 0.5 && MusicPlayer.Volume > 0f)
+		else if (slider.Value <= 0.5 && MusicPlayer.Volume > 0f)
 		{
 			MusicPlayer.Volume = 0f;
 			slider_M.defaultValue = 0f;
@@ -316,7 +316,7 @@ public class OptionsGui : MonoBehaviour
 	private void OnSlider_SValueChanged(IUIObject obj)
 	{
 		UISlider slider = obj as UISlider;
-		if ((double)slider.Value > 0.5 && SoundPlayer.Volume < 1f)
+		if (slider.Value > 0.5 && SoundPlayer.Volume < 1f)
 		{
 			SoundPlayer.Volume = 1f;
 			pS_SONOFF.SetState(0);
@@ -325,7 +325,7 @@ public class OptionsGui : MonoBehaviour
 			lbl_SON.Text = "OPTIONS_ON".Localize();
 			lbl_SOFF.Text = string.Empty;
 		}
-		else if ((double)slider.Value <= 0.5 && SoundPlayer.Volume > 0f)
+		else if (slider.Value <= 0.5 && SoundPlayer.Volume > 0f)
 		{
 			SoundPlayer.Volume = 0f;
 			slider_S.defaultValue = 0f;
@@ -340,7 +340,7 @@ public class OptionsGui : MonoBehaviour
 		switch (ptr.evt)
 		{
 		case POINTER_INFO.INPUT_EVENT.TAP:
-			slider_S.Value = (float)((slider_S.Value != 0f) ? ((byte)0) : ((byte)1));
+			slider_S.Value = (slider_S.Value != 0f) ? 0f : 1f;
 			break;
 		// When the finger lifts, the slider snaps to whichever end matches the current sound
 		// volume, so a drag that stops midway never leaves the knob between on and off.
@@ -363,7 +363,7 @@ public class OptionsGui : MonoBehaviour
 		switch (ptr.evt)
 		{
 		case POINTER_INFO.INPUT_EVENT.TAP:
-			slider_M.Value = (float)((slider_M.Value != 0f) ? ((byte)0) : ((byte)1));
+			slider_M.Value = (slider_M.Value != 0f) ? 0f : 1f;
 			break;
 		// Same snapping as the sound slider, driven by the music volume.
 		case POINTER_INFO.INPUT_EVENT.RELEASE:
@@ -575,15 +575,15 @@ public class OptionsGui : MonoBehaviour
 			if (!VoiceMakerGui.IsOpen)
 			{
 				SoundPlayer.Play(SoundPlayer.eGUISound.tap);
-				GameObject lg = Instantiate(pLanguages) as GameObject;
-				lg.transform.parent = base.gameObject.transform.parent;
-				lg.transform.localPosition = Vector3.zero;
+				GameObject languages = Instantiate(pLanguages) as GameObject;
+				languages.transform.parent = base.gameObject.transform.parent;
+				languages.transform.localPosition = Vector3.zero;
 				GA_Froggy.TrackView(GA_Froggy.View.Languages);
 				base.gameObject.SetActive(false);
 				// The current language is saved so the labels are rebuilt only if the player
 				// actually changed it.
 				Localizer.Locals lang = Localizer.Current;
-				LanguagesGUI gui = lg.GetComponent<LanguagesGUI>();
+				LanguagesGUI gui = languages.GetComponent<LanguagesGUI>();
 				gui.OnClose = delegate
 				{
 					base.gameObject.SetActive(true);
