@@ -29,20 +29,20 @@ public static class MissionSystem
         {
             Debug.Log("MissionSystem Async Request - " + System.DateTime.Now.ToString());
             WWWClient.SendAsync(string.Format("{0}/66E0A6C2D1FC1EFFE326D18C2BE8A6BD.xml", DBAdapter.ServerAddress), req => {
-                bool loaded = true;
+                bool loadFromResource = true;
                 if (req.WWW.Success)
                 {
                     try
                     {
                         Debug.Log("End Request - Xml donwloaded. " + System.DateTime.Now.ToString());
                         XmlHelper.LoadXml(LoadImpl, req.WWW.response.bytes);
-                        loaded = false;
+                        loadFromResource = false;
                     }
                     catch
                     { }
                 }
 
-                if (loaded)
+                if (loadFromResource)
                 {
                     if (Debug.isDebugBuild)
                     {
