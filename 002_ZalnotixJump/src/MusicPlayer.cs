@@ -199,7 +199,7 @@ public sealed class MusicPlayer : MonoBehaviour, IBundleContract, IUpdateable
 			prev.Load = LoadType.None;
 
 		// The previous track's flag is cleared first so only one entry is marked for Play.
-		CurrentTrack = CurrentPlayList.Find( obj => obj.Name == resourceName );
+		CurrentTrack = CurrentPlayList.Find( entry => entry.Name == resourceName );
 		
 		// With no instance, this call creates one and plays nothing; playback waits for
 		// BundleLoaded or Update.
@@ -249,10 +249,10 @@ public sealed class MusicPlayer : MonoBehaviour, IBundleContract, IUpdateable
 	
 	public static void UnloadMusicPack( string packName )
 	{
-		PlayListEntry pl;
-		while( ( pl = PlayList.Find( obj => obj.BundleName == packName ) ) != null )
+		PlayListEntry entry;
+		while( ( entry = PlayList.Find( packEntry => packEntry.BundleName == packName ) ) != null )
 		{
-			PlayList.Remove( pl );
+			PlayList.Remove( entry );
 		}
 		RefinePlayList();
 		// The next track is chosen once the pack's tracks are gone from the list.
@@ -309,7 +309,7 @@ public sealed class MusicPlayer : MonoBehaviour, IBundleContract, IUpdateable
 			case PlayModeTypes.Sequencial:
 				// Wraps around: the last track is followed by index 0. If the current track is
 				// gone, FindIndex gives -1, so play starts at 0.
-				return CurrentPlayList[ (CurrentPlayList.FindIndex( obj => obj == CurrentTrack ) + 1 ) % CurrentPlayList.Count ];
+				return CurrentPlayList[ (CurrentPlayList.FindIndex( entry => entry == CurrentTrack ) + 1 ) % CurrentPlayList.Count ];
 				
 			case PlayModeTypes.Random:
 				PlayListEntry nextTrack = CurrentPlayList[ Random.Range( 0, CurrentPlayList.Count ) ];
@@ -368,12 +368,12 @@ public sealed class MusicPlayer : MonoBehaviour, IBundleContract, IUpdateable
 		
 		// The Tracklist text asset lists one name per line; names missing from the bundle, or
 		// already listed from an earlier load of it, are skipped.
-		string[] list = ( bundle.Load( "Tracklist", typeof(TextAsset) ) as TextAsset ).text.Split( new string[]{ "\r", "\n", Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries );
-		for( int i = 0; i < list.Length; ++i )
+		string[] trackNames = ( bundle.Load( "Tracklist", typeof(TextAsset) ) as TextAsset ).text.Split( new string[]{ "\r", "\n", Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries );
+		for( int i = 0; i < trackNames.Length; ++i )
 		{
-			if( bundle.Contains( list[ i ] ) && !PlayList.Exists( obj => obj.Name == list[ i ] && obj.BundleName == bundleName ) )
+			if( bundle.Contains( trackNames[ i ] ) && !PlayList.Exists( entry => entry.Name == trackNames[ i ] && entry.BundleName == bundleName ) )
 			{
-				PlayList.Add( new PlayListEntry(){ Name = list[ i ], BundleName = bundleName } );
+				PlayList.Add( new PlayListEntry(){ Name = trackNames[ i ], BundleName = bundleName } );
 			}
 		}
 		

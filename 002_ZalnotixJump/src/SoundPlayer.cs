@@ -487,7 +487,7 @@ public sealed class SoundPlayer : MonoBehaviour, IBundleContract, IUpdateable
 
     public static void Stop(string clipName)
     {
-        bool played = false;
+        bool stopped = false;
 
         for (int i = 0; i < Sources.Count; i++)
         {
@@ -501,13 +501,13 @@ public sealed class SoundPlayer : MonoBehaviour, IBundleContract, IUpdateable
 
                 audioSource.loop = false;
                 audioSource.Stop();
-                played = true;
+                stopped = true;
             }
         }
 
         // The queued request is cancelled only when nothing was playing, so a clip still loading
         // does not start after Stop.
-        if (!played)
+        if (!stopped)
         {
             for (int i = PlayList.Count - 1; i >= 0; i--)
             {
@@ -642,8 +642,8 @@ public sealed class SoundPlayer : MonoBehaviour, IBundleContract, IUpdateable
 	    {
 		for (int i = SoundSources.Count - 1; i >= 0; i--)
 		{
-			AssetBundle ab = ObjectStore.BundleLoader.GetCachedBundle(SoundSources[i]);
-			if (ab == null)
+			AssetBundle bundle = ObjectStore.BundleLoader.GetCachedBundle(SoundSources[i]);
+			if (bundle == null)
 			{
 				ObjectStore.BundleLoader.StartGetBundle(SoundSources[i], Instance);
 			}
@@ -684,11 +684,11 @@ public sealed class SoundPlayer : MonoBehaviour, IBundleContract, IUpdateable
 
 	public void ResourceLoaded(string resourceName, Object resource, float loadTime)
 	    {
-		int found = PlayList.FindIndex((PlayListEntry obj) => obj.Name == resourceName && obj.LoadStarted);
-		if (found != -1)
+		int index = PlayList.FindIndex((PlayListEntry waiting) => waiting.Name == resourceName && waiting.LoadStarted);
+		if (index != -1)
 	    {
-			PlayListEntry entry = PlayList[found];
-			PlayList.RemoveAt(found);
+			PlayListEntry entry = PlayList[index];
+			PlayList.RemoveAt(index);
 			// A clip that took half a second or longer to load is not played, since it would
 			// sound too late.
 			if (loadTime < 0.5f)
