@@ -14,32 +14,32 @@ public class VMCustomSoundProvider : MonoBehaviour, IUpdateable, ICustomSoundPla
     private static VMCustomSoundProvider instance;
 
     private List<string> toLoad;
-    private WWW w;
+    private WWW www;
     private string currentlyLoading;
 
     /// <summary>
-    /// Not used in the shown code.
+    /// Not used.
     /// </summary>
     private static Dictionary<string, int> are;
 
     void IUpdateable.Update(float currentTime, float dTime)
         {
-        if (w != null)
+        if (www != null)
             {
-            if (w.isDone && !string.IsNullOrEmpty(w.error))
+            if (www.isDone && !string.IsNullOrEmpty(www.error))
                 {
                 // A recording that failed to load is skipped, so the stock sound stays and the
                 // next file loads.
-                w = null;
+                www = null;
                 loadNext();
                 }
-            else if (w.isDone)
+            else if (www.isDone)
                 {
                 // Copies the samples of every channel into a new clip named after the sound it
                 // replaces.
-                AudioClip clip = AudioClip.Create(currentlyLoading, w.audioClip.samples, w.audioClip.channels, w.audioClip.frequency, false, false);
-                float[] data = new float[w.audioClip.samples * w.audioClip.channels];
-                w.audioClip.GetData(data, 0);
+                AudioClip clip = AudioClip.Create(currentlyLoading, www.audioClip.samples, www.audioClip.channels, www.audioClip.frequency, false, false);
+                float[] data = new float[www.audioClip.samples * www.audioClip.channels];
+                www.audioClip.GetData(data, 0);
                 clip.SetData(data, 0);
                 if (!clips.ContainsKey(currentlyLoading))
                     {
@@ -49,7 +49,7 @@ public class VMCustomSoundProvider : MonoBehaviour, IUpdateable, ICustomSoundPla
                     {
                     clips[currentlyLoading] = clip;
                     }
-                w = null;
+                www = null;
                 loadNext();
                 }
             }
@@ -85,19 +85,19 @@ public class VMCustomSoundProvider : MonoBehaviour, IUpdateable, ICustomSoundPla
         paths = new Dictionary<string, string>();
         toLoad = new List<string>();
         
-        float v;
+        float pitch;
         // A saved pitch of -1, or none, means the player has no recording for that voice.
-        if ((v = PlayerPrefs.GetFloat(VoiceMaker.pitchNames[0], -1f)) != -1f)
+        if ((pitch = PlayerPrefs.GetFloat(VoiceMaker.pitchNames[0], -1f)) != -1f)
         {
-            loadClip("froggy_03", v, VoiceMaker.wavNames[0]);
+            loadClip("froggy_03", pitch, VoiceMaker.wavNames[0]);
         }
-        if ((v = PlayerPrefs.GetFloat(VoiceMaker.pitchNames[1], -1f)) != -1f)
+        if ((pitch = PlayerPrefs.GetFloat(VoiceMaker.pitchNames[1], -1f)) != -1f)
     {
-            loadClip("froggy_19", v, VoiceMaker.wavNames[1]);
+            loadClip("froggy_19", pitch, VoiceMaker.wavNames[1]);
         }
-        if ((v = PlayerPrefs.GetFloat(VoiceMaker.pitchNames[2], -1f)) != -1f)
+        if ((pitch = PlayerPrefs.GetFloat(VoiceMaker.pitchNames[2], -1f)) != -1f)
     {
-            loadClip("froggy_07", v, VoiceMaker.wavNames[2]);
+            loadClip("froggy_07", pitch, VoiceMaker.wavNames[2]);
         }
 
         SoundPlayer.AddCustomSoundProvider(this);
@@ -122,13 +122,13 @@ public class VMCustomSoundProvider : MonoBehaviour, IUpdateable, ICustomSoundPla
     private void loadNext()
     {
         // Loads one file at a time; the rest wait in toLoad in request order.
-        if (w == null)
+        if (www == null)
 {
             if (toLoad.Count > 0)
     {
                 currentlyLoading = toLoad[0];
                 toLoad.RemoveAt(0);
-                w = new WWW(paths[currentlyLoading]);
+                www = new WWW(paths[currentlyLoading]);
                 if (!RegisteredForUpdate)
                     {
                     UpdateManager.Register(this);
@@ -138,19 +138,19 @@ public class VMCustomSoundProvider : MonoBehaviour, IUpdateable, ICustomSoundPla
     }
     private IEnumerator loading(string url, string clipName)
     {
-        WWW w = new WWW(url);
+        WWW www = new WWW(url);
 
-        while (!w.isDone)
+        while (!www.isDone)
             {
             yield return 0;
         }
     }
-    private bool hcs = true;
+    private bool useCustomSounds = true;
     public void Randomize()
     {
         // Custom voices are offered on about half the calls, so recorded and stock sounds
         // alternate at random.
-        hcs = UnityEngine.Random.Range(0, 2) == 1;
+        useCustomSounds = UnityEngine.Random.Range(0, 2) == 1;
     }
 
     /// <summary>
@@ -181,7 +181,7 @@ public class VMCustomSoundProvider : MonoBehaviour, IUpdateable, ICustomSoundPla
 
     public bool HasCustomSound(string name)
     {
-        return hcs ? clips.ContainsKey(findAlternative(name)) : false;
+        return useCustomSounds ? clips.ContainsKey(findAlternative(name)) : false;
     }
 
     public AudioClip GetCustomClip(string name)
