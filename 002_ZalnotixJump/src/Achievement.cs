@@ -142,22 +142,22 @@ public class Achievement : Mission
                 }
                 else
                 {
-                    int incr = 0;
-                    var list = PlayGameServices.getAllAchievementMetadata();
+                    int completedSteps = 0;
+                    var allMetadata = PlayGameServices.getAllAchievementMetadata();
 
-                    if (list != null)
+                    if (allMetadata != null)
                     {
-                        foreach (GPGAchievementMetadata y in list)
+                        foreach (GPGAchievementMetadata metadata in allMetadata)
                         {
-                            if (y.achievementId == ID)
+                            if (metadata.achievementId == ID)
                             {
-                                incr = y.completedSteps;
+                                completedSteps = metadata.completedSteps;
                                 break;
                             }
                         }
                     }
 
-                    PlayGameServices.incrementAchievement(ID, Progress.Value - incr);
+                    PlayGameServices.incrementAchievement(ID, Progress.Value - completedSteps);
                 }
             }
         });
@@ -172,10 +172,10 @@ public class Achievement : Mission
             level = CurrentLevel;
         }
 
-        int ID = Id - 20;
-        if (ID >= 0 && ID <= PublisherInfo.AchievementIDs.GetUpperBound(0) && level >= 0 && level <= PublisherInfo.AchievementIDs.GetUpperBound(1))
+        int index = Id - 20;
+        if (index >= 0 && index <= PublisherInfo.AchievementIDs.GetUpperBound(0) && level >= 0 && level <= PublisherInfo.AchievementIDs.GetUpperBound(1))
         {
-            id = PublisherInfo.AchievementIDs[ID, level];
+            id = PublisherInfo.AchievementIDs[index, level];
         }
 
 		return id;
