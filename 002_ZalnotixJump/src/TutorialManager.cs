@@ -126,7 +126,7 @@ public class TutorialManager : IUpdateable
 
         // Progress is read from mission 62 when it exists and is zero otherwise. With zero
         // progress, every threshold below fails and only the word game step can start.
-        var finishedLevels = MissionSystem.MissionsById.ContainsKey(62) ? MissionSystem.MissionsById[62].Progress.Value : 0;
+        var bestScore = MissionSystem.MissionsById.ContainsKey(62) ? MissionSystem.MissionsById[62].Progress.Value : 0;
 
         if (Froggy.CurrentTheme.CurrentMode == ChallangeModes.Endless) {
             AddHelperHand();
@@ -142,36 +142,36 @@ public class TutorialManager : IUpdateable
             return;
         }
         
-        if (!isShopCompleted && finishedLevels >= 30000) {
+        if (!isShopCompleted && bestScore >= 30000) {
             HandleShop();
             return;
         }
 
-        if (!isStarMapCompleted && finishedLevels >= 40000) {
+        if (!isStarMapCompleted && bestScore >= 40000) {
             HandleStarMap();
             return;
         }
 
         // isSMUp stays true while the map popup is up, until CompleteSM clears it. This brings the
         // map step back when the check runs again, for example after the map screen opens.
-        if (!isStarMapCompleted && (finishedLevels >= 60000 || isSMUp)) {
+        if (!isStarMapCompleted && (bestScore >= 60000 || isSMUp)) {
             HandleStarMap();
             return;
         }
 
-        if (!isGemRushCompleted && finishedLevels >= 100000) {
+        if (!isGemRushCompleted && bestScore >= 100000) {
             HandleGemRush();
             return;
         }
 
-        if (!isWeeklyCompleted && finishedLevels >= 150000) {
+        if (!isWeeklyCompleted && bestScore >= 150000) {
             HandleWeekly();
             return;
         }
 
         // The whole tutorial is marked ended, and the analytics event is sent only once, because
         // the flag is saved before the event.
-        if (!isTutorialCompleted && finishedLevels >= 150000) {
+        if (!isTutorialCompleted && bestScore >= 150000) {
             SecurePlayerPrefs.SetInt("TutorialCompleted", 1);
             isTutorialCompleted = true;
             FroggyAnalitics.CustomEvent(FroggyAnalitics.CustomEvents.tutorial_end);
