@@ -52,9 +52,9 @@ public class Planet : MonoBehaviour
 		{
 			aPsStars[i].SetState(1);
 	
-			GameObject go = (GameObject)GameObject.Instantiate(pStarParticle);
-			go.transform.parent = aPsStars[i].transform;
-			go.transform.localPosition = Vector3.zero;
+			GameObject particle = (GameObject)GameObject.Instantiate(pStarParticle);
+			particle.transform.parent = aPsStars[i].transform;
+			particle.transform.localPosition = Vector3.zero;
 		
 			SoundPlayer.Play(new string[] {"Stars_0" + starSoundInd});
 			starSoundInd += 1;
@@ -188,9 +188,9 @@ public class Planet : MonoBehaviour
 		
 		pS_MedalInUse.SetState(1);
 		
-		GameObject go = (GameObject)GameObject.Instantiate(pStarParticle);
-		go.transform.parent = pS_MedalInUse.transform;
-		go.transform.localPosition = Vector3.zero;
+		GameObject particle = (GameObject)GameObject.Instantiate(pStarParticle);
+		particle.transform.parent = pS_MedalInUse.transform;
+		particle.transform.localPosition = Vector3.zero;
 		
 		SoundPlayer.Play(new string[] {"Stars_0" + 1});
 	}
