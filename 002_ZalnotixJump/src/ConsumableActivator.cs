@@ -97,8 +97,8 @@ public class ConsumableActivator : MonoBehaviour
         }
         else
         {
-            // Currency symbols are drawn by casting sound enum values to characters, presumably
-            // mapped to glyphs in the font.
+            // Currency symbols are drawn by casting these enum values to characters, the GUI
+            // font's glyph codes.
             char currency = cons.PriceCoins > 0 ? (char)SoundPlayer.eGUISound.coin : (char)SoundPlayer.eGUISound.gemUI;
             int price = cons.PriceCoins > 0 ? cons.PriceCoins : cons.PriceGems;
             lbl_Info.Text = currency + price.ToString();

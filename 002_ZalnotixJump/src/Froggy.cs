@@ -440,7 +440,7 @@ public static class Froggy {
     }
 
     /// <summary>
-    /// Not called in the shown code; AddCharacterJoint below uses a hinge joint.
+    /// Not called; AddCharacterJoint below uses a hinge joint.
     /// </summary>
     static void AddCharacterJoint_( Rigidbody bone, Rigidbody parent, float lowTwistLimit, float highTwistLimit ) {
         CharacterJoint joint = bone.gameObject.AddComponent<CharacterJoint>();
